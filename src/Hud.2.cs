@@ -1,0 +1,555 @@
+using System.Collections.Generic;
+using BepInEx;
+using GameplayEntities;
+using JumboBurger;
+using Mirror;
+using SharedAssembly;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SBGItems;
+
+internal static class Hud
+{
+    private const string LabelName = "SBGItemsLabel";
+    private static float toastUntil;
+    private static GUIStyle style, small;
+    private static Shader shader;
+    private static bool shaderSearched;
+
+    /// <summary>
+    /// Seeds are never removed, so this set grows for the whole session.
+    /// </summary>
+    private static readonly HashSet<int> toasted = new HashSet<int>();
+    private static readonly Dictionary<uint, Material> mats = new Dictionary<uint, Material>();
+    private static string toast = "";
+
+    public static void Toast(string text)
+    {
+        toast = text;
+        // Unscaled time, so a paused or slowed game does not stretch the 3 s display.
+        toastUntil = Time.unscaledTime + 3f;
+    }
+
+    // Post on HotkeyUi.SetInventoryHotkeyData: the game redraws the icon here, so the item's look is
+    // applied after it.
+    private static void Post_SetInventoryHotkeyData(HotkeyUi hotkey, PlayerInventory inventory,
+                                                    int inventorySlotIndex)
+    {
+        if (Rt.Dead || Safe.Off("Hud.Post_SetInventoryHotkeyData")) return;
+        try
+        {
+            if (hotkey == null || inventory == null || inventorySlotIndex < 0 || inventorySlotIndex >= inventory.slots.Count) return;
+            var slot = Game.EffectiveSlot(inventory, inventorySlotIndex);
+            // Show the item, or clear it when the game has already switched the slot to what it really holds.
+            var item = Marker.Decode(slot.validationSeed, Rt.GateOn);
+            // A marker whose item's base type differs from the slot's real type is stale, so the
+            // slot shows as plain.
+            if (item != ModItem.None && ItemDefs.Get(item).BaseType != (int)slot.itemType) item = ModItem.None;
+
+            var icon = Game.HotkeyIcon(hotkey);
+            if (icon == null) return;
+
+            var color = icon.color;
+            var def = ItemDefs.Get(item);
+            var look = item == ModItem.None ? null : Looks.Icon(item);
+            if (look != null)
+            {
+                icon.sprite = look;
+                // Only the colour is reset to white so the custom sprite shows unmodulated; alpha
+                // is kept.
+                color.r = color.g = color.b = 1f;
+                icon.color = color;
+            }
+            else
+            {
+                // Tint is packed as 0xRRGGBB; for example 0x33CC66 gives r = 0x33 / 255 = 0.2.
+                color.r = item == ModItem.None ? 1f : (def.Tint >> 16 & 255) / 255f;
+                color.g = item == ModItem.None ? 1f : (def.Tint >> 8 & 255) / 255f;
+                color.b = item == ModItem.None ? 1f : (def.Tint & 255) / 255f;
+                icon.color = color;
+            }
+
+            var parent = icon.transform.parent;
+            var lbl = parent.Find(LabelName);
+            if (item == ModItem.None || look != null)
+            {
+                if (lbl != null) lbl.gameObject.SetActive(false);
+                // Toasts are keyed by validation seed, so each item announces itself once, and
+                // only for the local player's own inventory.
+                if (item != ModItem.None && inventory == GameManager.LocalPlayerInventory && toasted.Add(slot.validationSeed))
+                    Toast(def.Toast);
+                return;
+            }
+            if (lbl == null) lbl = NewLabel(parent);
+            lbl.gameObject.SetActive(true);
+            lbl.GetComponent<TextMeshProUGUI>().text = def.Label;
+            if (inventory == GameManager.LocalPlayerInventory && toasted.Add(slot.validationSeed))
+                Toast(def.Toast);
+        }
+        catch (System.Exception e) { Safe.FailSoft("Hud.Post_SetInventoryHotkeyData", e); }
+    }
+
+    // The selected row gets the item's name, every other row loses its own overlay.
+    private static void Post_SelectInternal(Hotkeys __instance)
+    {
+        if (Rt.Dead || Safe.Off("Hud.Post_SelectInternal")) return;
+        try
+        {
+            HotkeyUi[] uis = Game.HotkeyUis(__instance);
+            int sel = Game.HotkeySelected(__instance);
+            HotkeyMode mode = Game.HotkeyModeOf(__instance);
+            if (uis == null || sel < 0 || sel >= uis.Length) return;
+            HotkeyUi chosen = uis[sel];
+            PlayerInventory where = mode == HotkeyMode.Spectator
+                ? (GameManager.LocalPlayerAsSpectator != null && GameManager.LocalPlayerAsSpectator.TargetPlayer != null
+                      ? GameManager.LocalPlayerAsSpectator.TargetPlayer.Inventory : null)
+                : GameManager.LocalPlayerInventory;
+            ModItem item = ModItem.None;
+            // Hotkey row 0 has no inventory slot, so row sel maps to slot sel - 1.
+            if (Rt.GateOn && sel > 0 && where != null && (mode == HotkeyMode.Normal || mode == HotkeyMode.Spectator)
+                && sel - 1 < where.slots.Count)
+            {
+                var held = Game.EffectiveSlot(where, sel - 1);
+                item = Marker.Decode(held.validationSeed, true);
+                if (item != ModItem.None && ItemDefs.Get(item).BaseType != (int)held.itemType) item = ModItem.None;
+            }
+            // Iterates a copy because SetName removes entries from renamed.
+            foreach (var hk in new List<HotkeyUi>(renamed))
+                if (hk != chosen) SetName(hk, null);
+            SetName(chosen, item == ModItem.None ? null : ItemDefs.Get(item).Name);
+        }
+        catch (System.Exception e) { if (Safe.FailSoft("Hud.Post_SelectInternal", e)) try { foreach (var hk in new List<HotkeyUi>(renamed)) SetName(hk, null); } catch (System.Exception) { } }
+    }
+
+    // Put `text` on a hotkey's name via its own TMP, hiding the game's name element meanwhile and
+    // enabling it again when the name is cleared.
+    private static readonly HashSet<HotkeyUi> renamed = new HashSet<HotkeyUi>();
+
+    private static void SetName(HotkeyUi hk, string text)
+    {
+        Behaviour element = hk == null ? null : Game.HotkeyName(hk);
+        // A destroyed hotkey or missing name element is dropped from the set so nothing later
+        // tries to re-enable it.
+        if (element == null) { renamed.Remove(hk); return; }
+        if (text == null)
+        {
+            // Re-enables only an element this class disabled, so one the game hid itself stays
+            // hidden.
+            if (renamed.Remove(hk)) element.enabled = true;
+            return;
+        }
+        element.enabled = false;
+        var tmp = element.GetComponent<TMP_Text>();
+        if (tmp != null) tmp.text = text;
+        renamed.Add(hk);
+    }
+
+    // One overlay label per slot, sized as the bottom third and raycast off so it cannot eat clicks aimed at
+    // the icon.
+    private static Transform NewLabel(Transform parent)
+    {
+        var go = new GameObject(LabelName, typeof(RectTransform));
+        var rt = (RectTransform)go.transform;
+        rt.SetParent(parent, false);
+        rt.anchorMin = new Vector2(0f, 0f);
+        // Anchored to the bottom 35% of the slot.
+        rt.anchorMax = new Vector2(1f, 0.35f);
+        rt.offsetMin = rt.offsetMax = Vector2.zero;
+        var tmp = go.AddComponent<TextMeshProUGUI>();
+        tmp.fontSize = 14f;
+        tmp.alignment = TextAlignmentOptions.Center;
+        tmp.raycastTarget = false;
+        tmp.textWrappingMode = TextWrappingModes.NoWrap;
+        tmp.color = Color.white;
+        tmp.fontStyle = FontStyles.Bold;
+        return rt;
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public static void OnGui()
+    {
+        if ((Rt.Dead && !Rt.GateOn) || Safe.Off("Hud.OnGui")) return;
+        // F7 Give command: OnGUI runs on the local machine, so this is F7 on your own keyboard.
+        var k = Event.current;
+        if (k != null && k.type == EventType.KeyDown && (int)k.keyCode == 288)
+            Safe.Run("Give.DebugGive", Give.DebugGive);
+        Event e = k;
+        // Keys are read on any event, but drawing only happens on Repaint.
+        if (e == null || e.type != EventType.Repaint) return;
+        // Built lazily because GUI.skin is only usable inside OnGUI.
+        if (style == null)
+            style = new GUIStyle(GUI.skin.label)
+            {
+                fontSize = 16, fontStyle = FontStyle.Bold, normal = { textColor = Color.white }
+            };
+        float y = 8f;
+        // Prediction HUD first, so a pending line sits under the "aim to see" banner instead of on
+        // top of it. Gated the same way as every other active effect line below.
+        if (Rt.GateOn) Insight.OnGui();
+        if (Time.unscaledTime < toastUntil) Line(ref y, toast);
+        if (Rt.GateOn)
+        {
+            // Each active effect on its own line.
+            uint lp = Game.LocalNetId();
+            if (Effects.IsActive(lp, ModItem.Headphones)) Line(ref y, "Robin's Headset: shield up");
+            Fx cf = Effects.Find(lp, ModItem.Curry);
+            if (cf != null)
+            {
+                // Remaining time goes negative once the effect expires, and the line then
+                // disappears.
+                float left = (float)(cf.T0 + cf.Duration - NetworkTime.time);
+                if (left > 0f) Line(ref y, "Morgan's Fish Egg Curry: " + left.ToString("0.0") + " s");
+            }
+            Fx bj = Effects.Find(lp, ModItem.BrianJr);
+            if (bj != null)
+            {
+                float left = (float)(bj.T0 + bj.Duration - NetworkTime.time);
+                if (left > 0f) Line(ref y, "Brian Jr.: " + left.ToString("0.0") + " s");
+            }
+            Fx ins = Effects.Find(lp, ModItem.Insight);
+            if (ins != null)
+            {
+                float left = (float)(ins.T0 + ins.Duration - NetworkTime.time);
+                if (left > 0f) Line(ref y, "Insight: aim to see your shot, " + left.ToString("0") + " s");
+            }
+            if (TheWorld.Running) Line(ref y, "The World: " + TheWorld.Left().ToString("0.0") + " s");
+        }
+        Status(y);
+    }
+
+    // A persistent line once the mod is not running, because a console warning alone does not tell a
+    // player at a glance they are off. Stays quiet on a disabled side, where off is the point.
+    private static void Status(float y)
+    {
+        string text = null;
+        if (Rt.GateOn) text = "SBGItems on";
+        else if (NetworkServer.active)
+        {
+            // Only when a client actually joined.
+            if (NetworkServer.connections.Count > 1 && Rt.Reason != GateReason.NotEos
+                && Rt.Reason != GateReason.Disabled)
+                text = "SBGItems off (" + (Rt.ReasonDetail.Length > 0 ? Rt.ReasonDetail : GateLogic.Text(Rt.Reason)) + ")";
+        }
+        else if (NetworkClient.active && Time.unscaledTime - Rt.ClientSince > 6f)
+            text = "SBGItems off (" + GateLogic.Text(Rt.ClientReason) + ")";
+        if (text == null) return;
+        // Derived from style, which OnGui has always created before calling Status.
+        if (small == null)
+            small = new GUIStyle(style) { fontSize = 12, fontStyle = FontStyle.Normal, normal = { textColor = new Color(1f, 1f, 1f, 0.6f) } };
+        GUI.Label(new Rect(0f, y, Screen.width, 20f), text, small);
+    }
+
+    private static void Line(ref float y, string text)
+    {
+        GUI.Label(new Rect(0f, y, Screen.width, 26f), text, style);
+        // Lines step 24 px while each rect is 26 px high, so neighbouring rects overlap by 2 px.
+        y += 24f;
+    }
+
+    /// <summary>One material per tint, shared by the reticle and the prediction dot.</summary>
+    public static Material Mat(Color c)
+    {
+        // Packs the colour into 0xRRGGBB with alpha ignored, so tints differing only in alpha
+        // share one material. Each cast truncates: (1, 0.5, 0) gives 255, 127, 0, which is key
+        // 0xFF7F00.
+        uint key = (uint)(c.r * 255) << 16 | (uint)(c.g * 255) << 8 | (uint)(c.b * 255);
+        if (mats.TryGetValue(key, out var m)) return m;
+        // The shader search runs once per session; if it fails, every new tint gets a null
+        // material.
+        if (!shaderSearched)
+        {
+            shaderSearched = true;
+            foreach (var name in new[] { "Universal Render Pipeline/Unlit", "Sprites/Default", "Unlit/Color" })
+                if ((shader = Shader.Find(name)) != null) break;
+        }
+        // With no shader found, null is cached under the key too, so later calls for that tint
+        // return null without searching again.
+        m = shader == null ? null : new Material(shader) { color = c };
+        mats[key] = m;
+        return m;
+    }
+}
+
+internal static class BrianJr
+{
+    public static bool OnSwing(Hittable target, PlayerGolfer hitter, in SwingHit hit, ref float power)
+    {
+        if (hitter != null && hitter.PlayerInfo != null)
+            power *= BrianJrLogic.Factor(Effects.IsActive(hitter.PlayerInfo.netId, ModItem.BrianJr), Rt.N(Num.BrianJrPower));
+        return false;
+    }
+
+    private static void Post_ApplyDefaultKnockbackReduction(Hittable __instance, ref Vector3 __result)
+    {
+        if (Rt.Dead) return;
+        try
+        {
+            Entity e = __instance.AsEntity;
+            if (!Rt.GateOn || e == null || !e.IsPlayer) return;
+            __result *= BrianJrLogic.Factor(Effects.IsActive(e.PlayerInfo.netId, ModItem.BrianJr), Rt.N(Num.BrianJrKnockback));
+        }
+        catch (System.Exception ex) { Safe.Fail("BrianJr.Post_ApplyDefaultKnockbackReduction", ex); }
+    }
+
+    // The lock range is a hard distance check the power multiplier never touches, so Jr. cannot be
+    // locked onto at all.
+    private static void Post_IsValidForLocalPlayer(LockOnTarget __instance, ref bool __result)
+    {
+        if (Rt.Dead) return;
+        try
+        {
+            // Only ever turns a valid target invalid, never the reverse.
+            if (!__result || !Rt.GateOn) return;
+            Entity e = __instance.AsEntity;
+            if (e != null && e.IsPlayer && Effects.IsActive(e.PlayerInfo.netId, ModItem.BrianJr))
+                __result = false;
+        }
+        catch (System.Exception ex) { Safe.Fail("BrianJr.Post_IsValidForLocalPlayer", ex); }
+    }
+
+    // Refused while the player is in giant form.
+    public static bool CanStart(uint player)
+    {
+        PlayerInfo p = Game.PlayerByNetId(player);
+        return p != null && !p.IsInJumboBurgerGiantForm;
+    }
+
+    // Fires on every machine.
+    public static void OnStart(Fx f)
+    {
+        PlayerInfo p = Game.PlayerByNetId(f.Player);
+        if (p == null) return;
+        Game.ShrinkSound(p.transform.position);
+        Game.Vfx(VfxType.Teleport, p.transform.position);
+        Juice.Squash(f.Player, 1.12f, .85f, .35f, .4f);
+
+        // HOST ONLY. Anything homing in on the shrunk player loses its target.
+        if (NetworkServer.active) ClearHoming(p);
+
+        // Time left on the effect, read from its own clock, which every machine agrees on
+        // through network time.
+        float left = BrianJrLogic.Remaining(f.T0, f.Duration, NetworkTime.time);
+        // The owner's own movement gets the speed change for the time left.
+        if (f.Player == Game.LocalNetId() && left > 0f && p.Movement != null)
+            Game.AddSpeedBoost(p.Movement, left);
+    }
+
+    private static void ClearHoming(PlayerInfo victim)
+    {
+        Hittable me = victim.AsHittable;
+        foreach (NetworkIdentity ni in NetworkServer.spawned.Values)
+        {
+            Hittable other = ni == null ? null : ni.GetComponent<Hittable>();
+            if (other != null && other != me && other.NetworkhomingTargetHittable == me) Game.ClearHoming(other);
+        }
+    }
+
+    // Fires on every machine: the host ends the effect on behalf of every player, everyone applies
+    // their own player's scale. Both idempotent.
+    public static void Tick()
+    {
+        if (NetworkServer.active && Rt.GateOn) HostEnds();
+        OwnerScale();
+    }
+
+    private static void HostEnds()
+    {
+        // Walks backward so an entry that HostEnd takes out of Effects.All cannot shift the ones
+        // still to visit.
+        for (int i = Effects.All.Count - 1; i >= 0; i--)
+        {
+            Fx f = Effects.All[i];
+            if (f.Item == ModItem.BrianJr)
+            {
+                PlayerInfo p = Game.PlayerByNetId(f.Player);
+                PlayerMovement m = p == null ? null : p.Movement;
+                if (p != null && m != null && BrianJrLogic.ShouldEnd(m.IsKnockedOutOrRecovering, m.IsRespawning, p.IsInJumboBurgerGiantForm))
+                    Effects.HostEnd(ModItem.BrianJr, f.Player);
+            }
+        }
+    }
+
+    private static bool shrunk;
+
+    // Each machine scales its own player down while the effect runs and back up once it ends.
+    private static void OwnerScale()
+    {
+        PlayerInfo p = GameManager.LocalPlayerInfo;
+        PlayerMovement m = p == null ? null : p.Movement;
+        // While giant, the shrink tracking is dropped and scale is left alone, so no grow sound or
+        // restore follows afterward.
+        if (p == null || m == null || p.IsInJumboBurgerGiantForm)
+        {
+            shrunk = false;
+            return;
+        }
+        bool on = Effects.IsActive(p.netId, ModItem.BrianJr);
+        // shrunk stays true after the effect ends until the scale reaches exactly 1, so the
+        // grow-back keeps running.
+        if (!on && !shrunk) return;
+        shrunk = true;
+        float cur = m.NetworkcharacterScale;
+        float rate = BrianJrLogic.Rate(Rt.N(Num.BrianJrScale));
+        // A step by a fixed rate, not Lerp: calling Lerp every frame decays the gap by a
+        // fraction forever and never arrives.
+        float next = BrianJrLogic.Step(cur, on ? Rt.N(Num.BrianJrScale) : 1f, UnityEngine.Time.deltaTime, rate);
+        // The networked scale is written only on change, not every frame.
+        if (next != cur) m.NetworkcharacterScale = next;
+        // Exact equality holds only if Step lands on the target value exactly.
+        if (!on && next == 1f)
+        {
+            shrunk = false;
+            Game.GrowSound(p.transform.position);
+            Game.Vfx(VfxType.Teleport, p.transform.position);
+        }
+    }
+}
+
+// Other players inside the radius around the eater are knocked out, tried at most every half second,
+// while a green copy of the game's smoke bomb effect follows the eater.
+internal static class Curry
+{
+    private const float TrySeconds = 0.5f;
+    private static float nextTry;
+
+    private static readonly Dictionary<Fx, GameObject> auras = new Dictionary<Fx, GameObject>();
+    private static readonly List<Fx> ended = new List<Fx>();
+
+    // Tint for the copied smoke.
+    private static readonly Color Green = new Color(0.45f, 0.85f, 0.25f, 1f);
+
+    public static void Tick()
+    {
+        // Ending is done in two passes because removing from auras while enumerating it would
+        // throw.
+        ended.Clear();
+        foreach (var kv in auras)
+            if (!Rt.GateOn || kv.Value == null || !Effects.All.Contains(kv.Key)) ended.Add(kv.Key);
+        foreach (var f in ended) { End(auras[f]); auras.Remove(f); }
+        if (!Rt.GateOn) return;
+
+        double t = NetworkTime.time;
+        foreach (Fx f in Effects.All)
+            if (f.Item == ModItem.Curry && AuraLogic.Active(f.T0, t, Rt.N(Num.CurryDelay), Rt.N(Num.CurryDuration)))
+                Cloud(f);
+    }
+
+    // Every machine draws the cloud, and each one knocks out its own local player when inside it.
+    private static void Cloud(Fx f)
+    {
+        PlayerInfo owner = Game.PlayerByNetId(f.Player);
+        if (owner == null) return;
+        float radius = Rt.N(Num.CurryRadius);
+        if (!auras.ContainsKey(f))
+        {
+            auras[f] = Aura(owner.transform, radius);
+            Game.SmokeSound(owner.transform.position);
+        }
+
+        PlayerInfo me = GameManager.LocalPlayerInfo;
+        // The eater is never knocked out by their own cloud.
+        if (me == null || f.Player == me.netId) return;
+        PlayerMovement m = me.Movement;
+        if (m == null || m.IsKnockedOutOrRecovering) return;
+        Vector3 off = me.transform.position - owner.transform.position;
+        // nextTry is one static shared by every curry effect, so with two eaters nearby the local
+        // player is still tried at most once per half second in total.
+        if (!AuraLogic.InRange(off.x, off.y, off.z, radius) || Time.time < nextTry) return;
+        nextTry = Time.time + TrySeconds;
+
+        Vector3 away = new Vector3(off.x, 0f, off.z);
+        // Standing almost on the eater, the flat offset is too short to normalise, so the eater's
+        // facing is used instead.
+        away = away.sqrMagnitude < 1e-4f ? owner.transform.forward : away.normalized;
+        // Example: pushed straight along +x, the nudge is (3, 4, 0).
+        Vector3 nudge = away * 3f + Vector3.up * 4f;
+        // A successful knock-out also gets the push away from the eater added to its velocity.
+        if (m.TryKnockOut(owner, KnockoutType.Flyout, false, owner.transform.position, off.magnitude, nudge,
+                          ElectromagnetShieldHitBlockType.NoShield, ItemUseId.Invalid, false, true,
+                          out _, out _))
+            Game.SetVelocity(m, m.Velocity + nudge);
+    }
+
+    private static GameObject Aura(Transform owner, float radius)
+    {
+        var go = new GameObject("SBGItemsCurryAura");
+        go.transform.SetParent(owner, false);
+        Smoke(go.transform);
+        return go;
+    }
+
+    private static void End(GameObject aura)
+    {
+        if (aura == null) return;
+        // Unparents while keeping world position, so the fading smoke stays where the effect ended
+        // instead of following the eater; the 6 s delay lets the particles die out first.
+        aura.transform.SetParent(null, true);
+        foreach (var ps in aura.GetComponentsInChildren<ParticleSystem>()) ps.Stop(true, ParticleSystemStopBehavior.StopEmitting);
+        UnityEngine.Object.Destroy(aura, 6f);
+    }
+
+    private static bool smokeTried;
+    private static GameObject smoke;
+
+    private static void Smoke(Transform parent)
+    {
+        // The template is built once. If the pool had no smoke bomb, smoke stays null and later
+        // auras are empty objects with no retry.
+        if (!smokeTried)
+        {
+            smokeTried = true;
+            if (VfxPersistentData.TryGetPooledVfx(VfxType.SmokeBomb, out var poolable) && poolable != null)
+            {
+                var holder = new GameObject("SBGItemsSmokeTemplate");
+                // An inactive holder keeps the template's particles from playing, and
+                // DontDestroyOnLoad keeps it across scene loads.
+                holder.SetActive(false);
+                UnityEngine.Object.DontDestroyOnLoad(holder);
+                smoke = UnityEngine.Object.Instantiate(poolable.gameObject, holder.transform);
+                // The pooled instance was only borrowed to copy from, so it goes back once the
+                // copy exists.
+                poolable.ReturnToPool();
+                var pooled = smoke.GetComponent<PoolableParticleSystem>();
+                // DestroyImmediate rather than Destroy, because a deferred destroy would leave the
+                // pool component on the template for the rest of the frame, and the first aura is
+                // copied from it in that same frame.
+                if (pooled != null) UnityEngine.Object.DestroyImmediate(pooled);
+                foreach (var ps in smoke.GetComponentsInChildren<ParticleSystem>(true))
+                {
+                    var main = ps.main;
+                    main.startColor = new ParticleSystem.MinMaxGradient(Green);
+                    // It must start itself, or a copy you never call Play() on shows nothing at all.
+                    main.playOnAwake = true;
+                    main.loop = true;
+                    var emission = ps.emission;
+                    // Clear the bursts and fold their count per loop into rateOverTime as a flat rate.
+                    float perLoop = 0f;
+                    for (int i = 0; i < emission.burstCount; i++)
+                    {
+                        var b = emission.GetBurst(i);
+                        // Only the constant burst count is read, and each burst counts at least
+                        // once. Example: 10 particles, cycleCount 3, duration 2 s adds 30 / 2 = 15
+                        // particles per second.
+                        perLoop += b.count.constant * System.Math.Max(1, b.cycleCount);
+                    }
+                    // Bursts stay as they are when there are none or the duration is zero, which
+                    // would divide by zero.
+                    if (perLoop > 0f && main.duration > 0f)
+                    {
+                        emission.SetBursts(new ParticleSystem.Burst[0]);
+                        emission.rateOverTime = new ParticleSystem.MinMaxCurve(
+                            emission.rateOverTime.constant + perLoop / main.duration);
+                    }
+                }
+            }
+            else Rt.Log.LogWarning("SBGItems: no smoke bomb effect to copy, the curry has its ring only");
+        }
+        if (smoke == null) return;
+        // Spawned at the eater's position with no rotation and parented to it, so it follows them.
+        var go = UnityEngine.Object.Instantiate(smoke, parent.position, Quaternion.identity, parent);
+        go.SetActive(true);
+        foreach (var ps in go.GetComponentsInChildren<ParticleSystem>()) ps.Play(false);
+    }
+}
