@@ -49,6 +49,7 @@ public class RulesTests
         Assert.Equal(GateReason.Disabled, GateLogic.Decide(false, false, true, true, false, same, "t"));
         Assert.Equal(GateReason.NotEos, GateLogic.Decide(true, false, true, false, false, same, "t"));
         Assert.Equal(GateReason.PublicLobby, GateLogic.Decide(true, false, true, true, true, same, "t"));
+        Assert.Equal(GateReason.MemberMissing, GateLogic.Decide(true, false, true, true, false, new[] { null, "x" }, "t"));
         Assert.Equal(GateReason.MemberVersion, GateLogic.Decide(true, false, true, true, false, new[] { "t", "x" }, "t"));
         Assert.Equal(GateReason.On, GateLogic.Decide(true, false, true, true, false, same, "t"));
     }
