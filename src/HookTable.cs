@@ -22,7 +22,7 @@ namespace SBGItems
         /// Version text of the game build these entries describe. Nothing in this class compares it
         /// with anything; it is only exposed.
         /// </summary>
-        public const string GameVersion = "1.5.0-850";
+        public const string GameVersion = "Super Battle Golf 1.4.1-823";
 
         /// <summary>
         /// Assembly aliases, passed as the first argument of every entry. GA holds the game's own
@@ -116,6 +116,14 @@ namespace SBGItems
         /// </summary>
         static HookTable()
         {
+            // A member may appear more than once. PlayerInventory.TryUseItem has three entries,
+            // one for each handler set (Use, Skate, Pistol), and
+            // Hittable.ApplyDefaultKnockbackReduction has two (BrianJr, Pistol). Some properties
+            // are also listed twice: PlayerMovement.Velocity, IsGrounded and IsRespawning, and
+            // Entity.Rigidbody. The variable h is reused, so the handler fields set after each M
+            // call belong to that call's entry; another M in between would attach them to a
+            // different member.
+            HookEntry h;
             // ---- Give ----
             M(GA, "GameVersionLabel", "GetVersion", new[] { "shorten" }, "String",
                 "GameVersionLabel.cs:12");
@@ -134,7 +142,7 @@ namespace SBGItems
             T(GA, "ItemUseId", "ItemUseId.cs:3");
             // A field whose type is its own declaring type, i.e. a static ItemUseId value held on
             // ItemUseId itself.
-            F(GA, "ItemUseId", "Invalid", "ItemUseId", "ItemUseId.cs:13");
+            F(GA, "ItemUseId", "Invalid", "ItemUseId", "ItemUseId.cs:11");
 
             // Postfix on the item roll. Through __result the postfix sees the ItemType chosen for
             // player, and in Harmony it may replace it before the spawner hands the roll on to
@@ -147,172 +155,153 @@ namespace SBGItems
             // prefix of a call to the postfix of that same call; this needs both handlers in one
             // class, here Give. The postfix also receives itemToAdd, remainingUses and __result,
             // so it knows what was offered and whether the inventory took it.
-            var add = M(GA, "PlayerInventory", "ServerTryAddItem", new[] { "itemToAdd", "remainingUses" }, "Boolean",
-                "PlayerInventory.cs:1491");
-            add.Prefix = "Give.Pre_ServerTryAddItem";
-            add.PrefixParams = new[] { "__instance", "__state" };
-            add.Postfix = "Give.Post_ServerTryAddItem";
-            add.PostfixParams = new[] { "__instance", "itemToAdd", "remainingUses", "__state", "__result" };
+            h = M(GA, "PlayerInventory", "ServerTryAddItem", new string[] { "itemToAdd", "remainingUses" }, "Boolean",
+              "PlayerInventory.cs:1238");
+            h.Prefix = "Give.Pre_ServerTryAddItem";
+            h.PrefixParams = new string[] { "__instance", "__state" };
+            h.Postfix = "Give.Post_ServerTryAddItem";
+            h.PostfixParams = new string[] { "__instance", "itemToAdd", "remainingUses", "__state", "__result" };
             // Entries marked call in their note have no handler; they name members invoked or read
             // directly. The private ones, such as the two slot-use methods here, need reflection
             // or a similar accessor to reach.
-            M(GA, "PlayerInventory", "HasSpaceForItem", new[] { "firstClearIndex" }, "Boolean",
-                "PlayerInventory.cs:682 (call)");
-            M(GA, "PlayerInventory", "ServerAddValidItemUsesForSlot", new[] { "slot" }, "Void",
-                "PlayerInventory.cs:1524 (private, call)");
-            M(GA, "PlayerInventory", "ServerRemoveValidItemUsesForSlot", new[] { "slot" }, "Void",
-                "PlayerInventory.cs:1533 (private, call)");
+            M(GA, "PlayerInventory", "HasSpaceForItem", new string[] { "firstClearIndex" }, "Boolean", "PlayerInventory.cs:588 (call)");
+            M(GA, "PlayerInventory", "ServerAddValidItemUsesForSlot", new string[] { "slot" }, "Void", "PlayerInventory.cs:1271 (private, call)");
+            M(GA, "PlayerInventory", "ServerRemoveValidItemUsesForSlot", new string[] { "slot" }, "Void", "PlayerInventory.cs:1280 (private, call)");
             // slots is a Mirror SyncList, so changes made to it on the server are what clients
             // receive.
-            F(GA, "PlayerInventory", "slots", "SyncList`1", "PlayerInventory.cs:31");
-            P(GA, "PlayerInventory", "EquippedItemIndex", "Int32", "PlayerInventory.cs:192");
-            P(GA, "PlayerInventory", "PlayerInfo", "PlayerInfo", "PlayerInventory.cs:172");
+            F(GA, "PlayerInventory", "slots", "SyncList`1", "PlayerInventory.cs:30");
+            P(GA, "PlayerInventory", "EquippedItemIndex", "Int32", "PlayerInventory.cs:156");
+            P(GA, "PlayerInventory", "PlayerInfo", "PlayerInfo", "PlayerInventory.cs:136");
             // GetEffectiveSlot takes an index and returns a whole InventorySlot, which bundles the
             // three slot fields listed above.
-            M(GA, "PlayerInventory", "GetEffectiveSlot", new[] { "index" }, "InventorySlot",
-                "PlayerInventory.cs:5292 (private, call)");
+            M(GA, "PlayerInventory", "GetEffectiveSlot", new string[] { "index" }, "InventorySlot",
+              "PlayerInventory.cs:4299 (private, call)");
             M(GA, "InventorySlot", "GetUsageValidationHash", new[] { "forUses" }, "UInt64",
                 "InventorySlot.cs:21 (call)");
 
             // ---- Drop ----
-            var drop = M(GA, "PlayerInventory", "UserCode_CmdDropItemAt__Int32__Vector3__Vector3__ItemUseId",
-                new[] { "index", "playerVelocity", "playerLocalAngularVelocity", "itemUseId" }, "Void",
-                "PlayerInventory.cs:6114 (reads slots[index] :4958, empties it :4959, CourseManager.ServerSpawnItem :4982)");
+            h = M(GA, "PlayerInventory", "UserCode_CmdDropItemAt__Int32__Vector3__Vector3__ItemUseId",
+              new string[] { "index", "playerVelocity", "playerLocalAngularVelocity", "itemUseId" }, "Void",
+              "PlayerInventory.cs:4952 (reads slots[index] :4958, empties it :4959, CourseManager.ServerSpawnItem :4982)");
             // This is the body Mirror runs on the server when the CmdDropItemAt command arrives;
-            // the name carries the parameter types. Both handlers get the same index. The prefix
-            // runs while slots[index] still holds the item, before the body empties the slot, and
-            // the postfix runs after the item has been spawned.
-            drop.Prefix = "Drop.Pre_CmdDropItemAt";
-            drop.PrefixParams = new[] { "__instance", "index" };
-            drop.Postfix = "Drop.Post_CmdDropItemAt";
-            drop.PostfixParams = new[] { "__instance", "index" };
+            // the name carries the parameter types. The prefix runs while slots[index] still holds
+            // the item, before the body empties the slot, and the postfix runs after the item has
+            // been spawned.
+            h.Prefix = "Drop.Pre_CmdDropItemAt";
+            h.PrefixParams = new string[] { "__instance", "index" };
+            h.Postfix = "Drop.Post_CmdDropItemAt";
+            h.PostfixParams = None;
             // Postfix on the nine-parameter private overload. It receives spawner and the returned
             // PhysicalItem, so during a drop it runs between Drop.Pre_CmdDropItemAt and
             // Drop.Post_CmdDropItemAt, because the drop body calls this spawn.
-            var spawnItem = M(GA, "CourseManager", "ServerSpawnItem",
-                new[] { "item", "remainingUses", "position", "rotation", "velocity", "angularVelocity", "spawner", "itemUseId", "networkSpawn" }, "PhysicalItem",
-                "CourseManager.cs:3740 (private instance; the public static one at :1971 has 8 parameters)");
-            spawnItem.Postfix = "Drop.Post_ServerSpawnItem";
-            spawnItem.PostfixParams = new[] { "spawner", "__result" };
+            h = M(GA, "CourseManager", "ServerSpawnItem",
+              new string[] { "item", "remainingUses", "position", "rotation", "velocity", "angularVelocity", "spawner", "itemUseId", "networkSpawn" }, "PhysicalItem",
+              "CourseManager.cs:3716 (private instance; the public static one at :1971 has 8 parameters)");
+            h.Postfix = "Drop.Post_ServerSpawnItem";
+            h.PostfixParams = new string[] { "spawner", "__result" };
             // Pickup path on the server. The prefix sees the PhysicalItem as __instance and the
             // player picking it up, before the inventory check and the destroy.
-            var pickup = M(GA, "PhysicalItem", "UserCode_CmdGiveToPlayer__PlayerInventory__NetworkConnectionToClient",
-                new[] { "player", "sender" }, "Void",
-                "PhysicalItem.cs:377 (pickup; the guard is :325: ServerTryAddItem(itemType, RemainingUses) :325, then NetworkServer.Destroy)");
-            pickup.Prefix = "Drop.Pre_CmdGiveToPlayer";
-            pickup.PrefixParams = new[] { "__instance", "player" };
-            pickup.Postfix = "Drop.Post_CmdGiveToPlayer";
+            h = M(GA, "PhysicalItem", "UserCode_CmdGiveToPlayer__PlayerInventory__NetworkConnectionToClient", new string[] { "player", "sender" }, "Void",
+              "PhysicalItem.cs:323 (pickup; the guard is :325: ServerTryAddItem(itemType, RemainingUses) :325, then NetworkServer.Destroy)");
+            h.Prefix = "Drop.Pre_CmdGiveToPlayer";
+            h.PrefixParams = new string[] { "__instance", "player" };
+            h.Postfix = "Drop.Post_CmdGiveToPlayer";
             // The postfix takes no arguments at all, so it cannot tell from its parameters which
             // item or player was involved.
-            pickup.PostfixParams = None;
-            P(GA, "PhysicalItem", "ItemType", "ItemType", "PhysicalItem.cs:42");
-            P(GA, "PlayerInfo", "PlayerId", "PlayerId", "PlayerInfo.cs:243");
+            h.PostfixParams = None;
+            P(GA, "PhysicalItem", "ItemType", "ItemType", "PhysicalItem.cs:37");
+            P(GA, "PlayerInfo", "PlayerId", "PlayerId", "PlayerInfo.cs:233");
             P(GA, "PlayerId", "PlayerNameNoRichText", "String", "PlayerId.cs:48 (the name the name tags show)");
             // OwnerId is typed with the SDK's ProductUserId, the same type listed under EPIC
             // further down.
             P(EOS, "BEosLobby", "OwnerId", "ProductUserId", "EOS/BEosLobby.cs:38 (the host's EOS user id)");
 
             // ---- Use ----
-            var use = M(GA, "PlayerInventory", "TryUseItem", new[] { "isAirhornReaction", "shouldEatInput" }, "Boolean",
-                "PlayerInventory.cs:940");
+            h = M(GA, "PlayerInventory", "TryUseItem", new string[] { "isAirhornReaction", "shouldEatInput" }, "Boolean",
+              "PlayerInventory.cs:842");
             // First of three entries for PlayerInventory.TryUseItem; the Skate and Pistol sections
             // add the others, each with its own handlers. M never checks for an existing entry, so
             // the table holds all three.
-            use.Prefix = "Use.Pre_TryUseItem";
-            use.PrefixParams = new[] { "__instance" };
+            h.Prefix = "Use.Pre_TryUseItem";
+            h.PrefixParams = new string[] { "__instance" };
             // The postfix receives the hash and the boolean result, so it runs after the server
             // has decided whether the use was valid and consumed.
-            var uzero = M(GA, "PlayerInventory", "ServerValidateAndConsumeItemUse", new[] { "itemUseHash" }, "Boolean",
-                "PlayerInventory.cs:1547 (called by UserCode_CmdValidateAndConsumeItemUse :4937)");
-            uzero.Postfix = "Use.Post_ServerValidateAndConsumeItemUse";
-            uzero.PostfixParams = new[] { "__instance", "itemUseHash", "__result" };
+            h = M(GA, "PlayerInventory", "ServerValidateAndConsumeItemUse", new string[] { "itemUseHash" }, "Boolean",
+              "PlayerInventory.cs:1294 (called by UserCode_CmdValidateAndConsumeItemUse :4937)");
+            h.Postfix = "Use.Post_ServerValidateAndConsumeItemUse";
+            h.PostfixParams = new string[] { "__instance", "itemUseHash", "__result" };
             // A prefix with no arguments. It receives neither the PlayerMovement nor anything
             // else, so it cannot tell from its parameters whose coffee it is.
-            var drk = M(GA, "PlayerMovement", "InformDrankCoffee", None, "Void",
-                "PlayerMovement.cs:4654 (from DrinkCoffeeRoutine PlayerInventory.cs:1853)");
-            drk.Prefix = "Use.Pre_InformDrankCoffee";
-            drk.PrefixParams = None;
+            h = M(GA, "PlayerMovement", "InformDrankCoffee", None, "Void",
+              "PlayerMovement.cs:4173 (from DrinkCoffeeRoutine PlayerInventory.cs:1853)");
+            h.Prefix = "Use.Pre_InformDrankCoffee";
+            h.PrefixParams = None;
             // Like the coffee hook, this prefix takes no arguments, although the method itself has
             // an itemUseId parameter.
-            var jbc = M(GA, "PlayerInfo", "LocalPlayerActivateJumboBurgerGiantForm", new[] { "itemUseId" }, "Void",
-                "PlayerInfo.cs:2689 (from EatJumboBurgerRoutine PlayerInventory.cs:3019)");
-            jbc.Prefix = "Use.Pre_ActivateJumboBurger";
-            jbc.PrefixParams = None;
+            h = M(GA, "PlayerInfo", "LocalPlayerActivateJumboBurgerGiantForm", new string[] { "itemUseId" }, "Void",
+              "PlayerInfo.cs:2527 (from EatJumboBurgerRoutine PlayerInventory.cs:3019)");
+            h.Prefix = "Use.Pre_ActivateJumboBurger";
+            h.PrefixParams = None;
             // The postfix sees both the previous and the current equipped item, so it can act on a
             // change from one specific item to another, not only on the new state.
-            var equip = M(GA, "PlayerAnimatorIo", "OnNetworkedEquippedItemChanged", new[] { "previousEquippedItem", "currentEquippedItem" }, "Void",
-                "PlayerAnimatorIo.cs:874 (the burger item has no use-only controller, so the reset after eating relies on the giant form hook :879)");
-            equip.Postfix = "Use.Post_EquippedItemChanged";
-            equip.PostfixParams = new[] { "__instance", "previousEquippedItem", "currentEquippedItem" };
+            h = M(GA, "PlayerAnimatorIo", "OnNetworkedEquippedItemChanged",
+              new string[] { "previousEquippedItem", "currentEquippedItem" }, "Void",
+              "PlayerAnimatorIo.cs:835 (the burger item has no use-only controller, so the reset after eating relies on the giant form hook :879)");
+            h.Postfix = "Use.Post_EquippedItemChanged";
+            h.PostfixParams = new string[] { "__instance", "previousEquippedItem", "currentEquippedItem" };
             // Private, with no handler: an animator reset invoked directly.
-            M(GA, "PlayerAnimatorIo", "UpdateDefaultAnimatorController", None, "Void",
-                "PlayerAnimatorIo.cs:933 (private, call)");
+            M(GA, "PlayerAnimatorIo", "UpdateDefaultAnimatorController", None, "Void", "PlayerAnimatorIo.cs:884 (private, call)");
 
             // ---- Headphones ----
-            var knockedOutBy = M(GA, "PlayerMovement", "CanBeKnockedOutBy",
-                new[] { "player", "electromagnetShieldHitBlockType", "suppressTeammateProtection", "suppressKnockoutImmunity", "playBlockedEffects", "ignoreFrozenState", "blockedByTeamProtection" }, "Boolean",
-                "PlayerMovement.cs:1756 (private; callers :1697 TryKnockOut, :1809 CanBeFrozenBy, :1815 CanBeBurnedBy, :1821/:1827 Switcheroo with ignoreFrozenState true)");
-            // The postfix gets __result together with two of the seven flags, so it can treat
-            // callers differently. Per the note, the Switcheroo callers pass ignoreFrozenState as
-            // true, which sets them apart from TryKnockOut and the freeze and burn checks.
-            knockedOutBy.Postfix = "Headphones.Post_CanBeKnockedOutBy";
-            knockedOutBy.PostfixParams = new[] { "__instance", "__result", "suppressKnockoutImmunity", "ignoreFrozenState" };
+            h = M(GA, "PlayerMovement", "CanBeKnockedOutBy", new string[] { "player", "electromagnetShieldHitBlockType", "suppressTeammateProtection", "suppressKnockoutImmunity", "playBlockedEffects", "blockedByTeamProtection" }, "Boolean",
+              "PlayerMovement.cs:1614 (private; callers :1558 TryKnockOut, :1659 CanBeFrozenBy)");
+            // suppressKnockoutImmunity is passed along with __result, so the postfix knows whether
+            // the caller asked for knockout immunity to be ignored.
+            h.Postfix = "Headphones.Post_CanBeKnockedOutBy";
+            h.PostfixParams = new string[] { "__instance", "__result", "suppressKnockoutImmunity" };
             // The RPC body as it runs on each receiving client. The prefix receives the PlayerInfo
             // that got the airhorn message, not the blower.
-            var airhorn = M(GA, "PlayerInfo", "UserCode_RpcInformOfBlownAirhorn__PlayerInventory", new[] { "airhornBlower" }, "Void",
-                "PlayerInfo.cs:4936");
-            airhorn.Prefix = "Headphones.Pre_RpcInformOfBlownAirhorn";
-            airhorn.PrefixParams = new[] { "__instance" };
+            h = M(GA, "PlayerInfo", "UserCode_RpcInformOfBlownAirhorn__PlayerInventory", new string[] { "airhornBlower" }, "Void",
+              "PlayerInfo.cs:4373");
+            h.Prefix = "Headphones.Pre_RpcInformOfBlownAirhorn";
+            h.PrefixParams = new string[] { "__instance" };
             // Private and listed for a direct call. forcedColor is its only parameter.
-            M(GA, "PlayerMovement", "PlayKnockoutBlockedEffectForAllClients", new[] { "forcedColor" }, "Void",
-                "PlayerMovement.cs:1830 (private, call)");
-            P(GA, "PlayerMovement", "IsKnockedOutOrRecovering", "Boolean", "PlayerMovement.cs:419");
-            // Listed with all thirteen parameter names in declaration order, since a direct call
+            M(GA, "PlayerMovement", "PlayKnockoutBlockedEffectForAllClients", new string[] { "forcedColor" }, "Void",
+              "PlayerMovement.cs:1662 (private, call)");
+            P(GA, "PlayerMovement", "IsKnockedOutOrRecovering", "Boolean", "PlayerMovement.cs:403");
+            // Listed with all twelve parameter names in declaration order, since a direct call
             // must pass every one of them.
             M(GA, "PlayerMovement", "TryKnockOut",
-                new[] { "responsiblePlayer", "knockoutType", "isLegSweep", "localOrigin", "distance", "incomingVelocityChange", "electromagnetShieldHitBlockType", "itemUseId", "fromSpecialState", "projectileReflectionData", "canFallbackToUnground", "isNewKnockout", "blockedByTeamProtection" }, "Boolean",
-                "PlayerMovement.cs:1662 (call)");
+              new string[] { "responsiblePlayer", "knockoutType", "isLegSweep", "localOrigin", "distance", "incomingVelocityChange", "electromagnetShieldHitBlockType", "itemUseId", "fromSpecialState", "canFallbackToUnground", "isNewKnockout", "blockedByTeamProtection" }, "Boolean",
+              "PlayerMovement.cs:1527 (call)");
             // The getter is readable as a property. Writing needs the setter method entered
             // separately below, because the setter is private.
             P(GA, "PlayerMovement", "Velocity", "Vector3", "PlayerMovement.cs:445 (setter is private)");
-            M(GA, "PlayerMovement", "CanMove", None, "Boolean",
-                "PlayerMovement.cs:5218 (private, call; gates ApplyMovement :2716)");
+            M(GA, "PlayerMovement", "CanMove", None, "Boolean", "PlayerMovement.cs:4733 (private, call; gates ApplyMovement :2716)");
             // set_Velocity is the CLR name of the Velocity property's setter. Listing it as a
             // method lets the private setter be invoked like any other method.
             M(GA, "PlayerMovement", "set_Velocity", new[] { "value" }, "Void",
                 "PlayerMovement.cs:451 (private setter, call)");
-            P(GA, "PlayerInfo", "Movement", "PlayerMovement", "PlayerInfo.cs:245");
-            P(GA, "PlayerInfo", "Inventory", "PlayerInventory", "PlayerInfo.cs:253");
-            P(GA, "PlayerInfo", "HeadBone", "Transform", "PlayerInfo.cs:208");
+            P(GA, "PlayerInfo", "Movement", "PlayerMovement", "PlayerInfo.cs:235");
+            P(GA, "PlayerInfo", "Inventory", "PlayerInventory", "PlayerInfo.cs:243");
+            P(GA, "PlayerInfo", "HeadBone", "Transform", "PlayerInfo.cs:198");
             P(GA, "GameManager", "LocalPlayerInfo", "PlayerInfo", "GameManager.cs:505");
             P(GA, "GameManager", "LocalPlayerInventory", "PlayerInventory", "GameManager.cs:553");
             P(GA, "GameManager", "AudioSettings", "AudioSettings", "GameManager.cs:419");
             // EventReference values from the game's AudioSettings. They are the kind of value
             // FMOD's RuntimeManager.PlayOneShot below takes with a position.
-            P(GA, "AudioSettings", "SmokeBombExplosionEvent", "EventReference", "AudioSettings.cs:256 (curry, once; PlayerAudio.cs:1260)");
-            P(GA, "AudioSettings", "ElectromagnetShieldExplosionEvent", "EventReference", "AudioSettings.cs:172");
+            P(GA, "AudioSettings", "SmokeBombExplosionEvent", "EventReference", "AudioSettings.cs:247 (curry, once; PlayerAudio.cs:1260)");
+            P(GA, "AudioSettings", "ElectromagnetShieldExplosionEvent", "EventReference", "AudioSettings.cs:163");
             // Library type written with its namespace, unlike the game's types, which are listed
             // without one.
             M(FMOD, "FMODUnity.RuntimeManager", "PlayOneShot", new[] { "eventReference", "position" }, "Void",
                 "PlayerInfo.cs:2777 (usage)");
 
             // ---- Hud ----
-            var hotkey = M(GA, "Hotkeys", "SetInventoryHotkeyData", new[] { "hotkey", "inventory", "inventorySlotIndex" }, "Void",
-                "Hotkeys.cs:933");
-            // The prefix receives all three arguments and the postfix only hotkey and inventory.
-            // Because SetIcon is called per slot from inside this method, the order for one slot
-            // is Hud.Pre_SetInventoryHotkeyData, then Hud.Pre_SetIcon, then
-            // Hud.Post_SetInventoryHotkeyData.
-            hotkey.Prefix = "Hud.Pre_SetInventoryHotkeyData";
-            hotkey.PrefixParams = new[] { "hotkey", "inventory", "inventorySlotIndex" };
-            hotkey.Postfix = "Hud.Post_SetInventoryHotkeyData";
-            hotkey.PostfixParams = new[] { "hotkey", "inventory" };
-            // The prefix receives the HotkeyUi and the icon argument; a Harmony prefix can change
-            // an argument it takes by ref before the body uses it.
-            var icon = M(GA, "HotkeyUi", "SetIcon", new[] { "icon" }, "Void",
-                "HotkeyUi.cs:110 (called per slot every frame from SetInventoryHotkeyData; the prefix swaps the sprite so the Image is written once)");
-            icon.Prefix = "Hud.Pre_SetIcon";
-            icon.PrefixParams = new[] { "__instance", "icon" };
+            // The item HUD: the hotkey data and the slot icon.
+            h = M(GA, "Hotkeys", "SetInventoryHotkeyData", new string[] { "hotkey", "inventory", "inventorySlotIndex" }, "Void", "Hotkeys.cs:923");
+            h.Postfix = "Hud.Post_SetInventoryHotkeyData";
+            h.PostfixParams = new string[] { "hotkey", "inventory", "inventorySlotIndex" };
             // Private Image field. It is the target SetIcon writes, read here by reflection.
             F(GA, "HotkeyUi", "icon", "Image", "HotkeyUi.cs:15 (private, read by reflection)");
             // Static, so there is no instance. It returns a boolean and takes the VfxType to look
@@ -320,7 +309,7 @@ namespace SBGItems
             M(GA, "VfxPersistentData", "TryGetPooledVfx", new[] { "vfxType", "particleSystem" }, "Boolean",
                 "VfxPersistentData.cs:104 (static; curry smoke copies SmokeBombActivation, PlayerInventory.cs:2608)");
             F(GA, "VfxType", "SmokeBombActivation", "VfxType", "VfxType.cs:239");
-            M(GA, "PoolableParticleSystem", "ReturnToPool", None, "Void", "PoolableParticleSystem.cs:148");
+            M(GA, "PoolableParticleSystem", "ReturnToPool", None, "Void", "PoolableParticleSystem.cs:129");
             // Static property; the note ties it to hiding the headset.
             P(GA, "CameraModuleController", "CurrentModuleType", "CameraModuleType", "CameraModuleController.cs:99 (static; hides the own headset in first person)");
             // The postfix gets the Hotkeys instance after selection has finished, so the selected
@@ -338,7 +327,7 @@ namespace SBGItems
             // Spectator path: when the local player is spectating, TargetPlayer is the PlayerInfo
             // being watched.
             P(GA, "GameManager", "LocalPlayerAsSpectator", "PlayerSpectator", "GameManager.cs:588");
-            P(GA, "PlayerSpectator", "TargetPlayer", "PlayerInfo", "PlayerSpectator.cs:31");
+            P(GA, "PlayerSpectator", "TargetPlayer", "PlayerInfo", "PlayerSpectator.cs:29");
 
             // ---- Odds ----
             var odds = M(GA, "PauseMenu", "UpdateItemProbabilites", None, "Void", "PauseMenu.cs:232");
@@ -346,8 +335,7 @@ namespace SBGItems
             odds.PostfixParams = new[] { "__instance" };
             F(GA, "PauseMenu", "itemProbabilityTemplate", "GameObject", "PauseMenu.cs:100");
             F(GA, "PauseMenu", "itemProbabilityTooltip", "UiTooltip", "PauseMenu.cs:102");
-            M(GA, "UiTooltip", "RegisterTooltip", new[] { "rectTransform", "message", "secondaryMessage" }, "Void",
-                "UiTooltip.cs:69");
+            M(GA, "UiTooltip", "RegisterTooltip", new string[] { "rectTransform", "message", "secondaryMessage" }, "Void", "UiTooltip.cs:67");
 
             // ---- Lobby and networking ----
             F(EOS, "BEosLobbyManager", "CurrentLobby", "BEosLobby", "EOS/BEosLobbyManager.cs:53");
@@ -375,8 +363,8 @@ namespace SBGItems
             T(GA, "LobbyMode", "LobbyMode.cs:1");
             // Two parameters, connection and id. The boolean result says whether an id was
             // obtained, and per the note it is false on a non-EOS transport.
-            M(GA, "BNetworkManager", "ServerTryGetEosPlayerProductUserId", new[] { "connection", "id" }, "Boolean",
-                "BNetworkManager.cs:795 (false on a non-EOS transport)");
+            M(GA, "BNetworkManager", "ServerTryGetEosPlayerProductUserId", new string[] { "connection", "id" }, "Boolean",
+              "BNetworkManager.cs:777 (false on a non-EOS transport)");
             // Mirror server state: connections is a dictionary, and localConnection and active are
             // properties.
             F(MIR, "Mirror.NetworkServer", "connections", "Dictionary`2", "Mirror/NetworkServer.cs:25");
@@ -434,13 +422,13 @@ namespace SBGItems
             // Per the note, ServerInitialize runs before NetworkServer.Spawn. Anything
             // Gum.Post_ServerInitialize sets on the Landmine is therefore in its state when Mirror
             // first sends it to clients.
-            var arm = M(GA, "Landmine", "ServerInitialize", new[] { "armType", "owner", "itemUseId" }, "Void",
-                "Landmine.cs:267 (called by CourseManager.ServerSpawnLandmineInternal :3774, before NetworkServer.Spawn :3775)");
-            arm.Postfix = "Gum.Post_ServerInitialize";
-            arm.PostfixParams = new[] { "__instance" };
+            h = M(GA, "Landmine", "ServerInitialize", new string[] { "armType", "owner", "itemUseId" }, "Void",
+              "Landmine.cs:257 (called by CourseManager.ServerSpawnLandmineInternal :3774, before NetworkServer.Spawn :3775)");
+            h.Postfix = "Gum.Post_ServerInitialize";
+            h.PostfixParams = new string[] { "__instance" };
             // Private, with no handler: called through reflection.
             M(GA, "Landmine", "ServerCancelArming", None, "Void",
-                "Landmine.cs:387 (private, call by reflection: a gum is armed at once)");
+              "Landmine.cs:377 (private, call by reflection: a gum is armed at once)");
             // The Network-prefixed property is the SyncVar setter. Writing through it, rather than
             // the backing field, is what marks the value for sync and runs the SyncVar hook.
             P(GA, "Landmine", "NetworkarmingState", "LandmineArmState", "Landmine.cs:109 (SyncVar setter; hook OnArmingStateChanged registers it with LandmineManager)");
@@ -450,75 +438,78 @@ namespace SBGItems
             // SetIsPickupSuppressed below is called on.
             P(GA, "Entity", "AsItem", "PhysicalItem", "Entity.cs:43");
             // The parameter name issuppressed is recorded exactly as the game spells it.
-            M(GA, "PhysicalItem", "SetIsPickupSuppressed", new[] { "issuppressed" }, "Void",
-                "PhysicalItem.cs:190 (call; checked by the pickup command :325 and IsInteractionEnabled :41)");
+            M(GA, "PhysicalItem", "SetIsPickupSuppressed", new string[] { "issuppressed" }, "Void",
+              "PhysicalItem.cs:169 (call; checked by the pickup command :325 and IsInteractionEnabled :41)");
 
             // ---- Skate ----
-            var cart = M(GA, "PlayerInventory", "PlaceGolfCartRoutine", None, "IEnumerator",
-                "PlayerInventory.cs:2570 (GetItemUseRoutine case GolfCart :912; spawns the cart with the use hash)");
+            h = M(GA, "PlayerInventory", "PlaceGolfCartRoutine", None, "IEnumerator",
+              "PlayerInventory.cs:2264 (GetItemUseRoutine case GolfCart :912; spawns the cart with the use hash)");
             // Prefix on an IEnumerator method, with __result. In Harmony such a prefix can hand
             // the caller a different enumerator and skip the original, and the coroutine body
             // itself runs only when the caller iterates the enumerator.
-            cart.Prefix = "Skate.Pre_PlaceGolfCartRoutine";
-            cart.PrefixParams = new[] { "__instance", "__result" };
+            h.Prefix = "Skate.Pre_PlaceGolfCartRoutine";
+            h.PrefixParams = new string[] { "__instance", "__result" };
             // Item-use steps with no handlers, listed for direct calls. GetEquippedItemUseHash
             // returns a UInt64, and CmdValidateAndConsumeItemUse takes an itemUseHash.
-            M(GA, "PlayerInventory", "SetCurrentItemUse", new[] { "itemUse" }, "Void", "PlayerInventory.cs:1952");
-            M(GA, "PlayerInventory", "GetEquippedItemUseHash", None, "UInt64", "PlayerInventory.cs:5309");
-            M(GA, "PlayerInventory", "DecrementUseFromSlotAt", new[] { "index" }, "Void", "PlayerInventory.cs:4556");
-            M(GA, "PlayerInventory", "CmdValidateAndConsumeItemUse", new[] { "itemUseHash" }, "Void",
-                "PlayerInventory.cs:1591 (host: ServerValidateAndConsumeItemUse)");
+            M(GA, "PlayerInventory", "SetCurrentItemUse", new string[] { "itemUse" }, "Void", "PlayerInventory.cs:1674");
+            M(GA, "PlayerInventory", "GetEquippedItemUseHash", None, "UInt64", "PlayerInventory.cs:4316");
+            M(GA, "PlayerInventory", "DecrementUseFromSlotAt", new string[] { "index" }, "Void", "PlayerInventory.cs:3628");
+            M(GA, "PlayerInventory", "CmdValidateAndConsumeItemUse", new string[] { "itemUseHash" }, "Void",
+              "PlayerInventory.cs:1338 (host: ServerValidateAndConsumeItemUse)");
             // Two parameters: the slot index and whether the removal is due to a finished item
             // use.
-            M(GA, "PlayerInventory", "RemoveIfOutOfUses", new[] { "index", "dueToFinishedItemUse" }, "Void",
-                "PlayerInventory.cs:4575");
-            // Second TryUseItem entry. This prefix also takes __result and shouldEatInput, so it
-            // can supply the boolean the caller gets back. Per the note, it runs even when the
-            // hand is empty.
-            var skateUse = M(GA, "PlayerInventory", "TryUseItem", new[] { "isAirhornReaction", "shouldEatInput" }, "Boolean",
-                "PlayerInventory.cs:940 (every item key press of the local player, also with an empty hand)");
-            skateUse.Prefix = "Skate.Pre_TryUseItem";
-            skateUse.PrefixParams = new[] { "__instance", "__result", "shouldEatInput" };
-            var drag = M(GA, "PlayerMovement", "UpdatePhysicsParameters", None, "Void",
-                "PlayerMovement.cs:3772 (sets horizontalDrag each physics step :1197)");
+            M(GA, "PlayerInventory", "RemoveIfOutOfUses", new string[] { "index", "dueToFinishedItemUse" }, "Void",
+              "PlayerInventory.cs:3647");
+            // Second TryUseItem entry. Per the note, its prefix runs even when the hand is empty.
+            h = M(GA, "PlayerInventory", "TryUseItem", new string[] { "isAirhornReaction", "shouldEatInput" }, "Boolean",
+              "PlayerInventory.cs:842 (every item key press of the local player, also with an empty hand)");
+            h.Prefix = "Skate.Pre_TryUseItem";
+            h.PrefixParams = new string[] { "__instance" };
+            // The rider: ground drag is set per physics step here.
+            h = M(GA, "PlayerMovement", "UpdatePhysicsParameters", None, "Void",
+              "PlayerMovement.cs:3356 (sets horizontalDrag each physics step :1197)");
             // The postfix runs right after the game has written horizontalDrag for this physics
             // step. Through the private field, injected with Harmony's three-underscore name, a
             // change holds until the next step's call recomputes it.
-            drag.Postfix = "Skate.Post_UpdatePhysicsParameters";
-            drag.PostfixParams = new[] { "__instance", "___horizontalDrag" };
+            h.Postfix = "Skate.Post_UpdatePhysicsParameters";
+            h.PostfixParams = new string[] { "__instance", "___horizontalDrag" };
             F(GA, "PlayerMovement", "horizontalDrag", "Single", "PlayerMovement.cs (UpdatePhysicsParameters :3358)");
-            var yaw = M(GA, "PlayerMovement", "UpdateTargetYaw", None, "Void",
-                "PlayerMovement.cs:2881 (each physics step via UpdateRotationParameters :1196; sets targetYaw from the stick)");
+            // The rider: the heading is eased towards the stick here.
+            h = M(GA, "PlayerMovement", "UpdateTargetYaw", None, "Void",
+              "PlayerMovement.cs:2594 (each physics step via UpdateRotationParameters :1196; sets targetYaw from the stick)");
             // Same pattern as the drag hook. The postfix sees targetYaw after the game has set it
             // from the stick, and before ApplyRotation turns Yaw towards it.
-            yaw.Postfix = "Skate.Post_UpdateTargetYaw";
-            yaw.PostfixParams = new[] { "__instance", "___targetYaw" };
-            F(GA, "PlayerMovement", "targetYaw", "Single", "PlayerMovement.cs:119 (ApplyRotation turns Yaw towards it :2667)");
+            h.Postfix = "Skate.Post_UpdateTargetYaw";
+            h.PostfixParams = new string[] { "__instance", "___targetYaw" };
+            F(GA, "PlayerMovement", "targetYaw", "Single", "PlayerMovement.cs:123 (ApplyRotation turns Yaw towards it :2667)");
             // Transform that the game scales only when the scale changes, per its note, so other
             // writes to it are not overwritten every frame.
-            P(GA, "PlayerInfo", "BonesParent", "Transform", "PlayerInfo.cs:193 (scaled by the game, PlayerMovement.cs:5006, only when the scale changes; the rider's pose turns it, Juice squashes it)");
+            P(GA, "PlayerInfo", "BonesParent", "Transform",
+              "PlayerInfo.cs:183 (scaled by the game, PlayerMovement.cs:5006, only when the scale changes; the rider's pose turns it, Juice squashes it)");
             // SyncVar setter, so a value written through it reaches the other peers.
             P(GA, "PlayerAnimatorIo", "NetworkrawMovementInputMagnitude", "Single", "PlayerAnimatorIo.cs:231 (SyncVar: a kick shows on every peer)");
-            P(GA, "PlayerMovement", "IsGrounded", "Boolean", "PlayerMovement.cs:413");
-            var move = M(GA, "PlayerMovement", "ApplyMovement", None, "Void",
-                "PlayerMovement.cs:3000 (input acceleration each physics step :1213)");
+            P(GA, "PlayerMovement", "IsGrounded", "Boolean", "PlayerMovement.cs:397");
+            // The rider's drive: the input acceleration is added here.
+            h = M(GA, "PlayerMovement", "ApplyMovement", None, "Void",
+              "PlayerMovement.cs:2713 (input acceleration each physics step :1213)");
             // The prefix sees the private worldMoveVector3d before this step's input acceleration
             // reads it. Per the note, the vector is zero when movement is suppressed.
-            move.Prefix = "Skate.Pre_ApplyMovement";
-            move.PrefixParams = new[] { "__instance", "___worldMoveVector3d" };
-            F(GA, "PlayerMovement", "worldMoveVector3d", "Vector3", "PlayerMovement.cs:83 (zeroed in ProcessMovementInput when movement is suppressed :2505)");
+            h.Prefix = "Skate.Pre_ApplyMovement";
+            h.PrefixParams = new string[] { "__instance", "___worldMoveVector3d" };
+            F(GA, "PlayerMovement", "worldMoveVector3d", "Vector3",
+              "PlayerMovement.cs:81 (zeroed in ProcessMovementInput when movement is suppressed :2505)");
             // Ground data and state flags read each step. IsGrounded and IsRespawning also appear
             // in other sections, and M, F and P never skip a repeat.
-            P(GA, "PlayerMovement", "GroundData", "PlayerGroundData", "PlayerMovement.cs:351");
-            P(GA, "PlayerMovement", "IsGrounded", "Boolean", "PlayerMovement.cs:413");
-            P(GA, "PlayerMovement", "IsRespawning", "Boolean", "PlayerMovement.cs:391");
+            P(GA, "PlayerMovement", "GroundData", "PlayerGroundData", "PlayerMovement.cs:341");
+            P(GA, "PlayerMovement", "IsGrounded", "Boolean", "PlayerMovement.cs:397");
+            P(GA, "PlayerMovement", "IsRespawning", "Boolean", "PlayerMovement.cs:377");
             P(GA, "PlayerMovementSettings", "DefaultMoveSpeed", "Single", "PlayerMovementSettings.cs:8");
             // The prefix receives all three inputs before they reach the local animator floats and
             // the networked magnitude and yaw.
-            var moveInput = M(GA, "PlayerAnimatorIo", "SetLocalPlayerMovementInput", new[] { "rawMagnitude", "localSmoothed", "rawLocalInput" }, "Void",
-                "PlayerAnimatorIo.cs:514 (local animator floats, networked magnitude and yaw)");
-            moveInput.Prefix = "Skate.Pre_SetLocalPlayerMovementInput";
-            moveInput.PrefixParams = new[] { "__instance", "rawMagnitude", "localSmoothed", "rawLocalInput" };
+            h = M(GA, "PlayerAnimatorIo", "SetLocalPlayerMovementInput", new string[] { "rawMagnitude", "localSmoothed", "rawLocalInput" }, "Void",
+              "PlayerAnimatorIo.cs:504 (local animator floats, networked magnitude and yaw)");
+            h.Prefix = "Skate.Pre_SetLocalPlayerMovementInput";
+            h.PrefixParams = new string[] { "__instance", "rawMagnitude", "localSmoothed", "rawLocalInput" };
             // Static access to the input actions. Gameplay then leads to the Jump InputAction.
             P(GA, "PlayerInput", "Controls", "GameControls", "PlayerInput.cs:32 (static; the jump action PlayerInput buffers :118)");
             P(GA, "GameControls", "Gameplay", "GameplayActions", "GameControls.cs:1568");
@@ -527,20 +518,20 @@ namespace SBGItems
             P(GA, "GameControls+GameplayActions", "Jump", "InputAction", "GameControls.cs:16");
             // Private dive entry point. type takes a DiveType such as Regular, listed next, and
             // forcedVector gives the dive direction.
-            M(GA, "PlayerMovement", "TryDiveInternal", new[] { "type", "forcedVector" }, "Boolean",
-                "PlayerMovement.cs:1510 (private, call: CanDive, dive state, animation; ApplyRegularDive faces and moves along forcedVector :1437)");
+            M(GA, "PlayerMovement", "TryDiveInternal", new string[] { "type", "forcedVector" }, "Boolean",
+              "PlayerMovement.cs:1377 (private, call: CanDive, dive state, animation; ApplyRegularDive faces and moves along forcedVector :1437)");
             F(GA, "DiveType", "Regular", "DiveType", "DiveType.cs:3");
             P(GA, "PlayerMovement", "Velocity", "Vector3", "PlayerMovement.cs:445");
             // Members the notes tie to the golf cart collision: knockback reduction, knockout
             // effects, the shield hit and the shield state and collider.
-            M(GA, "Hittable", "ApplyVehicleHitKnockbackReduction", new[] { "knockbackLinearVelocityChange" }, "Vector3",
-                "Hittable.cs:3564 (the golf cart collision :1015)");
-            M(GA, "PlayerMovement", "PlayCollisionKnockoutEffectsForAllClients", new[] { "localPosition" }, "Void",
-                "PlayerMovement.cs:5294 (the golf cart collision :1018)");
-            M(GA, "PlayerInfo", "PlayElectromagnetShieldHitForAllClients", new[] { "worldDirection", "isExplosion", "additionalVfx" }, "Void",
-                "PlayerInfo.cs:2883 (the golf cart collision :1022)");
-            P(GA, "PlayerInfo", "IsElectromagnetShieldActive", "Boolean", "PlayerInfo.cs:299");
-            P(GA, "PlayerInfo", "ElectromagnetShieldCollider", "SphereCollider", "PlayerInfo.cs:241");
+            M(GA, "Hittable", "ApplyVehicleHitKnockbackReduction", new string[] { "knockbackLinearVelocityChange" }, "Vector3",
+              "Hittable.cs:2396 (the golf cart collision :1015)");
+            M(GA, "PlayerMovement", "PlayCollisionKnockoutEffectsForAllClients", new string[] { "localPosition" }, "Void",
+              "PlayerMovement.cs:4809 (the golf cart collision :1018)");
+            M(GA, "PlayerInfo", "PlayElectromagnetShieldHitForAllClients", new string[] { "worldDirection", "isExplosion" }, "Void",
+              "PlayerInfo.cs:2721 (the golf cart collision :1022)");
+            P(GA, "PlayerInfo", "IsElectromagnetShieldActive", "Boolean", "PlayerInfo.cs:289");
+            P(GA, "PlayerInfo", "ElectromagnetShieldCollider", "SphereCollider", "PlayerInfo.cs:231");
             P(GA, "GameManager", "GolfCartSettings", "GolfCartSettings", "GameManager.cs:310");
             // Adds six GolfCartSettings properties, all Single and all with the same note, in
             // array order: minimum then maximum for relative speed, horizontal knockback and
@@ -562,123 +553,122 @@ namespace SBGItems
             }
 
             // ---- Insight ----
-            var chg = M(GA, "PlayerGolfer", "UpdateSwingNormalizedPower", new[] { "forSwingRelease", "isForcedFumble" }, "Void",
-                "PlayerGolfer.cs:2529 (local meter each frame while charging :608)");
+            h = M(GA, "PlayerGolfer", "UpdateSwingNormalizedPower", new string[] { "forSwingRelease", "isForcedFumble" }, "Void",
+              "PlayerGolfer.cs:2358 (local meter each frame while charging :608)");
             // The same prefix and finalizer also go on the release-power method below. Each takes
             // __instance, the PlayerGolfer, and the finalizer runs on every exit, including a
             // throw. Either call is thus bracketed, so any charge computed within it falls between
             // the owner-aware prefix and the finalizer.
-            chg.Prefix = "Insight.Pre_ChargeOwner";
-            chg.PrefixParams = new[] { "__instance" };
-            chg.Finalizer = "Insight.Fin_ChargeOwner";
-            chg.FinalizerParams = None;
+            h.Prefix = "Insight.Pre_ChargeOwner";
+            h.PrefixParams = new string[] { "__instance" };
+            h.Finalizer = "Insight.Fin_ChargeOwner";
+            h.FinalizerParams = None;
             // Returns a Single. Per the note it is reached both from the hitter's swing hit and
             // from the server's copy of it.
-            var rel = M(GA, "PlayerGolfer", "CalculateSwingReleaseNormalizedPower", new[] { "swingType", "isForcedFumble" }, "Single",
-                "PlayerGolfer.cs:2518 (Hittable.HitWithGolfSwing :831 and the server copy :2840)");
-            rel.Prefix = "Insight.Pre_ChargeOwner";
-            rel.PrefixParams = new[] { "__instance" };
-            rel.Finalizer = "Insight.Fin_ChargeOwner";
-            rel.FinalizerParams = None;
+            h = M(GA, "PlayerGolfer", "CalculateSwingReleaseNormalizedPower", new string[] { "swingType", "isForcedFumble" }, "Single",
+              "PlayerGolfer.cs:2347 (Hittable.HitWithGolfSwing :831 and the server copy :2840)");
+            h.Prefix = "Insight.Pre_ChargeOwner";
+            h.PrefixParams = new string[] { "__instance" };
+            h.Finalizer = "Insight.Fin_ChargeOwner";
+            h.FinalizerParams = None;
             // Static, so no __instance is available. The method name is recorded exactly as the
             // game spells it.
-            var charge = M(GA, "PlayerGolfer", "CaluclateSwingNormalizedCharge",
-                new[] { "swingPowerTimestamp", "currentTime", "swingType", "forSwingRelease", "isForcedFumble" },
-                "Single", "PlayerGolfer.cs:2488 (static; charge from the time since swingPowerTimestamp)");
+            h = M(GA, "PlayerGolfer", "CaluclateSwingNormalizedCharge", new string[] { "swingPowerTimestamp", "currentTime", "swingType", "forSwingRelease", "isForcedFumble" }, "Single",
+              "PlayerGolfer.cs:2317 (static; charge from the time since swingPowerTimestamp)");
             // The prefix receives only the two times the charge is derived from. Harmony lets a
             // prefix take them by ref, which would shift the elapsed time: moving
             // swingPowerTimestamp 0.2 s later yields the charge of a swing held 0.2 s less.
-            charge.Prefix = "Insight.Pre_CaluclateSwingNormalizedCharge";
-            charge.PrefixParams = new[] { "swingPowerTimestamp", "currentTime" };
+            h.Prefix = "Insight.Pre_CaluclateSwingNormalizedCharge";
+            h.PrefixParams = new string[] { "swingPowerTimestamp", "currentTime" };
 
             // ---- Gum ----
-            var collide = M(GA, "Landmine", "OnCollisionEnter", new[] { "collision" }, "Void",
-                "Landmine.cs:259 (server: explodes only on bodies with a rigidbody; the ground is none)");
+            h = M(GA, "Landmine", "OnCollisionEnter", new string[] { "collision" }, "Void",
+              "Landmine.cs:249 (server: explodes only on bodies with a rigidbody; the ground is none)");
             // The postfix receives the Landmine and the Collision. It runs after the body, which
             // per the note explodes only on bodies with a rigidbody.
-            collide.Postfix = "Gum.Post_OnCollisionEnter";
-            collide.PostfixParams = new[] { "__instance", "collision" };
+            h.Postfix = "Gum.Post_OnCollisionEnter";
+            h.PostfixParams = new string[] { "__instance", "collision" };
             P(GA, "Landmine", "IsPlanted", "Boolean", "Landmine.cs:82");
             // The prefix receives the MineVfx and skipArmingEffects before the blink, vfx and
             // sound start. A ref parameter would let it change that flag.
-            var armVfx = M(GA, "MineVfx", "Arm", new[] { "skipArmingEffects" }, "Void",
-                "MineVfx.cs:105 (arming blink, vfx and LandmineArmEvent unless skipped; called from Landmine.OnArmingStateChanged :768)");
-            armVfx.Prefix = "Gum.Pre_Arm";
-            armVfx.PrefixParams = new[] { "__instance", "skipArmingEffects" };
+            h = M(GA, "MineVfx", "Arm", new string[] { "skipArmingEffects" }, "Void",
+              "MineVfx.cs:103 (arming blink, vfx and LandmineArmEvent unless skipped; called from Landmine.OnArmingStateChanged :768)");
+            h.Prefix = "Gum.Pre_Arm";
+            h.PrefixParams = new string[] { "__instance", "skipArmingEffects" };
             // The prefix receives the private blinkTimestamp. Per the note, OnBUpdate repeats the
             // beep once that time is one period old, so the timestamp controls when the next beep
             // comes.
-            var blink = M(GA, "MineVfx", "PlayArmedBlink", new[] { "soundOnly", "normalizedSoundPitch" }, "Void",
-                "MineVfx.cs:143 (LandmineArmedBeepEvent; OnBUpdate repeats it once blinkTimestamp is a period old)");
-            blink.Prefix = "Gum.Pre_PlayArmedBlink";
-            blink.PrefixParams = new[] { "__instance", "___blinkTimestamp" };
-            F(GA, "MineVfx", "blinkTimestamp", "Double", "MineVfx.cs:38");
+            h = M(GA, "MineVfx", "PlayArmedBlink", new string[] { "soundOnly", "normalizedSoundPitch" }, "Void",
+              "MineVfx.cs:136 (LandmineArmedBeepEvent; OnBUpdate repeats it once blinkTimestamp is a period old)");
+            h.Prefix = "Gum.Pre_PlayArmedBlink";
+            h.PrefixParams = new string[] { "__instance", "___blinkTimestamp" };
+            F(GA, "MineVfx", "blinkTimestamp", "Double", "MineVfx.cs:35");
             // Chosen when aim is not held; the toss routine below is chosen otherwise. The prefix
             // gets __result for this IEnumerator method, as the golf cart hook does.
-            var plant = M(GA, "PlayerInventory", "PlantLandmineRoutine", None, "IEnumerator",
-                "PlayerInventory.cs:2690 (private; chosen when aim is not held, :914)");
-            plant.Prefix = "Gum.Pre_PlantLandmineRoutine";
-            plant.PrefixParams = new[] { "__instance", "__result" };
+            h = M(GA, "PlayerInventory", "PlantLandmineRoutine", None, "IEnumerator",
+              "PlayerInventory.cs:2384 (private; chosen when aim is not held, :914)");
+            h.Prefix = "Gum.Pre_PlantLandmineRoutine";
+            h.PrefixParams = new string[] { "__instance", "__result" };
             // Private and listed for a delegate call, with no handler.
             M(GA, "PlayerInventory", "TossLandmineRoutine", None, "IEnumerator",
-                "PlayerInventory.cs:2750 (private, call by delegate: the vanilla toss with the use hash)");
-            var hit = M(GA, "Hittable", "HitWithSwingProjectile",
-                new[] { "localHitPosition", "worldHitDirection", "normalizedHitSpeed", "hitter", "wasHoming", "swingType", "projectileReflectionData", "responsiblePlayer" }, "Void",
-                "Hittable.cs:1283 (the projectile's hit on what it touched, from ParseCollision :476 on the host, before HitAsSwingProjectile :479)");
+              "PlayerInventory.cs:2444 (private, call by delegate: the vanilla toss with the use hash)");
+            h = M(GA, "Hittable", "HitWithSwingProjectile", new string[] { "localHitPosition", "worldHitDirection", "normalizedHitSpeed", "hitter", "wasHoming", "swingType", "responsiblePlayer" }, "Void",
+              "Hittable.cs:974 (the projectile's hit on what it touched, from ParseCollision :476 on the host, before HitAsSwingProjectile :479)");
             // The prefix receives the struck Hittable and the hitter item before the game applies
             // the hit.
-            hit.Prefix = "Gum.Pre_HitWithSwingProjectile";
-            hit.PrefixParams = new[] { "__instance", "hitter" };
+            h.Prefix = "Gum.Pre_HitWithSwingProjectile";
+            h.PrefixParams = new string[] { "__instance", "hitter" };
             // State of an item in flight as a projectile; it becomes None once the item stops
             // being one.
-            P(GA, "Hittable", "SwingProjectileState", "SwingProjectileState", "Hittable.cs:180 (None once a hit item stops being a projectile, :608)");
+            P(GA, "Hittable", "SwingProjectileState", "SwingProjectileState", "Hittable.cs:139 (None once a hit item stops being a projectile, :608)");
             F(GA, "SwingProjectileState", "None", "SwingProjectileState", "SwingProjectileState.cs:3");
             // SyncVar, so a remote player's aiming state is readable on every peer.
-            P(GA, "PlayerInfo", "NetworkedIsAimingItem", "Boolean", "PlayerInfo.cs:287 (SyncVar: a remote player's aim, for the held gumball)");
+            P(GA, "PlayerInfo", "NetworkedIsAimingItem", "Boolean", "PlayerInfo.cs:277 (SyncVar: a remote player's aim, for the held gumball)");
             T(GA, "SwingTrajectoryPreview", "SwingTrajectoryPreview.cs:3 (its LineRenderer's material styles the gum's aim lines)");
-            var sound = M(GA, "PlayerAudio", "PlayItemUseLocalOnly", new[] { "itemType" }, "Void",
-                "PlayerAudio.cs:933 (JumboBurgerEatEvent at the bite, every peer: PlayerInventory.PlayJumboBurgerEatEffectsInternal :3058)");
+            h = M(GA, "PlayerAudio", "PlayItemUseLocalOnly", new string[] { "itemType" }, "Void",
+              "PlayerAudio.cs:851 (JumboBurgerEatEvent at the bite, every peer: PlayerInventory.PlayJumboBurgerEatEffectsInternal :3058)");
             // The handler class is Use although the entry sits under Gum. ___playerInfo is
             // PlayerAudio's private field, also listed as a field entry under Pistol.
-            sound.Prefix = "Use.Pre_PlayItemUseLocalOnly";
-            sound.PrefixParams = new[] { "___playerInfo", "itemType" };
-            var planted = M(GA, "Landmine", "OnIsPlantedChanged", new[] { "wasPlanted", "isPlanted" }, "Void",
-                "Landmine.cs:840 (SyncVar hook; resets pickup suppression to isPlanted)");
+            h.Prefix = "Use.Pre_PlayItemUseLocalOnly";
+            h.PrefixParams = new string[] { "___playerInfo", "itemType" };
+            h = M(GA, "Landmine", "OnIsPlantedChanged", new string[] { "wasPlanted", "isPlanted" }, "Void",
+              "Landmine.cs:777 (SyncVar hook; resets pickup suppression to isPlanted)");
             // The postfix runs after the game has reset pickup suppression from isPlanted, so a
             // suppression set by the postfix is the one that stays.
-            planted.Postfix = "Gum.Post_OnIsPlantedChanged";
-            planted.PostfixParams = new[] { "__instance" };
-            var explode = M(GA, "Landmine", "ServerExplode", None, "Void",
-                "Landmine.cs:500 (private; callers :253 collision, :426/:433 proximity, :589/:652/:664 hits and delay; guards in local function CanExplode)");
+            h.Postfix = "Gum.Post_OnIsPlantedChanged";
+            h.PostfixParams = new string[] { "__instance" };
+            h = M(GA, "Landmine", "ServerExplode", None, "Void",
+              "Landmine.cs:490 (private; callers :253 collision, :426/:433 proximity, :589/:652/:664 hits and delay; guards in local function CanExplode)");
             // Prefix on the private explode method. Per the note it has several callers, so the
             // prefix runs for collisions, proximity, hits and delays alike.
-            explode.Prefix = "Gum.Pre_ServerExplode";
-            explode.PrefixParams = new[] { "__instance" };
+            h.Prefix = "Gum.Pre_ServerExplode";
+            h.PrefixParams = new string[] { "__instance" };
             // Entity accessors used to move between one object's views: as an item, a player, a
             // hittable or a golf ball. The flags tell whether the entity is destroyed or a player.
             P(GA, "Landmine", "AsEntity", "Entity", "Landmine.cs:76");
-            T(GA, "Entity", "Entity.cs:8");
-            P(GA, "Entity", "IsDestroyed", "Boolean", "Entity.cs:53");
-            P(GA, "Entity", "IsPlayer", "Boolean", "Entity.cs:67");
+            T(GA, "Entity", "Entity.cs:1");
+            P(GA, "Entity", "IsDestroyed", "Boolean", "Entity.cs:49");
+            P(GA, "Entity", "IsPlayer", "Boolean", "Entity.cs:63");
             P(GA, "Entity", "PlayerInfo", "PlayerInfo", "Entity.cs:33");
             P(GA, "Entity", "AsHittable", "Hittable", "Entity.cs:25");
             // Listed for a direct call, with no handler.
             M(GA, "Entity", "DestroyEntity", None, "Void",
-                "Entity.cs:388 (call; what Landmine.ServerExplode ends with, Landmine.cs:536)");
-            P(GA, "Hittable", "AsEntity", "Entity", "Hittable.cs:178");
-            P(GA, "Hittable", "FrozenState", "FrozenState", "Hittable.cs:188");
+              "Entity.cs:363 (call; what Landmine.ServerExplode ends with, Landmine.cs:536)");
+            P(GA, "Hittable", "AsEntity", "Entity", "Hittable.cs:137");
+            P(GA, "Hittable", "FrozenState", "FrozenState", "Hittable.cs:145");
             T(GA, "FrozenState", "FrozenState.cs:1");
             // Called directly, with a jump velocity, to launch a hittable the way the jump pad
             // does.
-            M(GA, "Hittable", "HitWithJumpPadLocalOnly", new[] { "jumpVelocity" }, "Void",
-                "Hittable.cs:3059 (call; the jump pad path, JumpPad.cs:150)");
-            P(GA, "PlayerInfo", "AsHittable", "Hittable", "PlayerInfo.cs:273");
+            M(GA, "Hittable", "HitWithJumpPadLocalOnly", new string[] { "jumpVelocity" }, "Void",
+              "Hittable.cs:2138 (call; the jump pad path, JumpPad.cs:150)");
+            P(GA, "PlayerInfo", "AsHittable", "Hittable", "PlayerInfo.cs:263");
             // The seat may be invalid, so it comes with an IsValid method to check before use.
-            P(GA, "PlayerInfo", "ActiveGolfCartSeat", "GolfCartSeat", "PlayerInfo.cs:315");
-            M(GA, "GolfCartSeat", "IsValid", None, "Boolean", "GolfCartSeat.cs:18 (call)");
-            P(GA, "PlayerMovement", "IsRespawning", "Boolean", "PlayerMovement.cs:391");
-            P(GA, "PlayerMovement", "IsVisible", "Boolean", "PlayerMovement.cs:433 (the ice block is shown only for a visible player: Hittable.ShouldShowIceBlock :2450)");
-            P(GA, "AudioSettings", "JumpPadTriggeredEvent", "EventReference", "AudioSettings.cs:545");
+            P(GA, "PlayerInfo", "ActiveGolfCartSeat", "GolfCartSeat", "PlayerInfo.cs:305");
+            M(GA, "GolfCartSeat", "IsValid", None, "Boolean", "GolfCartSeat.cs:15 (call)");
+            P(GA, "PlayerMovement", "IsRespawning", "Boolean", "PlayerMovement.cs:377");
+            P(GA, "PlayerMovement", "IsVisible", "Boolean",
+              "PlayerMovement.cs:417 (the ice block is shown only for a visible player: Hittable.ShouldShowIceBlock :2450)");
+            P(GA, "AudioSettings", "JumpPadTriggeredEvent", "EventReference", "AudioSettings.cs:458");
             F(MIR, "Mirror.NetworkServer", "spawned", "Dictionary`2", "Mirror/NetworkServer.cs:29");
 
             // ---- Swing ----
@@ -691,17 +681,17 @@ namespace SBGItems
             swingHit.Prefix = "SwingPatch.Pre_HitWithGolfSwingInternal";
             swingHit.PrefixParams = new[] { "__instance", "localHitPosition", "localOrigin", "worldDirection", "isPutt", "power", "sideSpin", "swingType", "hitter", "homingTargetHittable", "calledLocally" };
             T(GA, "SwingType", "SwingType.cs:1");
-            T(GA, "PlayerGolfer", "PlayerGolfer.cs:16");
-            P(GA, "PlayerGolfer", "PlayerInfo", "PlayerInfo", "PlayerGolfer.cs:251");
+            T(GA, "PlayerGolfer", "PlayerGolfer.cs:1");
+            P(GA, "PlayerGolfer", "PlayerInfo", "PlayerInfo", "PlayerGolfer.cs:205");
 
             // ---- BrianJr ----
-            var knockback = M(GA, "Hittable", "ApplyDefaultKnockbackReduction", new[] { "knockbackLinearVelocityChange" }, "Vector3",
-                "Hittable.cs:3555 (every player item and swing hit goes through it, e.g. :934 :1038 :1266 :1454)");
+            h = M(GA, "Hittable", "ApplyDefaultKnockbackReduction", new string[] { "knockbackLinearVelocityChange" }, "Vector3",
+              "Hittable.cs:2387 (every player item and swing hit goes through it, e.g. :934 :1038 :1266 :1454)");
             // BrianJr's postfix on this method. The Pistol section adds another postfix on the
             // same method, and both receive __result. Harmony chains postfixes, so if one writes
             // __result by ref, the other sees the changed vector.
-            knockback.Postfix = "BrianJr.Post_ApplyDefaultKnockbackReduction";
-            knockback.PostfixParams = new[] { "__instance", "__result" };
+            h.Postfix = "BrianJr.Post_ApplyDefaultKnockbackReduction";
+            h.PostfixParams = new string[] { "__instance", "__result" };
             // The postfix sees the target and the validity result. Per the note, this result feeds
             // the swing lock-on picker and the rocket launcher.
             var lockOn = M(GA, "LockOnTarget", "IsValidForLocalPlayer", new[] { "ignoreKnockoutImmunity" }, "Boolean",
@@ -712,27 +702,26 @@ namespace SBGItems
             // SyncVar setter for the character scale, so a written scale reaches all peers.
             P(GA, "PlayerMovement", "NetworkcharacterScale", "Single", "PlayerMovement.cs:569 (SyncVar, the owner writes it like AnimateJumboBurgerGiantModeScale :2390)");
             // Private, with no handler: invoked directly with a duration, on the owner only.
-            M(GA, "PlayerMovement", "AddSpeedBoost", new[] { "duration" }, "Void",
-                "PlayerMovement.cs:4664 (private, call; owner only)");
+            M(GA, "PlayerMovement", "AddSpeedBoost", new string[] { "duration" }, "Void",
+              "PlayerMovement.cs:4183 (private, call; owner only)");
             P(GA, "Hittable", "NetworkhomingTargetHittable", "Hittable", "Hittable.cs:208");
             // Private and host-only: clears a hittable's homing target. The
             // NetworkhomingTargetHittable SyncVar above holds that target.
-            M(GA, "Hittable", "ServerClearHomingTarget", new[] { "dueToTargetInvisibility" }, "Void",
-                "Hittable.cs:3277 (private, call; host only)");
-            P(GA, "AudioSettings", "JumboBurgerSecondGrowEvent", "EventReference", "AudioSettings.cs:337");
+            M(GA, "Hittable", "ServerClearHomingTarget", new string[] { "dueToTargetInvisibility" }, "Void", "Hittable.cs:2167 (private, call; host only)");
+            P(GA, "AudioSettings", "JumboBurgerSecondGrowEvent", "EventReference", "AudioSettings.cs:319");
 
             // ---- The World ----
-            var swa = M(GA, "GolfBall", "UpdatePhysics", None, "Void",
-                "GolfBall.cs:1299 (private; callers :1804 OnIsHiddenChanged, :1897 OnOutOfBoundsReturnStateChanged; also our restore call)");
+            h = M(GA, "GolfBall", "UpdatePhysics", None, "Void",
+              "GolfBall.cs:1227 (private; callers :1804 OnIsHiddenChanged, :1897 OnOutOfBoundsReturnStateChanged; also our restore call)");
             // Postfix on the private UpdatePhysics. Per the note, it runs after both game callers
             // and after a direct call from the mod as well.
-            swa.Postfix = "TheWorld.Post_UpdatePhysics";
-            swa.PostfixParams = new[] { "__instance" };
+            h.Postfix = "TheWorld.Post_UpdatePhysics";
+            h.PostfixParams = new string[] { "__instance" };
             // The prefix runs before each fixed update of each GolfBall.
-            var fia = M(GA, "GolfBall", "OnFixedBUpdate", None, "Void",
-                "GolfBall.cs:481 (IFixedBUpdateCallback, called by BUpdate.cs:281)");
-            fia.Prefix = "TheWorld.Pre_OnFixedBUpdate";
-            fia.PrefixParams = new[] { "__instance" };
+            h = M(GA, "GolfBall", "OnFixedBUpdate", None, "Void",
+              "GolfBall.cs:448 (IFixedBUpdateCallback, called by BUpdate.cs:281)");
+            h.Prefix = "TheWorld.Pre_OnFixedBUpdate";
+            h.PrefixParams = new string[] { "__instance" };
             // A Mirror TargetRpc, so the first parameter is the connection of the single peer it
             // is sent to. Ten parameters are listed.
             M(GA, "Hittable", "RpcHitWithGolfSwing",
@@ -745,32 +734,33 @@ namespace SBGItems
             F(GA, "FrozenState", "None", "FrozenState", "FrozenState.cs:3 (0)");
             F(GA, "FrozenState", "Chilled", "FrozenState", "FrozenState.cs:4 (1, giants)");
             F(GA, "FrozenState", "Frozen", "FrozenState", "FrozenState.cs:5 (2)");
-            P(GA, "GolfBall", "AsEntity", "Entity", "GolfBall.cs:105");
-            P(GA, "GolfBall", "IsHidden", "Boolean", "GolfBall.cs:119");
-            P(GA, "Hittable", "IceBlock", "FreezeBombIceBlock", "Hittable.cs:194 (set by UpdateIceBlock :2438 from the frozen state hook :2615)");
+            P(GA, "GolfBall", "AsEntity", "Entity", "GolfBall.cs:102");
+            P(GA, "GolfBall", "IsHidden", "Boolean", "GolfBall.cs:116");
+            P(GA, "Hittable", "IceBlock", "FreezeBombIceBlock",
+              "Hittable.cs:151 (set by UpdateIceBlock :2438 from the frozen state hook :2615)");
             // Per the notes, RemoveIceBlock plays the break vfx before returning the block to the
             // pool. For one block, Pre_IceBreakVfx therefore runs before Pre_IceReturned.
-            var ice = M(GA, "FreezeBombIceBlock", "InformWillBeReturnedToPool", None, "Void",
-                "FreezeBombIceBlock.cs:118 (FreezeBombManager.ReturnIceBlock, from Hittable.RemoveIceBlock :2344)");
-            ice.Prefix = "TheWorld.Pre_IceReturned";
-            ice.PrefixParams = new[] { "__instance" };
+            h = M(GA, "FreezeBombIceBlock", "InformWillBeReturnedToPool", None, "Void",
+              "FreezeBombIceBlock.cs:100 (FreezeBombManager.ReturnIceBlock, from Hittable.RemoveIceBlock :2344)");
+            h.Prefix = "TheWorld.Pre_IceReturned";
+            h.PrefixParams = new string[] { "__instance" };
             // Both prefixes take only the FreezeBombIceBlock.
-            var ice2 = M(GA, "FreezeBombIceBlock", "PlayBreakVfxLocalOnly", None, "Void",
-                "FreezeBombIceBlock.cs:126 (Hittable.RemoveIceBlock :2341, before the block goes back to the pool)");
-            ice2.Prefix = "TheWorld.Pre_IceBreakVfx";
-            ice2.PrefixParams = new[] { "__instance" };
+            h = M(GA, "FreezeBombIceBlock", "PlayBreakVfxLocalOnly", None, "Void",
+              "FreezeBombIceBlock.cs:108 (Hittable.RemoveIceBlock :2341, before the block goes back to the pool)");
+            h.Prefix = "TheWorld.Pre_IceBreakVfx";
+            h.PrefixParams = new string[] { "__instance" };
             // The prefix sees the PlayerAnimatorIo and the new isFrozen value before the animator
             // trigger and bool are set.
-            var fro = M(GA, "PlayerAnimatorIo", "SetIsFrozen", new[] { "isFrozen" }, "Void",
-                "PlayerAnimatorIo.cs:738 (network trigger + bool; from PlayerMovement.OnLocalPlayerFrozenStateChanged :5338)");
-            fro.Prefix = "TheWorld.Pre_SetIsFrozen";
-            fro.PrefixParams = new[] { "__instance", "isFrozen" };
+            h = M(GA, "PlayerAnimatorIo", "SetIsFrozen", new string[] { "isFrozen" }, "Void",
+              "PlayerAnimatorIo.cs:707 (network trigger + bool; from PlayerMovement.OnLocalPlayerFrozenStateChanged :5338)");
+            h.Prefix = "TheWorld.Pre_SetIsFrozen";
+            h.PrefixParams = new string[] { "__instance", "isFrozen" };
             // The animator field has no access note.
             F(GA, "PlayerAnimatorIo", "animator", "Animator", "PlayerAnimatorIo.cs:13");
-            P(GA, "PlayerInfo", "AnimatorIo", "PlayerAnimatorIo", "PlayerInfo.cs:259");
+            P(GA, "PlayerInfo", "AnimatorIo", "PlayerAnimatorIo", "PlayerInfo.cs:249");
             // Private, with no handler: invoked directly to reapply the special-state physics.
             M(GA, "PlayerMovement", "UpdateSpecialStatePhysics", None, "Void",
-                "PlayerMovement.cs:3855 (private, call: constraints and materials for the frozen state; our release)");
+              "PlayerMovement.cs:3435 (private, call: constraints and materials for the frozen state; our release)");
             P(GA, "Entity", "Rigidbody", "Rigidbody", "Entity.cs:19");
             P(GA, "Entity", "AsGolfBall", "GolfBall", "Entity.cs:37");
             // Type only; its values are given in the note.
@@ -782,88 +772,79 @@ namespace SBGItems
             P(GA, "CourseManager", "CurrentHoleCourseIndex", "Int32", "CourseManager.cs:1086 (holes already played: ServerPersistentCourseData.nextHoleIndex - 1 :1410, -1 on the driving range)");
             // Landmine toss settings: rotation, speed and the squared speed below which a tossed
             // mine arms.
-            P(GA, "ItemSettings", "LandmineTossingDirectionLocalRotation", "Quaternion", "ItemSettings.cs:1198");
+            P(GA, "ItemSettings", "LandmineTossingDirectionLocalRotation", "Quaternion", "ItemSettings.cs:937");
             P(GA, "ItemSettings", "LandmineTossingSpeed", "Single", "ItemSettings.cs:198");
-            P(GA, "ItemSettings", "LandmineTossingMaxArmSpeedSquared", "Single", "ItemSettings.cs:1204 (a tossed mine arms only below this speed, Landmine.ServerArmWhenStationary; a flying gum ignores balls)");
+            P(GA, "ItemSettings", "LandmineTossingMaxArmSpeedSquared", "Single",
+              "ItemSettings.cs:943 (a tossed mine arms only below this speed, Landmine.ServerArmWhenStationary; a flying gum ignores balls)");
             // Aim state that decides between the toss and plant routines listed in the Gum
             // sections.
-            P(GA, "PlayerInventory", "IsAimingItem", "Boolean", "PlayerInventory.cs:188 (toss when aim is held, :914)");
-            P(GA, "PlayerInfo", "Rigidbody", "Rigidbody", "PlayerInfo.cs:277 (the gum reticle adds the thrower's velocity, like TossLandmineRoutine)");
+            P(GA, "PlayerInventory", "IsAimingItem", "Boolean", "PlayerInventory.cs:152 (toss when aim is held, :914)");
+            P(GA, "PlayerInfo", "Rigidbody", "Rigidbody", "PlayerInfo.cs:267 (the gum reticle adds the thrower's velocity, like TossLandmineRoutine)");
             // Hand equipment switchers; the right hand's transform is where a toss starts.
-            P(GA, "PlayerInfo", "RightHandEquipmentSwitcher", "EquipmentSwitcher", "PlayerInfo.cs:229 (the toss starts at its transform :2457)");
+            P(GA, "PlayerInfo", "RightHandEquipmentSwitcher", "EquipmentSwitcher", "PlayerInfo.cs:219 (the toss starts at its transform :2457)");
             P(GA, "EquipmentSwitcher", "CurrentEquipment", "Equipment", "EquipmentSwitcher.cs:20 (set and activated at :110; held models and the club hidden while riding)");
             // Static property giving the main hole.
             P(GA, "GolfHoleManager", "MainHole", "GolfHole", "GolfHoleManager.cs:11 (static; Insight focuses the mark nearest it)");
             // Listed again as a type. Its ItemType and AsEntity properties are separate entries.
             T(GA, "PhysicalItem", "PhysicalItem.cs:11 (dropped items and thrown landmines; Mirror rigidbody sync, kinematic on clients)");
             P(GA, "Entity", "Rigidbody", "Rigidbody", "Entity.cs:19");
-            P(GA, "PhysicalItem", "AsEntity", "Entity", "PhysicalItem.cs:36");
+            P(GA, "PhysicalItem", "AsEntity", "Entity", "PhysicalItem.cs:31");
             // Static set of active thrown-away used items. Their rigidbodies are reached through
             // the Rigidbody property.
             F(GA, "ThrownUsedItem", "ActiveInstances", "HashSet`1", "ThrownUsedItem.cs:8 (static; thrown-away used items, local physics)");
             P(GA, "ThrownUsedItem", "Rigidbody", "Rigidbody", "ThrownUsedItem.cs:33");
             // Four projectile kinds get the same shape: a TheWorld prefix on their fixed update,
             // taking only the projectile. This one is the freeze bomb.
-            var fbf = M(GA, "FreezeBomb", "OnFixedBUpdate", None, "Void",
-                "FreezeBomb.cs:146 (host: hit check and range; predicted body on every peer)");
-            fbf.Prefix = "TheWorld.Pre_FreezeBombFixed";
-            fbf.PrefixParams = new[] { "__instance" };
+            h = M(GA, "FreezeBomb", "OnFixedBUpdate", None, "Void",
+              "FreezeBomb.cs:140 (host: hit check and range; predicted body on every peer)");
+            h.Prefix = "TheWorld.Pre_FreezeBombFixed";
+            h.PrefixParams = new string[] { "__instance" };
             // Rocket: the prefix runs before the host hit check and the homing update.
-            var rof = M(GA, "Rocket", "OnFixedBUpdate", None, "Void",
-                "Rocket.cs:223 (host: hit check and range; homing on every peer; predicted body)");
-            rof.Prefix = "TheWorld.Pre_RocketFixed";
-            rof.PrefixParams = new[] { "__instance" };
-            // Fireball, same shape.
-            var frf = M(GA, "Fireball", "OnFixedBUpdate", None, "Void",
-                "Fireball.cs:189 (host: hit check and range; 1.5.0)");
-            frf.Prefix = "TheWorld.Pre_FireballFixed";
-            frf.PrefixParams = new[] { "__instance" };
-            // Switcheroo projectile, same shape. Per the note, its fixed update also performs the
-            // swap.
-            var scf = M(GA, "SwitcherooProjectile", "OnFixedBUpdate", None, "Void",
-                "SwitcherooProjectile.cs:152 (host: hit check, swap, range; 1.5.0)");
-            scf.Prefix = "TheWorld.Pre_SwitcherooFixed";
-            scf.PrefixParams = new[] { "__instance" };
+            h = M(GA, "Rocket", "OnFixedBUpdate", None, "Void",
+              "Rocket.cs:215 (host: hit check and range; homing on every peer; predicted body)");
+            h.Prefix = "TheWorld.Pre_RocketFixed";
+            h.PrefixParams = new string[] { "__instance" };
             // Type listed so its singleton can be checked.
             T(GA, "DrivingRangeManager", "DrivingRangeManager.cs:4 (a SingletonBehaviour; The World treats the range as live, like PlayerMovement.CanMove)");
             // Declared on the open generic type. Each closed type, e.g.
             // SingletonBehaviour<DrivingRangeManager>, has its own static, so the check must go
             // through that closed type.
             P(SA, "SingletonBehaviour`1", "HasInstance", "Boolean", "SharedAssembly/SingletonBehaviour.cs:8 (static)");
-            P(GA, "PlayerInfo", "IsInJumboBurgerGiantForm", "Boolean", "PlayerInfo.cs:307");
-            P(GA, "AudioSettings", "ThunderstormUseEvent", "EventReference", "AudioSettings.cs:286");
-            P(GA, "AudioSettings", "FreezeBombUnfreezeEvent", "EventReference", "AudioSettings.cs:241");
+            P(GA, "PlayerInfo", "IsInJumboBurgerGiantForm", "Boolean", "PlayerInfo.cs:297");
+            P(GA, "AudioSettings", "ThunderstormUseEvent", "EventReference", "AudioSettings.cs:277");
+            P(GA, "AudioSettings", "FreezeBombUnfreezeEvent", "EventReference", "AudioSettings.cs:232");
 
             // ---- Swing power and flight ----
-            var ch = M(GA, "PlayerGolfer", "ReleaseSwingChargeInternal", new[] { "isForcedFumble" }, "Void",
-                "PlayerGolfer.cs:1491 (private; callers :1049 forced fumble, :1371 ReleaseSwingCharge; SwingRoutine starts :1383)");
+            h = M(GA, "PlayerGolfer", "ReleaseSwingChargeInternal", new string[] { "isForcedFumble" }, "Void",
+              "PlayerGolfer.cs:1374 (private; callers :1049 forced fumble, :1371 ReleaseSwingCharge; SwingRoutine starts :1383)");
             // The postfix receives the PlayerGolfer after the charge has been released. Per the
             // note, the swing routine has already been started by then.
-            ch.Postfix = "Insight.Post_ReleaseSwingChargeInternal";
-            ch.PostfixParams = new[] { "__instance" };
-            P(GA, "PlayerInfo", "AsGolfer", "PlayerGolfer", "PlayerInfo.cs:247");
-            P(GA, "PlayerGolfer", "OwnBall", "GolfBall", "PlayerGolfer.cs:255");
+            h.Postfix = "Insight.Post_ReleaseSwingChargeInternal";
+            h.PostfixParams = new string[] { "__instance" };
+            P(GA, "PlayerInfo", "AsGolfer", "PlayerGolfer", "PlayerInfo.cs:237");
+            P(GA, "PlayerGolfer", "OwnBall", "GolfBall", "PlayerGolfer.cs:209");
             // Both are valid only on the owner, per their notes.
-            P(GA, "PlayerGolfer", "SwingNormalizedPower", "Single", "PlayerGolfer.cs:265 (owner only)");
-            P(GA, "PlayerGolfer", "SwingPitch", "Single", "PlayerGolfer.cs:269 (owner only)");
-            P(GA, "PlayerGolfer", "IsAimingSwing", "Boolean", "PlayerGolfer.cs:273");
-            P(GA, "PlayerGolfer", "IsChargingSwing", "Boolean", "PlayerGolfer.cs:275");
+            P(GA, "PlayerGolfer", "SwingNormalizedPower", "Single", "PlayerGolfer.cs:219 (owner only)");
+            P(GA, "PlayerGolfer", "SwingPitch", "Single", "PlayerGolfer.cs:223 (owner only)");
+            P(GA, "PlayerGolfer", "IsAimingSwing", "Boolean", "PlayerGolfer.cs:227");
+            P(GA, "PlayerGolfer", "IsChargingSwing", "Boolean", "PlayerGolfer.cs:229");
             // IsSwinging is set before the swing routine's first yield, so it is already true when
             // Insight.Post_ReleaseSwingChargeInternal runs.
-            P(GA, "PlayerGolfer", "IsSwinging", "Boolean", "PlayerGolfer.cs:277 (set by SwingRoutine :1393 before its first yield)");
+            P(GA, "PlayerGolfer", "IsSwinging", "Boolean", "PlayerGolfer.cs:231 (set by SwingRoutine :1393 before its first yield)");
             // Private, called directly to get the current SwingType.
             M(GA, "PlayerGolfer", "GetSwingType", None, "SwingType",
                 "PlayerGolfer.cs:1792 (private, call; Regular, RocketDriver or JumboBurgerGiant)");
             // Private and static. The second parameter name, SwingNormalizedCharge, is recorded as
             // the game spells it.
-            M(GA, "PlayerGolfer", "CalculateSwingNormalizedPower", new[] { "swingType", "SwingNormalizedCharge" }, "Single",
-                "PlayerGolfer.cs:2508 (private static, call)");
+            M(GA, "PlayerGolfer", "CalculateSwingNormalizedPower",
+              new string[] { "swingType", "SwingNormalizedCharge" }, "Single", "PlayerGolfer.cs:2337 (private static, call)");
             // Private, called directly with putt flag, swing type and power.
-            M(GA, "Hittable", "GetSwingHitSpeed", new[] { "isPutt", "swingType", "power" }, "Single",
-                "Hittable.cs:3530 (private, call; times Rule.SwingPower at :883)");
+            M(GA, "Hittable", "GetSwingHitSpeed", new string[] { "isPutt", "swingType", "power" }, "Single",
+              "Hittable.cs:2362 (private, call; times Rule.SwingPower at :883)");
             // Private settings field, read by reflection to reach the wind factors below.
-            F(GA, "Hittable", "settings", "HittableSettings", "Hittable.cs:31 (private, read by reflection; ApplyAirDamping reads settings.Wind :720)");
-            P(GA, "HittableSettings", "Wind", "WindHittableSettings", "HittableSettings.cs:25");
+            F(GA, "Hittable", "settings", "HittableSettings",
+              "Hittable.cs:29 (private, read by reflection; ApplyAirDamping reads settings.Wind :720)");
+            P(GA, "HittableSettings", "Wind", "WindHittableSettings", "HittableSettings.cs:22");
             P(GA, "WindHittableSettings", "WindFactor", "Single", "WindHittableSettings.cs:11");
             P(GA, "WindHittableSettings", "CrossWindFactor", "Single", "WindHittableSettings.cs:15");
             // Static wind vector.
@@ -877,26 +858,29 @@ namespace SBGItems
             P(GA, "GameManager", "LayerSettings", "LayerSettings", "GameManager.cs:179");
             // Layer index for the headset, taken from the game's LayerSettings.
             P(GA, "LayerSettings", "PlayerLayer", "Int32", "LayerSettings.cs:29 (headset layer, as PlayerCosmeticsSwitcher.cs:1497)");
-            P(GA, "PlayerInfo", "Cosmetics", "PlayerCosmetics", "PlayerInfo.cs:265");
-            P(GA, "PlayerCosmetics", "Switcher", "PlayerCosmeticsSwitcher", "PlayerCosmetics.cs:478");
+            // The headset: the player's cosmetics and head.
+            P(GA, "PlayerInfo", "Cosmetics", "PlayerCosmetics", "PlayerInfo.cs:255");
+            P(GA, "PlayerCosmetics", "Switcher", "PlayerCosmeticsSwitcher", "PlayerCosmetics.cs:438");
             // Private cosmetic fields: the head transform and the head renderer.
-            F(GA, "PlayerCosmeticsSwitcher", "headRoot", "Transform", "PlayerCosmeticsSwitcher.cs:330 (hats parent here, :1042)");
-            F(GA, "PlayerCosmeticsSwitcher", "headRenderer", "SkinnedMeshRenderer", "PlayerCosmeticsSwitcher.cs:336");
+            F(GA, "PlayerCosmeticsSwitcher", "headRoot", "Transform", "PlayerCosmeticsSwitcher.cs:250 (hats parent here, :1042)");
+            F(GA, "PlayerCosmeticsSwitcher", "headRenderer", "SkinnedMeshRenderer", "PlayerCosmeticsSwitcher.cs:254");
             // Applies the current render features to a parent's children; equipment passes through
             // it too.
             M(GA, "PlayerCosmeticsSwitcher", "ApplyActiveRenderFeaturesToChildren", new[] { "parent" }, "Void",
                 "PlayerCosmeticsSwitcher.cs:449 (hidden: forceRenderingOff :479, stealth dither :505; equipment gets it at EquipmentSwitcher.cs:124)");
-            P(GA, "LayerSettings", "BallGroundableMask", "LayerMask", "LayerSettings.cs:175");
+            P(GA, "LayerSettings", "BallGroundableMask", "LayerMask", "LayerSettings.cs:169");
             // Layer masks for the ground of balls and of players.
-            P(GA, "LayerSettings", "PlayerGroundableMask", "LayerMask", "LayerSettings.cs:91 (the skateboard deck follows this ground, as PlayerMovement's grounding cast :3021)");
+            P(GA, "LayerSettings", "PlayerGroundableMask", "LayerMask",
+              "LayerSettings.cs:88 (the skateboard deck follows this ground, as PlayerMovement's grounding cast :3021)");
             P(GA, "GameManager", "GolfSettings", "GolfSettings", "GameManager.cs:203");
             // Upper bound of the swing pitch.
-            P(GA, "GolfSettings", "MaxSwingPitch", "Single", "GolfSettings.cs:77 (PlayerGolfer.SetPitchInternal :1991)");
+            P(GA, "GolfSettings", "MaxSwingPitch", "Single", "GolfSettings.cs:74 (PlayerGolfer.SetPitchInternal :1991)");
             // List of remote players, read from GameManager.
             P(GA, "GameManager", "RemotePlayers", "List`1", "GameManager.cs:589");
             // Static lookup of a match rule value. Rule is a nested type, hence the + in its name,
             // and SwingPower is one of its values.
-            M(GA, "MatchSetupRules", "GetValue", new[] { "rule" }, "Single", "MatchSetupRules.cs:1746 (static, call)");
+            M(GA, "MatchSetupRules", "GetValue", new string[] { "rule" }, "Single",
+              "MatchSetupRules.cs:1695 (static, call)");
             T(GA, "MatchSetupRules+Rule", "MatchSetupRules.cs:33");
             F(GA, "MatchSetupRules+Rule", "SwingPower", "Rule", "MatchSetupRules.cs:40");
 
@@ -914,70 +898,71 @@ namespace SBGItems
             F(URP, "UnityEngine.Rendering.Universal.ColorAdjustments", "saturation", "ClampedFloatParameter", "DLL only");
 
             // ---- Pistol ----
-            var pistolUse = M(GA, "PlayerInventory", "TryUseItem", new[] { "isAirhornReaction", "shouldEatInput" }, "Boolean",
-                "PlayerInventory.cs:940 (StartCoroutine(GetItemUseRoutine()) :866 runs ShootDuelingPistolRoutine's Shoot() :1946 synchronously)");
+            h = M(GA, "PlayerInventory", "TryUseItem", new string[] { "isAirhornReaction", "shouldEatInput" }, "Boolean",
+              "PlayerInventory.cs:842 (StartCoroutine(GetItemUseRoutine()) :866 runs ShootDuelingPistolRoutine's Shoot() :1946 synchronously)");
             // Third TryUseItem entry. StartCoroutine runs a coroutine up to its first yield
             // immediately, so per the note the pistol's Shoot happens inside TryUseItem. It runs
             // after Pistol.Pre_TryUseItem and before Pistol.Fin_TryUseItem, which runs on every
             // exit.
-            pistolUse.Prefix = "Pistol.Pre_TryUseItem";
-            pistolUse.PrefixParams = new[] { "__instance" };
-            pistolUse.Finalizer = "Pistol.Fin_TryUseItem";
-            pistolUse.FinalizerParams = None;
+            h.Prefix = "Pistol.Pre_TryUseItem";
+            h.PrefixParams = new string[] { "__instance" };
+            h.Finalizer = "Pistol.Fin_TryUseItem";
+            h.FinalizerParams = None;
             // Landmine detection range and the dueling pistol's maximum inaccuracy angle; the
             // latter's setter is private.
             P(GA, "ItemSettings", "LandmineDetectionRange", "Single", "ItemSettings.cs:225 (gum victim radius floor)");
             P(GA, "ItemSettings", "DuelingPistolMaxInaccuracyAngle", "Single", "ItemSettings.cs:54 (private set; RandomlyRotatedDeg in Shoot() PlayerInventory.cs:1954)");
-            var itemHit = M(GA, "Hittable", "HitWithItem",
-                new[] { "itemType", "itemUseId", "hitLocalPosition", "direction", "localOrigin", "distance", "itemUser", "projectileReflectionData", "isInSpecialState", "canHitWithNoUser", "hitTimestamp", "itemUseHash" }, "Void",
-                "Hittable.cs:1644 (passes distance to HitWithItemInternal and CmdHitWithItem unchanged)");
+            h = M(GA, "Hittable", "HitWithItem",
+              new string[] { "itemType", "itemUseId", "hitLocalPosition", "direction", "localOrigin", "distance", "itemUser", "isReflected", "isInSpecialState", "canHitWithNoUser", "hitTimestamp", "itemUseHash" }, "Void",
+              "Hittable.cs:1291 (passes distance to HitWithItemInternal and CmdHitWithItem unchanged)");
             // No __instance is taken. Per the note, distance goes unchanged into both the internal
             // hit and the command, so a prefix that changes it by ref changes both.
-            itemHit.Prefix = "Pistol.Pre_HitWithItem";
-            itemHit.PrefixParams = new[] { "itemType", "distance", "projectileReflectionData" };
-            var itemHitInternal = M(GA, "Hittable", "HitWithItemInternal",
-                new[] { "itemType", "itemUseId", "hitLocalPosition", "direction", "localOrigin", "distance", "itemUser", "projectileReflectionData", "isInSpecialState", "canHitWithNoUser", "hitTimestamp", "calledLocally" }, "Void",
-                "Hittable.cs:1700 (DuelingPistol knockback from distance :1744; server copy :3028, client copy :3046)");
+            h.Prefix = "Pistol.Pre_HitWithItem";
+            h.PrefixParams = new string[] { "itemType", "distance", "isReflected" };
+            h = M(GA, "Hittable", "HitWithItemInternal",
+              new string[] { "itemType", "itemUseId", "hitLocalPosition", "direction", "localOrigin", "distance", "itemUser", "isReflected", "isInSpecialState", "canHitWithNoUser", "hitTimestamp", "calledLocally" }, "Void",
+              "Hittable.cs:1347 (DuelingPistol knockback from distance :1382; server copy :3028, client copy :3046)");
             // Prefix and finalizer share __state, which carries a value from the prefix to the
             // finalizer of the same call. Both are in Pistol. The knockback reduction called
             // inside the body runs Pistol.Post_ApplyDefaultKnockbackReduction between them.
-            itemHitInternal.Prefix = "Pistol.Pre_HitWithItemInternal";
-            itemHitInternal.PrefixParams = new[] { "__instance", "itemType", "distance", "itemUser", "__state" };
-            itemHitInternal.Finalizer = "Pistol.Fin_HitWithItemInternal";
-            itemHitInternal.FinalizerParams = new[] { "__state" };
+            h.Prefix = "Pistol.Pre_HitWithItemInternal";
+            h.PrefixParams = new string[] { "__instance", "itemType", "distance", "itemUser", "__state" };
+            h.Finalizer = "Pistol.Fin_HitWithItemInternal";
+            h.FinalizerParams = new string[] { "__state" };
             // Second entry for this method. This postfix takes only __result and no instance, so
             // it sees the vector but not which Hittable produced it.
-            var pistolKnockback = M(GA, "Hittable", "ApplyDefaultKnockbackReduction", new[] { "knockbackLinearVelocityChange" }, "Vector3",
-                "Hittable.cs:3555 (called once in HitWithItemInternal :934 area)");
-            pistolKnockback.Postfix = "Pistol.Post_ApplyDefaultKnockbackReduction";
-            pistolKnockback.PostfixParams = new[] { "__result" };
+            h = M(GA, "Hittable", "ApplyDefaultKnockbackReduction", new string[] { "knockbackLinearVelocityChange" }, "Vector3",
+              "Hittable.cs:2387 (called once in HitWithItemInternal :934 area)");
+            h.Postfix = "Pistol.Post_ApplyDefaultKnockbackReduction";
+            h.PostfixParams = new string[] { "__result" };
             // Four InfoFeed prefixes, each taking the two player arguments. The knockout and
             // elimination ones leave out the third parameter, the type or reason.
-            var knockoutMessage = M(GA, "InfoFeed", "ShowKnockoutMessage", new[] { "responsiblePlayer", "knockedOutPlayer", "knockoutType" }, "Void",
-                "InfoFeed.cs:285 (server, from CourseManager.InformPlayerKnockedOutInternal :2876)");
-            knockoutMessage.Prefix = "Pistol.Pre_ShowKnockoutMessage";
-            knockoutMessage.PrefixParams = new[] { "responsiblePlayer", "knockedOutPlayer" };
-            var dominationMessage = M(GA, "InfoFeed", "ShowDominationMessage", new[] { "dominatingPlayer", "dominatedPlayer" }, "Void",
-                "InfoFeed.cs:317 (CourseManager.cs:2924)");
-            dominationMessage.Prefix = "Pistol.Pre_ShowDominationMessage";
-            dominationMessage.PrefixParams = new[] { "dominatingPlayer", "dominatedPlayer" };
+            h = M(GA, "InfoFeed", "ShowKnockoutMessage", new string[] { "responsiblePlayer", "knockedOutPlayer", "knockoutType" }, "Void",
+              "InfoFeed.cs:336 (server, from CourseManager.InformPlayerKnockedOutInternal :2876)");
+            h.Prefix = "Pistol.Pre_ShowKnockoutMessage";
+            h.PrefixParams = new string[] { "responsiblePlayer", "knockedOutPlayer" };
+            h = M(GA, "InfoFeed", "ShowDominationMessage", new string[] { "dominatingPlayer", "dominatedPlayer" }, "Void",
+              "InfoFeed.cs:368 (CourseManager.cs:2924)");
+            h.Prefix = "Pistol.Pre_ShowDominationMessage";
+            h.PrefixParams = new string[] { "dominatingPlayer", "dominatedPlayer" };
             // Parameter names keep the game's order, so the previously dominated player comes
             // first.
-            var revengeMessage = M(GA, "InfoFeed", "ShowRevengeMessage", new[] { "previouslyDominatedPlayer", "previouslyDominatingPlayer" }, "Void",
-                "InfoFeed.cs:325 (CourseManager.cs:2930, responsible player first)");
-            revengeMessage.Prefix = "Pistol.Pre_ShowRevengeMessage";
-            revengeMessage.PrefixParams = new[] { "previouslyDominatedPlayer", "previouslyDominatingPlayer" };
-            var eliminationMessage = M(GA, "InfoFeed", "ShowEliminationMessage", new[] { "responsiblePlayer", "eliminatedPlayer", "eliminationReason" }, "Void",
-                "InfoFeed.cs:301 (CourseManager.cs:3098)");
-            eliminationMessage.Prefix = "Pistol.Pre_ShowEliminationMessage";
-            eliminationMessage.PrefixParams = new[] { "responsiblePlayer", "eliminatedPlayer" };
+            h = M(GA, "InfoFeed", "ShowRevengeMessage", new string[] { "previouslyDominatedPlayer", "previouslyDominatingPlayer" }, "Void",
+              "InfoFeed.cs:376 (CourseManager.cs:2930, responsible player first)");
+            h.Prefix = "Pistol.Pre_ShowRevengeMessage";
+            h.PrefixParams = new string[] { "previouslyDominatedPlayer", "previouslyDominatingPlayer" };
+            h = M(GA, "InfoFeed", "ShowEliminationMessage",
+              new string[] { "responsiblePlayer", "eliminatedPlayer", "eliminationReason" }, "Void",
+              "InfoFeed.cs:352 (CourseManager.cs:3098)");
+            h.Prefix = "Pistol.Pre_ShowEliminationMessage";
+            h.PrefixParams = new string[] { "responsiblePlayer", "eliminatedPlayer" };
             // The prefix takes only PlayerAudio's private playerInfo field, so it knows who is
             // shooting. Per the note, it runs on every peer.
-            var shot = M(GA, "PlayerAudio", "PlayPistolShotInternal", None, "Void",
-                "PlayerAudio.cs:529 (every peer: local call :492, server :2045, target rpc)");
-            shot.Prefix = "Pistol.Pre_PlayPistolShotInternal";
-            shot.PrefixParams = new[] { "___playerInfo" };
-            F(GA, "PlayerAudio", "playerInfo", "PlayerInfo", "PlayerAudio.cs:10");
+            h = M(GA, "PlayerAudio", "PlayPistolShotInternal", None, "Void",
+              "PlayerAudio.cs:517 (every peer: local call :492, server :2045, target rpc)");
+            h.Prefix = "Pistol.Pre_PlayPistolShotInternal";
+            h.PrefixParams = new string[] { "___playerInfo" };
+            F(GA, "PlayerAudio", "playerInfo", "PlayerInfo", "PlayerAudio.cs:11");
             // The hit prefix receives the shooter and the hit data; the miss prefix receives only
             // the shooter, not the direction.
             var pistolHitVfx = M(GA, "VfxManager", "PlayDuelingPistolHitInternal", new[] { "shootingPlayer", "hitData" }, "Void",
@@ -992,12 +977,13 @@ namespace SBGItems
             // Per the note, the body poses the pistol and then calls ThrownUsedItem.Initialize.
             // One throw therefore runs Pistol.Pre_ThrowUsedItemInternal, then
             // Pistol.Post_Initialize, then Pistol.Fin_ThrowUsedItemInternal.
-            var throwUsed = M(GA, "PlayerInventory", "ThrowUsedItemInternal", new[] { "thrownItemType", "forcePlayerPosition", "forcedPlayerPosition", "altThrow" }, "Void",
-                "PlayerInventory.cs:3934 (LeftHandEquipmentSwitcher pose for the pistol, then ThrownUsedItem.Initialize :3202)");
-            throwUsed.Prefix = "Pistol.Pre_ThrowUsedItemInternal";
-            throwUsed.PrefixParams = new[] { "__instance", "thrownItemType" };
-            throwUsed.Finalizer = "Pistol.Fin_ThrowUsedItemInternal";
-            throwUsed.FinalizerParams = None;
+            h = M(GA, "PlayerInventory", "ThrowUsedItemInternal",
+              new string[] { "thrownItemType", "forcePlayerPosition", "forcedPlayerPosition", "altThrow" }, "Void",
+              "PlayerInventory.cs:3111 (LeftHandEquipmentSwitcher pose for the pistol, then ThrownUsedItem.Initialize :3202)");
+            h.Prefix = "Pistol.Pre_ThrowUsedItemInternal";
+            h.PrefixParams = new string[] { "__instance", "thrownItemType" };
+            h.Finalizer = "Pistol.Fin_ThrowUsedItemInternal";
+            h.FinalizerParams = None;
             // ThrownUsedItem is pooled, so Initialize and its postfix run again on each reuse of
             // the same object.
             var thrownInit = M(GA, "ThrownUsedItem", "Initialize", new[] { "position", "rotation", "velocity", "angularVelocity", "owningTeam" }, "Void",
@@ -1006,15 +992,15 @@ namespace SBGItems
             thrownInit.PostfixParams = new[] { "__instance" };
             // Type of the thrown used item, and the pistol barrel end position, read directly.
             P(GA, "ThrownUsedItem", "Type", "ThrownUsedItemType", "ThrownUsedItem.cs:31");
-            M(GA, "PlayerInventory", "GetDuelingPistolBarrelEndPosition", None, "Vector3", "PlayerInventory.cs:1780");
+            M(GA, "PlayerInventory", "GetDuelingPistolBarrelEndPosition", None, "Vector3", "PlayerInventory.cs:1527");
             // Pistol hand equipment switcher.
-            P(GA, "PlayerInfo", "LeftHandEquipmentSwitcher", "EquipmentSwitcher", "PlayerInfo.cs:232 (pistol hand, PlayerInventory.cs:3990)");
+            P(GA, "PlayerInfo", "LeftHandEquipmentSwitcher", "EquipmentSwitcher", "PlayerInfo.cs:222 (pistol hand, PlayerInventory.cs:3990)");
             // Static, so the prefix receives only the requested reticle. The ElephantGun and
             // DuelingPistol values are listed just below.
-            var reticle = M(GA, "ReticleManager", "SetReticle", new[] { "reticle" }, "Void",
-                "ReticleManager.cs:85 (static; PlayerInventory.LocalPlayerUpdateAimingReticle :4048 sets DuelingPistol)");
-            reticle.Prefix = "Pistol.Pre_SetReticle";
-            reticle.PrefixParams = new[] { "reticle" };
+            h = M(GA, "ReticleManager", "SetReticle", new string[] { "reticle" }, "Void",
+              "ReticleManager.cs:73 (static; PlayerInventory.LocalPlayerUpdateAimingReticle :4048 sets DuelingPistol)");
+            h.Prefix = "Pistol.Pre_SetReticle";
+            h.PrefixParams = new string[] { "reticle" };
             F(GA, "ReticleType", "ElephantGun", "ReticleType", "ReticleType.cs");
             F(GA, "ReticleType", "DuelingPistol", "ReticleType", "ReticleType.cs");
 
@@ -1028,7 +1014,7 @@ namespace SBGItems
             // The main camera from GameManager.
             P(GA, "GameManager", "Camera", "Camera", "GameManager.cs:480 (Juice.cs: the local camera's offset, applied in beginCameraRendering and removed in endCameraRendering)");
             // Public, with no handler: returns the character's effective scale as a Single.
-            M(GA, "PlayerMovement", "GetEffectiveCharacterScale", None, "Single", "PlayerMovement.cs:5520 (public)");
+            M(GA, "PlayerMovement", "GetEffectiveCharacterScale", None, "Single", "PlayerMovement.cs:5021 (public)");
         }
     }
 }

@@ -26,3 +26,36 @@ public struct FlightIn
 
 /// <summary>Whether the segment from (x,y,z) to (nx,ny,nz) meets the ground, and where.</summary>
 public delegate bool GroundTest(float x, float y, float z, float nx, float ny, float nz, out float gx, out float gy, out float gz);
+
+/// <summary>The first byte of a Proto message.</summary>
+public enum Kind : byte { Gate = 1, Effect, EffectEnd, ShieldBroke, InsightUsed, SkateOff, SkateBail, BoardFly, GumMark, GumSling }
+
+/// <summary>A decoded Proto message; each kind fills its own fields.</summary>
+public struct Msg
+{
+    public Kind Kind;
+    public bool On;
+    public string Version;
+    public float[] Nums;
+    public ModItem Item;
+    public uint Player;
+    public double T0;
+    public float Duration;
+    public float X, Y, Z, VX, VY, VZ;
+    public uint[] Players;
+}
+
+/// <summary>Indexes Rt.Nums, in Cfg.HostNums order; slot 4 is retired. ItemWeightA and the seven after it follow item order.</summary>
+public enum Num
+{
+    HeadphonesGrace, HeadphonesAirhornConsumes, CurryDelay, CurryDuration, CurryRadius = 5,
+    BrianJrDuration, BrianJrScale, BrianJrPower, BrianJrKnockback,
+    GumRadius, GumStretch, GumSlingSpeed, GumSlingUp,
+    WorldDuration, WorldBalls, InsightSeconds, PistolKnockback, OddsChance, ItemWeightA
+}
+
+/// <summary>The one Mirror message Net sends: a Proto payload.</summary>
+public struct ItemsMsg : Mirror.NetworkMessage
+{
+    public byte[] data;
+}
