@@ -81,7 +81,7 @@ internal static class BrianJr
     PlayerInfo p = Game.PlayerByNetId(f.Player);
     if (p == null) return;
     Game.ShrinkSound(p.transform.position);
-    Game.Vfx(VfxType.JumboBurgerStart, p.transform.position);
+    Game.Vfx(VfxType.Teleport, p.transform.position);
     Juice.Squash(f.Player, 1.12f, 0.85f, 0.35f, 0.4f);
     // Only the host walks NetworkServer.spawned to clear homing.
     if (NetworkServer.active)
@@ -175,7 +175,7 @@ internal static class BrianJr
     {
       shrunk = false;
       Game.GrowSound(p.transform.position);
-      Game.Vfx(VfxType.JumboBurgerStart, p.transform.position);
+      Game.Vfx(VfxType.Teleport, p.transform.position);
     }
   }
 
@@ -261,10 +261,10 @@ internal static class Curry
     Vector3 vel = away * 3f + Vector3.up * 4f;
     // Only a knock-down that succeeds adds vel to the victim's current velocity.
     if (victim.TryKnockOut(
-      src, KnockoutType.ElectromagnetShield, false,
+      src, KnockoutType.Flyout, false,
       src.transform.position, d.magnitude, vel,
-      ElectromagnetShieldHitBlockType.None, ItemUseId.Invalid,
-      false, ProjectileReflectionData.NotReflected, true,
+      ElectromagnetShieldHitBlockType.NoShield, ItemUseId.Invalid,
+      false, true,
       out _, out _))
       Game.SetVelocity(victim, victim.Velocity + vel);
   }

@@ -279,7 +279,7 @@ internal static class Gate
         // Connections the server no longer lists are dropped before sending. The local connection
         // is always kept.
         old.RemoveAll(c => c is not LocalConnectionToClient && !NetworkServer.connections.ContainsKey(c.connectionId));
-        Net.SendList(old, Proto.Gate(false, Rt.Tag));
+        Net.SendList(old, Proto.Gate(false, Rt.Tag, new float[0]));
         if (Rt.GateOn) SetOff();
     }
 

@@ -35,9 +35,9 @@ namespace SBGItems
                 // The shield's verdict depends on the grace time and on whether the golfer is
                 // already knocked out or recovering.
                 var v = Shield.OnKnockout(now, grace, __instance.IsKnockedOutOrRecovering);
-                if (v == ShieldLogic.Verdict.Ignore) return;
+                if (v == ShieldLogic.Verdict.Allow) return;
 
-                // Every verdict other than Ignore refuses the knockout, including the one that
+                // Every verdict other than Allow refuses the knockout, including the one that
                 // breaks the shield.
                 __result = false;
                 if (v == ShieldLogic.Verdict.Break) Break(__instance);

@@ -1,445 +1,273 @@
-/*
- * Swaps the look of hotkeys whose inventory slot holds a mod item, and draws the mod's on-screen
- * text lines. Pre_SetInventoryHotkeyData decodes the slot's validation seed and stores the hotkey,
- * item, seed and icon in the ctx fields. Within the same pass, Pre_SetIcon swaps in that icon, and
- * Post_SetInventoryHotkeyData then tints the icon or shows an extra label. It also toasts each
- * seed once. Post_SelectInternal shows the item's name on the selected hotkey, and Abort puts back
- * every colour, label and name these touched.
- */
-namespace SBGItems;
-
-using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-using HarmonyLib;
+using BepInEx;
+using GameplayEntities;
+using JumboBurger;
 using Mirror;
+using SharedAssembly;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
+namespace SBGItems;
+
 internal static class Hud
 {
-  // A second label under each hotkey, for the item in its slot.
-  private const string LabelName = "SBGItemsLabel";
-  /// <summary>
-  /// Per-hotkey cache of the icon Image found through Game.HotkeyIcon, our extra label and its
-  /// text, and whether that label is shown, so later passes only write when something changed.
-  /// </summary>
-  private sealed class Cell { public Image Icon; public Transform Label; public TextMeshProUGUI Text; public bool LabelOn; }
-  /// <summary>
-  /// Seeds already announced; HashSet.Add returns false for a seed seen before, so each seed toasts
-  /// at most once.
-  /// </summary>
-  private static readonly HashSet<int> toasted = new();
-  /// <summary>
-  /// Keyed by packed 8-bit RGB (see Mat); alpha is not part of the key.
-  /// </summary>
-  private static readonly Dictionary<uint, Material> mats = new();
-  private static string toast = "";
-  /// <summary>
-  /// Deadline in unscaled time; OnGui draws the toast only while unscaledTime is below it.
-  /// </summary>
-  private static float toastUntil;
-  /// <summary>
-  /// Both styles are built lazily inside OnGui, the only place GUI.skin may be read.
-  /// </summary>
-  private static GUIStyle style;
-  private static GUIStyle small;
-  private static readonly Dictionary<HotkeyUi, Cell> cells = new();
-  // The hotkeys whose game name is currently replaced.
-  private static readonly HashSet<HotkeyUi> renamed = new();
-  private static UnityEngine.Shader shader;
-  /// <summary>
-  /// Set after the first search even when nothing was found, so a missing shader is never searched
-  /// for again.
-  /// </summary>
-  private static bool shaderSearched;
+    private const string LabelName = "SBGItemsLabel";
+    private static float toastUntil;
+    private static GUIStyle style, small;
+    private static Shader shader;
+    private static bool shaderSearched;
 
-  /// <summary>
-  /// Replaces any toast still showing; e.g. a call at unscaledTime 10.0 shows the text until 13.0,
-  /// whatever the time scale.
-  /// </summary>
-  public static void Toast(string text)
-  {
-    toast = text;
-    toastUntil = UnityEngine.Time.unscaledTime + 3f;
-  }
+    /// <summary>
+    /// Seeds are never removed, so this set grows for the whole session.
+    /// </summary>
+    private static readonly HashSet<int> toasted = new HashSet<int>();
+    private static readonly Dictionary<uint, Material> mats = new Dictionary<uint, Material>();
+    private static string toast = "";
 
-  // Whether any hotkey was recoloured or labelled, so the reset below has
-  // something to put back.
-  private static bool barDirty;
-  // The one hotkey the current pass is setting, and what the effect gave it,
-  // so the matching SetIcon can put its icon in, in the same pass.
-  private static HotkeyUi ctxHk;
-  private static Sprite ctxSprite;
-  private static ModItem ctxItem;
-  private static int ctxSeed;
-
-  private static void Pre_SetInventoryHotkeyData(
-    HotkeyUi hotkey,
-    PlayerInventory inventory,
-    int inventorySlotIndex)
-  {
-    // Cleared first, so a pass that returns early leaves nothing for Pre_SetIcon or the postfix to
-    // act on.
-    ctxHk = null; ctxSprite = null;
-    if (Rt.Dead || Safe.Off("Hud.Post_SetInventoryHotkeyData")) return;
-    try
+    public static void Toast(string text)
     {
-      // A null hotkey or inventory, or an index outside slots, leaves the hotkey to the game
-      // alone.
-      if (hotkey == null || inventory == null
-          || inventorySlotIndex < 0
-          || inventorySlotIndex >= inventory.slots.Count) return;
-      InventorySlot slot = Game.EffectiveSlot(inventory, inventorySlotIndex);
-      ModItem item = Marker.Decode(slot.validationSeed, Rt.GateOn);
-      // The seed can repeat across kinds; the item must still be
-      // in this slot's own category, or the hijack is dropped.
-      if (item != ModItem.None && ItemDefs.Get(item).BaseType != (int)slot.itemType)
-        item = ModItem.None;
-      ctxItem = item;
-      ctxSeed = slot.validationSeed;
-      // Only the effect's own icon, so a plain carry slot is untouched.
-      ctxSprite = item == ModItem.None ? null : Looks.Icon(item);
-      // Set last, so a throw above leaves ctxHk null and the other two patches do nothing.
-      ctxHk = hotkey;
+        toast = text;
+        // Unscaled time, so a paused or slowed game does not stretch the 3 s display.
+        toastUntil = Time.unscaledTime + 3f;
     }
-    catch (Exception e) { ctxHk = null; ctxSprite = null; Safe.FailSoft("Hud.Post_SetInventoryHotkeyData", e); }
-  }
 
-  // Runs when the game fills the hotkey's icon, still in the pass it draws in.
-  private static void Pre_SetIcon(HotkeyUi __instance, ref Sprite icon)
-  {
-    // Only the hotkey recorded in this pass is changed, and a null incoming icon stays null, so an
-    // empty slot stays empty.
-    if (ctxSprite == null || icon == null || __instance != ctxHk) return;
-    if (Rt.Dead) return;
-    try { icon = ctxSprite; }
-    catch (Exception e) { Safe.FailSoft("Hud.Post_SetInventoryHotkeyData", e); }
-  }
-
-  // The effect's looks for the hotkey the hijack just filled, which only here
-  // are known: the icon in its colour, and the label.
-  private static void Post_SetInventoryHotkeyData(
-    HotkeyUi hotkey,
-    PlayerInventory inventory)
-  {
-    // Copied and cleared at once, so a later call for another hotkey cannot reuse this pass's
-    // values.
-    HotkeyUi ctx = ctxHk;
-    if (ctx == null || ctx != hotkey) return;
-    ModItem item = ctxItem;
-    Sprite spr = ctxSprite;
-    ctxHk = null; ctxSprite = null;
-    if (Rt.Dead || Safe.Off("Hud.Post_SetInventoryHotkeyData")) return;
-    try
+    // Post on HotkeyUi.SetInventoryHotkeyData: the game redraws the icon here, so the item's look is
+    // applied after it.
+    private static void Post_SetInventoryHotkeyData(HotkeyUi hotkey, PlayerInventory inventory,
+                                                    int inventorySlotIndex)
     {
-      // A Cell is made on first sight of a hotkey and kept for every later pass.
-      if (!cells.TryGetValue(ctx, out Cell cell)) cells[ctx] = cell = new Cell();
-      if (cell.Icon == null)
-      {
-        cell.Icon = Game.HotkeyIcon(ctx);
-        if (cell.Icon == null) return; // the game's layout moved; nothing to recolour
-      }
-      Image img = cell.Icon;
-      ItemDef def = ItemDefs.Get(item);
-      if (item != ModItem.None)
-        barDirty = true;
-      // The effect's own icon needs no tint; the tint is the fallback for an
-      // item without one.
-      bool clean = item == ModItem.None || spr != null;
-      // Tint is unpacked as 0xRRGGBB; e.g. 0x73D940 gives r 115/255 ≈ 0.45, g 217/255 ≈ 0.85, b
-      // 64/255 ≈ 0.25.
-      float r = clean ? 1f : ((def.Tint >> 16) & 255) / 255f;
-      float g = clean ? 1f : ((def.Tint >> 8) & 255) / 255f;
-      float b = clean ? 1f : (def.Tint & 255) / 255f;
-      // Only RGB is compared and written; alpha stays as the game set it.
-      Color c = img.color;
-      if (c.r != r || c.g != g || c.b != b)
-      {
-        c.r = r; c.g = g; c.b = b;
-        img.color = c;
-      }
-      // Either a plain slot or an item with its own icon: white icon, no label, but a mod item
-      // still gets its toast.
-      if (clean)
-      {
-        // Put back what this pass painted over.
-        if (cell.LabelOn)
-        {
-          cell.LabelOn = false;
-          if (cell.Label != null) cell.Label.gameObject.SetActive(false);
-        }
-        if (item != ModItem.None && inventory == GameManager.LocalPlayerInventory
-            && toasted.Add(ctxSeed))
-          Toast(def.Toast);
-        return;
-      }
-      // Find reuses a label already under the slot, so a fresh Cell never adds a second one.
-      if (cell.Label == null)
-      {
-        // Find our label per hotkey, or build one in the game's own style,
-        // kept apart from it so the reset never deactivates the game's number.
-        Transform slotT = img.transform.parent;
-        cell.Label = slotT.Find(LabelName) ?? NewLabel(slotT);
-        cell.Text = cell.Label.GetComponent<TextMeshProUGUI>();
-        cell.LabelOn = false;
-      }
-      if (!cell.LabelOn)
-      {
-        cell.LabelOn = true;
-        cell.Label.gameObject.SetActive(true);
-      }
-      // The text is written only when it differs from the item's label.
-      if (cell.Text != null && cell.Text.text != def.Label)
-        cell.Text.text = def.Label;
-      // Only the local player sees a toast for their own item.
-      if (inventory == GameManager.LocalPlayerInventory && toasted.Add(ctxSeed))
-        Toast(def.Toast);
-    }
-    catch (Exception e) { if (Safe.FailSoft("Hud.Post_SetInventoryHotkeyData", e)) Abort(); }
-  }
-
-  // Put back every hotkey icon and label this class has touched.
-  public static void Abort()
-  {
-    // Clearing ctx here makes any pass already under way do nothing.
-    ctxHk = null; ctxSprite = null;
-    // barDirty is set only once a mod item was seen; every cached cell, plain ones too, is then
-    // reset to white with its label hidden.
-    if (barDirty)
-    {
-      barDirty = false;
-      foreach (KeyValuePair<HotkeyUi, Cell> kv in cells)
-      {
-        // Each cell has its own try, so one destroyed hotkey does not stop the rest from being
-        // reset.
+        if (Rt.Dead || Safe.Off("Hud.Post_SetInventoryHotkeyData")) return;
         try
         {
-          Cell c = kv.Value;
-          if (c.Icon != null)
-          {
-            Color col = c.Icon.color; col.r = col.g = col.b = 1f; c.Icon.color = col;
-          }
-          if (c.Label != null) c.Label.gameObject.SetActive(false);
-          c.LabelOn = false;
+            if (hotkey == null || inventory == null || inventorySlotIndex < 0 || inventorySlotIndex >= inventory.slots.Count) return;
+            var slot = Game.EffectiveSlot(inventory, inventorySlotIndex);
+            // Show the item, or clear it when the game has already switched the slot to what it really holds.
+            var item = Marker.Decode(slot.validationSeed, Rt.GateOn);
+            // A marker whose item's base type differs from the slot's real type is stale, so the
+            // slot shows as plain.
+            if (item != ModItem.None && ItemDefs.Get(item).BaseType != (int)slot.itemType) item = ModItem.None;
+
+            var icon = Game.HotkeyIcon(hotkey);
+            if (icon == null) return;
+
+            var color = icon.color;
+            var def = ItemDefs.Get(item);
+            var look = item == ModItem.None ? null : Looks.Icon(item);
+            if (look != null)
+            {
+                icon.sprite = look;
+                // Only the colour is reset to white so the custom sprite shows unmodulated; alpha
+                // is kept.
+                color.r = color.g = color.b = 1f;
+                icon.color = color;
+            }
+            else
+            {
+                // Tint is packed as 0xRRGGBB; for example 0x33CC66 gives r = 0x33 / 255 = 0.2.
+                color.r = item == ModItem.None ? 1f : (def.Tint >> 16 & 255) / 255f;
+                color.g = item == ModItem.None ? 1f : (def.Tint >> 8 & 255) / 255f;
+                color.b = item == ModItem.None ? 1f : (def.Tint & 255) / 255f;
+                icon.color = color;
+            }
+
+            var parent = icon.transform.parent;
+            var lbl = parent.Find(LabelName);
+            if (item == ModItem.None || look != null)
+            {
+                if (lbl != null) lbl.gameObject.SetActive(false);
+                // Toasts are keyed by validation seed, so each item announces itself once, and
+                // only for the local player's own inventory.
+                if (item != ModItem.None && inventory == GameManager.LocalPlayerInventory && toasted.Add(slot.validationSeed))
+                    Toast(def.Toast);
+                return;
+            }
+            if (lbl == null) lbl = NewLabel(parent);
+            lbl.gameObject.SetActive(true);
+            lbl.GetComponent<TextMeshProUGUI>().text = def.Label;
+            if (inventory == GameManager.LocalPlayerInventory && toasted.Add(slot.validationSeed))
+                Toast(def.Toast);
         }
-        catch (Exception) { }
-      }
+        catch (System.Exception e) { Safe.FailSoft("Hud.Post_SetInventoryHotkeyData", e); }
     }
-    if (renamed.Count > 0)
-    {
-      // Iterates a copy, because SetName removes entries, and changing a HashSet during foreach
-      // throws.
-      try { foreach (HotkeyUi hk in new List<HotkeyUi>(renamed)) SetName(hk, null); }
-      catch (Exception) { }
-    }
-  }
 
-  // The selected hotkey shows the item's own name when its slot holds one;
-  // every other renamed hotkey gets the game's name back.
-  private static void Post_SelectInternal(Hotkeys __instance)
-  {
-    if (Rt.Dead || Safe.Off("Hud.Post_SelectInternal")) return;
-    try
+    // The selected row gets the item's name, every other row loses its own overlay.
+    private static void Post_SelectInternal(Hotkeys __instance)
     {
-      HotkeyUi[] uis = Game.HotkeyUis(__instance);
-      int sel = Game.HotkeySelected(__instance);
-      HotkeyMode mode = Game.HotkeyModeOf(__instance);
-      if (uis == null || sel < 0 || sel >= uis.Length) return;
-      HotkeyUi selUi = uis[sel];
-      // When spectating, the target player's inventory is read, or none without a target;
-      // otherwise the local player's.
-      PlayerInventory inv = mode == HotkeyMode.Spectating
-        ? (GameManager.LocalPlayerAsSpectator != null
-            && GameManager.LocalPlayerAsSpectator.TargetPlayer != null
-              ? GameManager.LocalPlayerAsSpectator.TargetPlayer.Inventory : null)
-        : GameManager.LocalPlayerInventory;
-      ModItem item = ModItem.None;
-      // Hotkey 0 is not an inventory slot: hotkey n maps to slot n - 1, e.g. selecting hotkey 3
-      // reads slot 2.
-      if (Rt.GateOn && sel > 0 && inv != null)
-        if (mode == HotkeyMode.SlotSelection || mode == HotkeyMode.Spectating)
-          if (sel - 1 < inv.slots.Count)
-          {
-            InventorySlot slot = Game.EffectiveSlot(inv, sel - 1);
-            item = Marker.Decode(slot.validationSeed, true);
-            // Only in the category the slot really holds (see Pre_SetInventoryHotkeyData).
-            if (item != ModItem.None && ItemDefs.Get(item).BaseType != (int)slot.itemType)
-              item = ModItem.None;
-          }
-      // Every other renamed hotkey is restored first; a copy is iterated because SetName changes
-      // the set.
-      foreach (HotkeyUi hk in new List<HotkeyUi>(renamed))
-        if (hk != selUi) SetName(hk, null);
-      // A null name restores the game's own name on the selected hotkey too.
-      SetName(selUi, item == ModItem.None ? null : ItemDefs.Get(item).Name);
+        if (Rt.Dead || Safe.Off("Hud.Post_SelectInternal")) return;
+        try
+        {
+            HotkeyUi[] uis = Game.HotkeyUis(__instance);
+            int sel = Game.HotkeySelected(__instance);
+            HotkeyMode mode = Game.HotkeyModeOf(__instance);
+            if (uis == null || sel < 0 || sel >= uis.Length) return;
+            HotkeyUi chosen = uis[sel];
+            PlayerInventory where = mode == HotkeyMode.Spectator
+                ? (GameManager.LocalPlayerAsSpectator != null && GameManager.LocalPlayerAsSpectator.TargetPlayer != null
+                      ? GameManager.LocalPlayerAsSpectator.TargetPlayer.Inventory : null)
+                : GameManager.LocalPlayerInventory;
+            ModItem item = ModItem.None;
+            // Hotkey row 0 has no inventory slot, so row sel maps to slot sel - 1.
+            if (Rt.GateOn && sel > 0 && where != null && (mode == HotkeyMode.Normal || mode == HotkeyMode.Spectator)
+                && sel - 1 < where.slots.Count)
+            {
+                var held = Game.EffectiveSlot(where, sel - 1);
+                item = Marker.Decode(held.validationSeed, true);
+                if (item != ModItem.None && ItemDefs.Get(item).BaseType != (int)held.itemType) item = ModItem.None;
+            }
+            // Iterates a copy because SetName removes entries from renamed.
+            foreach (var hk in new List<HotkeyUi>(renamed))
+                if (hk != chosen) SetName(hk, null);
+            SetName(chosen, item == ModItem.None ? null : ItemDefs.Get(item).Name);
+        }
+        catch (System.Exception e) { if (Safe.FailSoft("Hud.Post_SelectInternal", e)) try { foreach (var hk in new List<HotkeyUi>(renamed)) SetName(hk, null); } catch (System.Exception) { } }
     }
-    catch (Exception e) { if (Safe.FailSoft("Hud.Post_SelectInternal", e)) Abort(); }
-  }
 
-  // Hide or show the game's own name for a hotkey. null shows it again and
-  // forgets the hotkey; a hotkey whose name is gone is forgotten too.
-  private static void SetName(HotkeyUi hk, string text)
-  {
-    Behaviour t = hk == null ? null : Game.HotkeyName(hk);
-    // Without a name component the hotkey is simply forgotten, even when hk is null.
-    if (t == null) { renamed.Remove(hk); return; }
-    if (text == null)
+    // Put `text` on a hotkey's name via its own TMP, hiding the game's name element meanwhile and
+    // enabling it again when the name is cleared.
+    private static readonly HashSet<HotkeyUi> renamed = new HashSet<HotkeyUi>();
+
+    private static void SetName(HotkeyUi hk, string text)
     {
-      // Re-enabled only if this class had disabled it, so a name the game hid itself stays hidden.
-      if (renamed.Remove(hk))
-        t.enabled = true;
-      return;
+        Behaviour element = hk == null ? null : Game.HotkeyName(hk);
+        // A destroyed hotkey or missing name element is dropped from the set so nothing later
+        // tries to re-enable it.
+        if (element == null) { renamed.Remove(hk); return; }
+        if (text == null)
+        {
+            // Re-enables only an element this class disabled, so one the game hid itself stays
+            // hidden.
+            if (renamed.Remove(hk)) element.enabled = true;
+            return;
+        }
+        element.enabled = false;
+        var tmp = element.GetComponent<TMP_Text>();
+        if (tmp != null) tmp.text = text;
+        renamed.Add(hk);
     }
-    t.enabled = false;
-    TMP_Text txt = t.GetComponent<TMP_Text>();
-    if (txt != null) txt.text = text;
-    // Recorded so a later null call or Abort restores it.
-    renamed.Add(hk);
-  }
 
-  private static Transform NewLabel(Transform parent)
-  {
-    GameObject go = new(LabelName, typeof(RectTransform));
-    RectTransform rt = (RectTransform)go.transform;
-    rt.SetParent(parent, false);
-    // Spans the slot's full width and its bottom 35%; zero offsets make it fill exactly those
-    // anchors.
-    rt.anchorMin = new Vector2(0f, 0f);
-    rt.anchorMax = new Vector2(1f, 0.35f);
-    rt.offsetMin = rt.offsetMax = Vector2.zero;
-    TextMeshProUGUI t = go.AddComponent<TextMeshProUGUI>();
-    t.fontSize = 14f;
-    t.alignment = TextAlignmentOptions.Center;
-    // Clicks pass through the label to the hotkey under it.
-    t.raycastTarget = false;
-    t.textWrappingMode = TextWrappingModes.NoWrap;
-    t.color = Color.white;
-    t.fontStyle = FontStyles.Bold;
-    return rt;
-  }
-
-  [MethodImpl(MethodImplOptions.NoInlining)]
-  public static void OnGui()
-  {
-    if (Rt.Dead && !Rt.GateOn || Safe.Off("Hud.OnGui")) return;
-    Event e = Event.current;
-    // Checked before the Repaint filter, since a key press arrives in its own event pass, never in
-    // a repaint.
-    if (e != null && e.type == EventType.KeyDown && e.keyCode == KeyCode.F7)
-      Safe.Run("Give.DebugGive", Give.DebugGive);
-    if (e == null || e.type != EventType.Repaint) return;
-    if (style == null)
-      style = new GUIStyle(GUI.skin.label)
-      {
-        fontSize = 16,
-        fontStyle = FontStyle.Bold,
-        normal = { textColor = Color.white }
-      };
-    // Lines stack down from y 8 in steps of 24; e.g. a toast and one effect line sit at 8 and 32,
-    // and the status line at 56.
-    float y = 8f;
-    if (Rt.GateOn)
-      Insight.OnGui();
-    if (UnityEngine.Time.unscaledTime < toastUntil)
-      Line(ref y, toast);
-    if (Rt.GateOn)
+    // One overlay label per slot, sized as the bottom third and raycast off so it cannot eat clicks aimed at
+    // the icon.
+    private static Transform NewLabel(Transform parent)
     {
-      uint me = Game.LocalNetId();
-      if (Effects.IsActive(me, ModItem.Headphones))
-        Line(ref y, "Rowan's Headset: shield up");
-      Fx curry = Effects.Find(me, ModItem.Curry);
-      if (curry != null)
-      {
-        // Time left is T0 plus Duration minus network time; e.g. 100 + 20 - 112.34 shows 7.7 s,
-        // and nothing once it reaches 0.
-        float rest = (float)(curry.T0 + curry.Duration - NetworkTime.time);
-        if (rest > 0f) Line(ref y, "Tobin's Fish Egg Curry: " + rest.ToString("0.0") + " s");
-      }
-      Fx brian = Effects.Find(me, ModItem.BrianJr);
-      if (brian != null)
-      {
-        float rest = (float)(brian.T0 + brian.Duration - NetworkTime.time);
-        if (rest > 0f) Line(ref y, "Mortimer Jr.: " + rest.ToString("0.0") + " s");
-      }
-      Fx ins = Effects.Find(me, ModItem.Insight);
-      if (ins != null)
-      {
-        float rest = (float)(ins.T0 + ins.Duration - NetworkTime.time);
-        // The "0" format shows whole seconds only.
-        if (rest > 0f) Line(ref y, "Insight: aim to see your shot, " + rest.ToString("0") + " s");
-      }
-      if (TheWorld.Running)
-        Line(ref y, "The World: " + TheWorld.Left().ToString("0.0") + " s");
+        var go = new GameObject(LabelName, typeof(RectTransform));
+        var rt = (RectTransform)go.transform;
+        rt.SetParent(parent, false);
+        rt.anchorMin = new Vector2(0f, 0f);
+        // Anchored to the bottom 35% of the slot.
+        rt.anchorMax = new Vector2(1f, 0.35f);
+        rt.offsetMin = rt.offsetMax = Vector2.zero;
+        var tmp = go.AddComponent<TextMeshProUGUI>();
+        tmp.fontSize = 14f;
+        tmp.alignment = TextAlignmentOptions.Center;
+        tmp.raycastTarget = false;
+        tmp.textWrappingMode = TextWrappingModes.NoWrap;
+        tmp.color = Color.white;
+        tmp.fontStyle = FontStyles.Bold;
+        return rt;
     }
-    // The status line always goes below whatever lines were drawn.
-    Status(y);
-  }
 
-  // One small line: the mod on, or off with the reason.
-  private static void Status(float y)
-  {
-    string word = null;
-    if (Rt.GateOn)
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public static void OnGui()
     {
-      word = "SBGItems on";
+        if ((Rt.Dead && !Rt.GateOn) || Safe.Off("Hud.OnGui")) return;
+        // F7 Give command: OnGUI runs on the local machine, so this is F7 on your own keyboard.
+        var k = Event.current;
+        if (k != null && k.type == EventType.KeyDown && (int)k.keyCode == 288)
+            Safe.Run("Give.DebugGive", Give.DebugGive);
+        Event e = k;
+        // Keys are read on any event, but drawing only happens on Repaint.
+        if (e == null || e.type != EventType.Repaint) return;
+        // Built lazily because GUI.skin is only usable inside OnGUI.
+        if (style == null)
+            style = new GUIStyle(GUI.skin.label)
+            {
+                fontSize = 16, fontStyle = FontStyle.Bold, normal = { textColor = Color.white }
+            };
+        float y = 8f;
+        // Prediction HUD first, so a pending line sits under the "aim to see" banner instead of on
+        // top of it. Gated the same way as every other active effect line below.
+        if (Rt.GateOn) Insight.OnGui();
+        if (Time.unscaledTime < toastUntil) Line(ref y, toast);
+        if (Rt.GateOn)
+        {
+            // Each active effect on its own line.
+            uint lp = Game.LocalNetId();
+            if (Effects.IsActive(lp, ModItem.Headphones)) Line(ref y, "Robin's Headset: shield up");
+            Fx cf = Effects.Find(lp, ModItem.Curry);
+            if (cf != null)
+            {
+                // Remaining time goes negative once the effect expires, and the line then
+                // disappears.
+                float left = (float)(cf.T0 + cf.Duration - NetworkTime.time);
+                if (left > 0f) Line(ref y, "Morgan's Fish Egg Curry: " + left.ToString("0.0") + " s");
+            }
+            Fx bj = Effects.Find(lp, ModItem.BrianJr);
+            if (bj != null)
+            {
+                float left = (float)(bj.T0 + bj.Duration - NetworkTime.time);
+                if (left > 0f) Line(ref y, "Brian Jr.: " + left.ToString("0.0") + " s");
+            }
+            Fx ins = Effects.Find(lp, ModItem.Insight);
+            if (ins != null)
+            {
+                float left = (float)(ins.T0 + ins.Duration - NetworkTime.time);
+                if (left > 0f) Line(ref y, "Insight: aim to see your shot, " + left.ToString("0") + " s");
+            }
+            if (TheWorld.Running) Line(ref y, "The World: " + TheWorld.Left().ToString("0.0") + " s");
+        }
+        Status(y);
     }
-    else if (NetworkServer.active)
-    {
-      // Only once a player has joined, and not for a missing EOS or a
-      // switch-off.
-      if (NetworkServer.connections.Count > 1
-          && Rt.Reason != GateReason.NotEos && Rt.Reason != GateReason.Disabled)
-        word = "SBGItems off (" + (Rt.ReasonDetail.Length > 0
-          ? Rt.ReasonDetail : GateLogic.Text(Rt.Reason)) + ")";
-    }
-    else if (NetworkClient.active
-             && UnityEngine.Time.unscaledTime - Rt.ClientSince > 6f)
-    {
-      word = "SBGItems off (" + GateLogic.Text(Rt.ClientReason) + ")";
-    }
-    if (word == null) return;
-    // Derived from style, which OnGui has already built earlier in the same call.
-    if (small == null)
-      small = new GUIStyle(style)
-      {
-        fontSize = 12,
-        fontStyle = FontStyle.Normal,
-        normal = { textColor = new Color(1f, 1f, 1f, 0.6f) }
-      };
-    GUI.Label(new Rect(0, y, Screen.width, 20), word, small);
-  }
 
-  private static void Line(ref float y, string text)
-  {
-    GUI.Label(new Rect(0, y, Screen.width, 26), text, style);
-    // Each line steps 24 pixels though its rect is 26 tall.
-    y += 24f;
-  }
-
-  // Unlit shaders to try, in order.
-  private static readonly string[] Shaders =
-  {
-    "Universal Render Pipeline/Unlit", "Sprites/Default", "Unlit/Color"
-  };
-
-  // One unlit material per colour, made once.
-  public static Material Mat(Color c)
-  {
-    // Channels truncated to 0–255 and packed; e.g. (0.45, 0.85, 0.25) gives 114, 216, 63. Colours
-    // differing only in alpha or below 1/255 share one material, with the first one's colour.
-    uint key = ((uint)(c.r * 255f) << 16) | ((uint)(c.g * 255f) << 8)
-      | (uint)(c.b * 255f);
-    if (mats.TryGetValue(key, out Material m)) return m;
-    if (!shaderSearched)
+    // A persistent line once the mod is not running, because a console warning alone does not tell a
+    // player at a glance they are off. Stays quiet on a disabled side, where off is the point.
+    private static void Status(float y)
     {
-      shaderSearched = true;
-      foreach (string name in Shaders)
-        if ((shader = UnityEngine.Shader.Find(name)) != null) break;
+        string text = null;
+        if (Rt.GateOn) text = "SBGItems on";
+        else if (NetworkServer.active)
+        {
+            // Only when a client actually joined.
+            if (NetworkServer.connections.Count > 1 && Rt.Reason != GateReason.NotEos
+                && Rt.Reason != GateReason.Disabled)
+                text = "SBGItems off (" + (Rt.ReasonDetail.Length > 0 ? Rt.ReasonDetail : GateLogic.Text(Rt.Reason)) + ")";
+        }
+        else if (NetworkClient.active && Time.unscaledTime - Rt.ClientSince > 6f)
+            text = "SBGItems off (" + GateLogic.Text(Rt.ClientReason) + ")";
+        if (text == null) return;
+        // Derived from style, which OnGui has always created before calling Status.
+        if (small == null)
+            small = new GUIStyle(style) { fontSize = 12, fontStyle = FontStyle.Normal, normal = { textColor = new Color(1f, 1f, 1f, 0.6f) } };
+        GUI.Label(new Rect(0f, y, Screen.width, 20f), text, small);
     }
-    // A null result is cached too, so without a shader every colour returns null.
-    m = shader == null ? null : new Material(shader) { color = c };
-    return mats[key] = m;
-  }
+
+    private static void Line(ref float y, string text)
+    {
+        GUI.Label(new Rect(0f, y, Screen.width, 26f), text, style);
+        // Lines step 24 px while each rect is 26 px high, so neighbouring rects overlap by 2 px.
+        y += 24f;
+    }
+
+    /// <summary>One material per tint, shared by the reticle and the prediction dot.</summary>
+    public static Material Mat(Color c)
+    {
+        // Packs the colour into 0xRRGGBB with alpha ignored, so tints differing only in alpha
+        // share one material. Each cast truncates: (1, 0.5, 0) gives 255, 127, 0, which is key
+        // 0xFF7F00.
+        uint key = (uint)(c.r * 255) << 16 | (uint)(c.g * 255) << 8 | (uint)(c.b * 255);
+        if (mats.TryGetValue(key, out var m)) return m;
+        // The shader search runs once per session; if it fails, every new tint gets a null
+        // material.
+        if (!shaderSearched)
+        {
+            shaderSearched = true;
+            foreach (var name in new[] { "Universal Render Pipeline/Unlit", "Sprites/Default", "Unlit/Color" })
+                if ((shader = Shader.Find(name)) != null) break;
+        }
+        // With no shader found, null is cached under the key too, so later calls for that tint
+        // return null without searching again.
+        m = shader == null ? null : new Material(shader) { color = c };
+        mats[key] = m;
+        return m;
+    }
 }

@@ -64,7 +64,7 @@ namespace SBGItems
         /// and for a short time after it ends.
         /// </summary>
         [HarmonyPrefix]
-        [HarmonyPatch(typeof(PlayerGolfer), nameof(PlayerGolfer.ChargeOwner))]
+        [HarmonyPatch(typeof(PlayerGolfer), nameof(PlayerGolfer.UpdateSwingNormalizedPower))]
         private static void Pre_ChargeOwner(PlayerGolfer __instance)
         {
             // Cleared first, so an early return or failure leaves the charge at normal speed.
@@ -88,7 +88,7 @@ namespace SBGItems
         /// Drops the slow charge once ChargeOwner is done, however it ends.
         /// </summary>
         [HarmonyFinalizer]
-        [HarmonyPatch(typeof(PlayerGolfer), nameof(PlayerGolfer.ChargeOwner))]
+        [HarmonyPatch(typeof(PlayerGolfer), nameof(PlayerGolfer.UpdateSwingNormalizedPower))]
         private static void Fin_ChargeOwner() => slow = false;
 
         /// <summary>

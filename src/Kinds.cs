@@ -59,3 +59,6 @@ public struct ItemsMsg : Mirror.NetworkMessage
 {
     public byte[] data;
 }
+
+/// <summary>An item's claim on a player's swing: true takes the hit, and power may be changed by ref.</summary>
+internal delegate bool SwingCallback(Hittable target, PlayerGolfer hitter, in SwingHit hit, ref float power);

@@ -611,7 +611,7 @@ namespace SBGItems
             EquipmentSwitcher swap = p.RightHandEquipmentSwitcher;
             GameObject held = swap == null || swap.CurrentEquipment == null ? null : swap.CurrentEquipment.gameObject;
             // A carried object stays visible: it reads as held, not worn.
-            if (held != null && Looks.Held(p) != Slot.None) held = null;
+            if (held != null && Looks.Held(p) != ModItem.None) held = null;
             // Nothing changes while the same object is already hidden.
             if (held == pose.HiddenEq) return;
             ShowHeld(pose);

@@ -11,6 +11,9 @@ namespace UnityEngine
         public static float Sin(float v) => MathF.Sin(v);
         public static float Cos(float v) => MathF.Cos(v);
         public static float Atan(float v) => MathF.Atan(v);
+        public static float Tan(float v) => MathF.Tan(v);
+        public static float Atan2(float y, float x) => MathF.Atan2(y, x);
+        public static float Sign(float v) => v >= 0f ? 1f : -1f;
         public static float Exp(float v) => MathF.Exp(v);
         public static float Sqrt(float v) => MathF.Sqrt(v);
         public static float Max(float a, float b) => a > b ? a : b;
@@ -110,6 +113,7 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Vector3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
         public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
+        public string ToString(string format) => "(" + x.ToString(format) + ", " + y.ToString(format) + ", " + z.ToString(format) + ")";
     }
 
     public partial struct Vector4
@@ -242,6 +246,7 @@ namespace UnityEngine
         public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
         public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
         public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
+        public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
     }
 
     public partial struct Matrix4x4

@@ -116,6 +116,7 @@ namespace UnityEngine
         public bool TryGetComponent<T>(out T c) { c = GetComponent<T>(); return c != null; }
         public T[] GetComponents<T>() => comps.Where(c => c).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool inactive = false) => GetComponentsInChildren<T>(inactive).FirstOrDefault();
+        public void GetComponentsInChildren<T>(bool inactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(inactive)); }
         public T[] GetComponentsInChildren<T>(bool inactive = false)
         {
             var r = new List<T>();
@@ -135,6 +136,7 @@ namespace UnityEngine
             return r.ToArray();
         }
         public bool CompareTag(string t) => tag == t;
+        public static GameObject Find(string name) => all.FirstOrDefault(g => g && g.activeInHierarchy && g.name == name);
 
         internal GameObject Clone(Transform parent)
         {
@@ -186,6 +188,7 @@ namespace UnityEngine
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool inactive = false) => gameObject.GetComponentInChildren<T>(inactive);
         public T[] GetComponentsInChildren<T>(bool inactive = false) => gameObject.GetComponentsInChildren<T>(inactive);
+        public void GetComponentsInChildren<T>(bool inactive, List<T> result) => gameObject.GetComponentsInChildren(inactive, result);
         public T GetComponentInParent<T>(bool inactive = false) => gameObject.GetComponentInParent<T>(inactive);
         public T[] GetComponentsInParent<T>(bool inactive = false) => gameObject.GetComponentsInParent<T>(inactive);
         public bool CompareTag(string t) => gameObject.tag == t;
@@ -226,9 +229,40 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
         public static void print(object m) => Debug.Log(m);
+
+        internal readonly List<System.Collections.IEnumerator> routines = new();
+        /// Runs the routine up to its first yield now; the frame loop resumes it each frame after that.
+        public Coroutine StartCoroutine(System.Collections.IEnumerator routine)
+        {
+            if (Step(routine)) routines.Add(routine);
+            return new Coroutine();
+        }
+        public void StopAllCoroutines() => routines.Clear();
+        internal static bool Step(System.Collections.IEnumerator r)
+        {
+            if (r.Current is WaitForSeconds w && Time.time < w.until) return true;
+            return r.MoveNext();
+        }
     }
 
-    public partial class RectTransform : Transform { }
+    public sealed class Coroutine { }
+    public class YieldInstruction { }
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float until;
+        public WaitForSeconds(float seconds) { until = Time.time + seconds; }
+    }
+
+    public partial class RectTransform : Transform
+    {
+        public Vector2 anchorMin { get; set; }
+        public Vector2 anchorMax { get; set; }
+        public Vector2 offsetMin { get; set; }
+        public Vector2 offsetMax { get; set; }
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 sizeDelta { get; set; }
+        public Vector2 anchoredPosition { get; set; }
+    }
 
     public partial class Transform : Component, System.Collections.IEnumerable
     {
@@ -358,7 +392,9 @@ namespace UnityEngine
             Time.unscaledTime += dt; Time.realtimeSinceStartup += dt; Time.time += Time.deltaTime; Time.frameCount++;
             behaviours.RemoveAll(b => b.dead);
             foreach (var b in behaviours.ToList()) if (b.isActiveAndEnabled && !b.started) { b.started = true; b.Call("Start"); }
-            Run("Update"); Run("LateUpdate");
+            Run("Update");
+            foreach (var b in behaviours.ToList()) if (b.isActiveAndEnabled) b.routines.RemoveAll(r => !MonoBehaviour.Step(r));
+            Run("LateUpdate");
             foreach (var k in Input.down) Gui(new Event { type = EventType.KeyDown, keyCode = k });
             Gui(new Event { type = EventType.Layout });
             Gui(new Event { type = EventType.Repaint });
