@@ -229,7 +229,7 @@ internal static class Gate
         Drop.Prune();
 
         var reason = GateLogic.Decide(Cfg.Enabled.Value, Rt.Dead, gameVersionOk,
-            IsEos(local), BNetworkManager.LobbyMode == LobbyMode.Eos, versions, Rt.Tag);
+            IsEos(local), BNetworkManager.LobbyMode == LobbyMode.Public, versions, Rt.Tag);
         // The detail is only worth the walk when it is what the caller has to read.
         var why = "";
         if (reason == GateReason.MemberMissing || reason == GateReason.MemberVersion)

@@ -1,0 +1,72 @@
+// The example host: does BepInEx's part (the plug-in on a GameObject with its logger, config file
+// and location) and the game's part (a private EOS lobby match with the local player as host), then
+// runs frames from commands typed on standard input.
+using System;
+using System.IO;
+using System.Linq;
+using BepInEx;
+using UnityEngine;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        string dir = "host-config";
+        for (int i = 0; i + 1 < args.Length; i++)
+        {
+            if (args[i] == "--config") dir = args[i + 1];
+            if (args[i] == "--game-version") GameVersionLabel.Version = args[i + 1];
+        }
+        BaseUnityPlugin.Load(dir, typeof(SBGItems.Plugin).Assembly.Location);
+        new GameObject("BepInEx_Manager").AddComponent<SBGItems.Plugin>();
+        var me = Match.Host();
+        Engine.Frame();
+        Console.WriteLine("host: match started, local player " + me.netId + "; type help");
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            var w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0) continue;
+            switch (w[0])
+            {
+                case "frames": Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
+                case "key": Engine.Press(Enum.Parse<KeyCode>(w[1], true)); Frames(1); break;
+                case "box": Console.WriteLine("host: item box " + (Match.Box.ServerGiveItem(me) ? "gave an item" : "gave nothing")); Frames(1); Slots(me); break;
+                case "slot": me.Inventory.EquippedItemIndex = int.Parse(w[1]); Frames(1); break;
+                case "use": me.Inventory.TryUseItem(false, true); Frames(1); Slots(me); break;
+                case "aim": me.Inventory.IsAimingItem = !me.Inventory.IsAimingItem; me.AsGolfer.IsAimingSwing = me.Inventory.IsAimingItem; break;
+                case "drop": me.Inventory.CmdDropItemAt(me.Inventory.EquippedItemIndex); Frames(1); Slots(me); break;
+                case "swing": me.AsGolfer.StartSwingCharge(); Frames(w.Length > 1 ? int.Parse(w[1]) : 45); me.AsGolfer.ReleaseSwing(); Frames(1); break;
+                case "pause": Match.OpenPause(); Frames(1); Odds(); break;
+                case "join": var p = Match.Join(w.Length > 1 ? w[1] : null); Console.WriteLine("host: " + p.PlayerId.PlayerNameNoRichText + " joined"); Frames(2); break;
+                case "slots": Slots(me); break;
+                case "quit": return 0;
+                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, swing [frames], pause, join [tag], slots, quit"); break;
+            }
+        }
+        return 0;
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+        {
+            GUI.Drawn.Clear();
+            Match.Refresh();
+            Engine.Frame();
+            if (i == n - 1 && GUI.Drawn.Count > 0) Console.WriteLine("hud: " + string.Join(" | ", GUI.Drawn));
+        }
+        foreach (var h in Hittable.Hits) Console.WriteLine("game: " + h);
+        Hittable.Hits.Clear();
+        foreach (var m in InfoFeed.Messages) Console.WriteLine("feed: " + m);
+        InfoFeed.Messages.Clear();
+    }
+
+    static void Slots(PlayerInfo p)
+        => Console.WriteLine("host: slots " + string.Join(", ", p.Inventory.slots.Select((s, i) => i + "=" + s.itemType + "x" + s.remainingUses)));
+
+    static void Odds()
+    {
+        foreach (var kv in Match.Pause.itemProbabilityTooltip.Tips) Console.WriteLine("odds: " + kv.Key.gameObject.name + ": " + kv.Value.Replace("\n", " / "));
+    }
+}
