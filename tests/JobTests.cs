@@ -1,0 +1,85 @@
+using System.IO;
+using System.Linq;
+using BepInEx.Configuration;
+using SBGItems;
+using UnityEngine;
+using Xunit;
+
+public class JobTests
+{
+    [Fact]
+    public void ConfigIsWrittenReadBackAndClamped()
+    {
+        var path = Path.Combine(World.Dir, "clamp.cfg");
+        Directory.CreateDirectory(World.Dir);
+        File.WriteAllText(path, "[General]\nModItemChance = 7\n");
+        var f = new ConfigFile(path, true);
+        var was = (Cfg.ModItemChance, Cfg.Enabled);
+        try
+        {
+            Cfg.Bind(f);
+            Assert.Equal(1f, Cfg.ModItemChance.Value);
+            var text = File.ReadAllText(path);
+            Assert.Contains("ModItemChance = 1", text);
+            Assert.Contains("# Default value: 0.25", text);
+        }
+        finally { (Cfg.ModItemChance, Cfg.Enabled) = was; }
+    }
+
+    [Fact]
+    public void DisabledKeepsItemsOff()
+    {
+        World.Reset();
+        Cfg.Enabled.Value = false;
+        World.Frames(40);
+        Assert.False(Rt.GateOn);
+        Assert.Equal(GateReason.Disabled, Rt.Reason);
+        Cfg.Enabled.Value = true;
+        World.Frames(40);
+        Assert.True(Rt.GateOn);
+    }
+
+    [Fact]
+    public void BoxGivesModItemThatDropAndPickupKeep()
+    {
+        World.Reset();
+        Cfg.ModItemChance.Value = 1f;
+        World.Frames(40);
+        try
+        {
+            Assert.True(Match.Box.ServerGiveItem(World.Me));
+            var slot = World.Me.Inventory.slots[0];
+            var item = Marker.Decode(slot.validationSeed);
+            Assert.NotEqual(ModItem.None, item);
+            Assert.Equal(ItemDefs.Get(item).BaseType, (int)slot.itemType);
+
+            World.Me.Inventory.CmdDropItemAt(0);
+            var dropped = Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None).Single();
+            dropped.CmdGiveToPlayer(World.Me.Inventory);
+            Assert.Equal(item, Marker.Decode(World.Me.Inventory.slots[0].validationSeed));
+        }
+        finally { Cfg.ModItemChance.Value = 0.25f; }
+    }
+
+    [Fact]
+    public void PauseMenuShowsOneOddsTilePerItem()
+    {
+        World.Reset();
+        Match.OpenPause();
+        var tips = Match.Pause.itemProbabilityTooltip.Tips;
+        Assert.Equal(ItemDefs.All.Length - 1, tips.Count);
+        Assert.Contains(tips.Values, t => t.Contains("Skateboard") && t.Contains("3% from any item box"));
+    }
+
+    [Fact]
+    public void HudToastsANewItemAndShowsItsEffect()
+    {
+        World.Reset();
+        World.Give(ModItem.Headphones);
+        World.Frames(1);
+        Assert.Contains(GUI.Drawn, l => l.Contains(ItemDefs.Get(ModItem.Headphones).Toast));
+        World.Me.Inventory.TryUseItem(false, true);
+        World.Frames(1);
+        Assert.Contains(GUI.Drawn, l => l.Contains("shield up"));
+    }
+}
