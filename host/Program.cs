@@ -38,10 +38,10 @@ static class Program
                 case "drop": me.Inventory.CmdDropItemAt(me.Inventory.EquippedItemIndex); Frames(1); Slots(me); break;
                 case "swing": me.AsGolfer.StartSwingCharge(); Frames(w.Length > 1 ? int.Parse(w[1]) : 45); me.AsGolfer.ReleaseSwing(); Frames(1); break;
                 case "pause": Match.OpenPause(); Frames(1); Odds(); break;
-                case "join": var p = Match.Join(w.Length > 1 ? w[1] : null); Console.WriteLine("host: " + p.PlayerId.PlayerNameNoRichText + " joined"); Frames(2); break;
+                case "join": var p = Match.Join(w.Length < 2 ? null : w[1] != "same" ? w[1] : BEosLobbyManager.CurrentLobby.Members[BEosLobbyManager.CurrentLobby.OwnerId].Attributes["SBGITEMS"].StringValue); Console.WriteLine("host: " + p.PlayerId.PlayerNameNoRichText + " joined"); Frames(2); break;
                 case "slots": Slots(me); break;
                 case "quit": return 0;
-                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, swing [frames], pause, join [tag], slots, quit"); break;
+                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, swing [frames], pause, join [tag|same], slots, quit"); break;
             }
         }
         return 0;

@@ -124,7 +124,9 @@ public class PlayerGolfer : NetworkBehaviour
     public float SwingPitch { get; set; } = 20f;
     public bool IsAimingSwing { get; set; }
     public bool IsChargingSwing { get; private set; }
-    public bool IsSwinging { get; private set; }
+    float swingEndsAt = -1f;
+    /// True through the swing's follow-through, 0.6 s after the release.
+    public bool IsSwinging => Time.time < swingEndsAt;
 
     /// Starts charging a swing at the ball.
     public void StartSwingCharge() { IsAimingSwing = true; IsChargingSwing = true; swingPowerTimestamp = Time.timeAsDouble; }
@@ -155,14 +157,13 @@ public class PlayerGolfer : NetworkBehaviour
     {
         UpdateSwingNormalizedPower(true, isForcedFumble);
         float power = CalculateSwingReleaseNormalizedPower(GetSwingType(), isForcedFumble);
-        IsChargingSwing = false; IsAimingSwing = false; IsSwinging = true;
+        IsChargingSwing = false; IsAimingSwing = false; swingEndsAt = Time.time + 0.6f;
         swingPowerTimestamp = -1;
         if (OwnBall != null)
         {
             var dir = Quaternion.Euler(-SwingPitch, transform.eulerAngles.y, 0f) * Vector3.forward;
             OwnBall.GetComponent<Hittable>().HitWithGolfSwing(dir, power, this);
         }
-        IsSwinging = false;
     }
 
     public void ReleaseSwing() => ReleaseSwingChargeInternal(false);
