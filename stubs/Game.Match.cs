@@ -27,7 +27,7 @@ public static class Match
         net.PlayerIds[NetworkServer.localConnection.connectionId] = owner;
 
         new GameObject("Course").AddComponent<CourseManager>();
-        CourseManager.MatchState = MatchState.Playing;
+        CourseManager.MatchState = MatchState.Ongoing;
         var ground = new GameObject("Ground");
         ground.AddComponent<BoxCollider>().size = new Vector3(400f, 1f, 400f);
         ground.transform.position = new Vector3(0f, -0.5f, 0f);

@@ -11,7 +11,7 @@ public enum ElectromagnetShieldHitBlockType { None = 0, NoShield = 1, Blocked = 
 public enum KnockOutVfxColor { White = 0, Red = 1 }
 public enum LandmineArmType { Planted = 0, Tossed = 1 }
 public enum LandmineArmState { Disarmed = 0, Arming = 1, Armed = 2 }
-public enum MatchState { Lobby = 0, Playing = 1, HoleEnded = 2, Ended = 3 }
+public enum MatchState { Initializing = 0, Loading = 1, TeeOff = 2, Ongoing = 3, CountingDownToEnd = 4, Overtime = 5, Ended = 6 }
 public enum LobbyMode { Public = 0, FriendsOnly = 1, InviteOnly = 2 }
 public enum DiveType { Regular = 0, Forward = 1 }
 public enum FrozenState { None = 0, NotFrozen = None, Chilled = 1, Frozen = 2 }

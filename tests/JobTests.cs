@@ -53,6 +53,8 @@ public class JobTests
             Assert.NotEqual(ModItem.None, item);
             Assert.Equal(ItemDefs.Get(item).BaseType, (int)slot.itemType);
 
+            // Dropped gum lands as a splat (Gum.HostDropped), so the pick-up path is taken with curry.
+            World.Give(item = ModItem.Curry);
             World.Me.Inventory.CmdDropItemAt(0);
             var dropped = Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None).Single();
             dropped.CmdGiveToPlayer(World.Me.Inventory);
