@@ -22,6 +22,8 @@ static class Program
         var me = Match.Host();
         Engine.Frame();
         Console.WriteLine("host: match started, local player " + me.netId + "; type help");
+        var players = new System.Collections.Generic.List<PlayerInfo> { me };
+        var who = me;
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -31,17 +33,19 @@ static class Program
             {
                 case "frames": Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
                 case "key": Engine.Press(Enum.Parse<KeyCode>(w[1], true)); Frames(1); break;
-                case "box": Console.WriteLine("host: item box " + (Match.Box.ServerGiveItem(me) ? "gave an item" : "gave nothing")); Frames(1); Slots(me); break;
-                case "slot": me.Inventory.EquippedItemIndex = int.Parse(w[1]); Frames(1); break;
-                case "use": me.Inventory.TryUseItem(false, true); Frames(1); Slots(me); break;
-                case "aim": me.Inventory.IsAimingItem = !me.Inventory.IsAimingItem; me.AsGolfer.IsAimingSwing = me.Inventory.IsAimingItem; break;
-                case "drop": me.Inventory.CmdDropItemAt(me.Inventory.EquippedItemIndex); Frames(1); Slots(me); break;
-                case "swing": me.AsGolfer.StartSwingCharge(); Frames(w.Length > 1 ? int.Parse(w[1]) : 45); me.AsGolfer.ReleaseSwing(); Frames(1); break;
+                case "box": Console.WriteLine("host: item box " + (Match.Box.ServerGiveItem(who) ? "gave an item" : "gave nothing")); Frames(1); Slots(who); break;
+                case "slot": who.Inventory.EquippedItemIndex = int.Parse(w[1]); Frames(1); break;
+                case "use": who.Inventory.TryUseItem(false, true); Frames(1); Slots(who); break;
+                case "aim": who.Inventory.IsAimingItem = !who.Inventory.IsAimingItem; who.AsGolfer.IsAimingSwing = who.Inventory.IsAimingItem; break;
+                case "drop": who.Inventory.CmdDropItemAt(who.Inventory.EquippedItemIndex); Frames(1); Slots(who); break;
+                case "swing": who.AsGolfer.StartSwingCharge(); Frames(w.Length > 1 ? int.Parse(w[1]) : 45); who.AsGolfer.ReleaseSwing(); Frames(1); break;
                 case "pause": Match.OpenPause(); Frames(1); Odds(); break;
-                case "join": var p = Match.Join(w.Length < 2 ? null : w[1] != "same" ? w[1] : BEosLobbyManager.CurrentLobby.Members[BEosLobbyManager.CurrentLobby.OwnerId].Attributes["SBGITEMS"].StringValue); Console.WriteLine("host: " + p.PlayerId.PlayerNameNoRichText + " joined"); Frames(2); break;
-                case "slots": Slots(me); break;
+                case "join": var p = Match.Join(w.Length < 2 ? null : w[1] != "same" ? w[1] : BEosLobbyManager.CurrentLobby.Members[BEosLobbyManager.CurrentLobby.OwnerId].Attributes["SBGITEMS"].StringValue); players.Add(p); Console.WriteLine("host: " + p.PlayerId.PlayerNameNoRichText + " joined as player " + (players.Count - 1)); Frames(2); break;
+                case "as": who = players[int.Parse(w[1])]; Console.WriteLine("host: commands act as " + who.PlayerId.PlayerNameNoRichText); break;
+                case "slots": Slots(who); break;
+                case "state": foreach (var q in players) State(q); break;
                 case "quit": return 0;
-                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, swing [frames], pause, join [tag|same], slots, quit"); break;
+                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, swing [frames], pause, join [tag|same], as N, slots, state, quit"); break;
             }
         }
         return 0;
@@ -64,6 +68,14 @@ static class Program
 
     static void Slots(PlayerInfo p)
         => Console.WriteLine("host: slots " + string.Join(", ", p.Inventory.slots.Select((s, i) => i + "=" + s.itemType + "x" + s.remainingUses)));
+
+    static void State(PlayerInfo p)
+    {
+        var ball = p.AsGolfer.OwnBall;
+        Console.WriteLine("state: " + p.PlayerId.PlayerNameNoRichText + " at " + p.transform.position + " scale " + p.Movement.NetworkcharacterScale
+            + (p.Movement.IsKnockedOutOrRecovering ? " knocked out" : "") + " " + p.AsHittable.FrozenState
+            + "; ball at " + ball.transform.position + (ball.AsEntity.Rigidbody.isKinematic ? " held" : ""));
+    }
 
     static void Odds()
     {

@@ -215,8 +215,8 @@ internal static class Curry
     if (!Rt.GateOn) return;
     double now = Mirror.NetworkTime.time;
     // Each curry effect inside its delay-and-duration window keeps its cloud and checks the local
-    // player every frame.
-    foreach (Fx f in Effects.All)
+    // player every frame. A copy, as a knock-down that breaks a headset ends that effect.
+    foreach (Fx f in Effects.All.ToArray())
       if (f.Item == ModItem.Curry
           && AuraLogic.Active(f.T0, now, Rt.N(Num.CurryDelay), Rt.N(Num.CurryDuration)))
         Cloud(f);

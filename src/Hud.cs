@@ -193,20 +193,20 @@ internal static class Hud
         {
             // Each active effect on its own line.
             uint lp = Game.LocalNetId();
-            if (Effects.IsActive(lp, ModItem.Headphones)) Line(ref y, "Robin's Headset: shield up");
+            if (Effects.IsActive(lp, ModItem.Headphones)) Line(ref y, ItemDefs.Get(ModItem.Headphones).Name + ": shield up");
             Fx cf = Effects.Find(lp, ModItem.Curry);
             if (cf != null)
             {
                 // Remaining time goes negative once the effect expires, and the line then
                 // disappears.
                 float left = (float)(cf.T0 + cf.Duration - NetworkTime.time);
-                if (left > 0f) Line(ref y, "Morgan's Fish Egg Curry: " + left.ToString("0.0") + " s");
+                if (left > 0f) Line(ref y, ItemDefs.Get(ModItem.Curry).Name + ": " + left.ToString("0.0") + " s");
             }
             Fx bj = Effects.Find(lp, ModItem.BrianJr);
             if (bj != null)
             {
                 float left = (float)(bj.T0 + bj.Duration - NetworkTime.time);
-                if (left > 0f) Line(ref y, "Brian Jr.: " + left.ToString("0.0") + " s");
+                if (left > 0f) Line(ref y, ItemDefs.Get(ModItem.BrianJr).Name + ": " + left.ToString("0.0") + " s");
             }
             Fx ins = Effects.Find(lp, ModItem.Insight);
             if (ins != null)

@@ -138,8 +138,9 @@ public class GolfBall : NetworkBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     void UpdatePhysics()
     {
+        // The ball's body is kinematic only while the ball is hidden (sunk or respawning).
         var rb = GetComponent<Rigidbody>();
-        if (rb == null || rb.isKinematic) return;
+        if (rb == null || (rb.isKinematic = IsHidden)) return;
         float dt = Time.fixedDeltaTime;
         var v = rb.linearVelocity + Physics.gravity * dt;
         var p = transform.position + v * dt;
