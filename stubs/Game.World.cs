@@ -140,7 +140,9 @@ public class GolfBall : NetworkBehaviour
     {
         // The ball's body is kinematic only while the ball is hidden (sunk or respawning).
         var rb = GetComponent<Rigidbody>();
-        if (rb == null || (rb.isKinematic = IsHidden)) return;
+        if (rb == null) return;
+        rb.isKinematic = IsHidden;
+        if (rb.isKinematic) return;
         float dt = Time.fixedDeltaTime;
         var v = rb.linearVelocity + Physics.gravity * dt;
         var p = transform.position + v * dt;
