@@ -79,7 +79,8 @@ public class PlayerMovement : NetworkBehaviour
         UpdatePhysicsParameters();
         UpdateTargetYaw();
         worldMoveVector3d = Vector3.ClampMagnitude(MoveInput, 1f);
-        if (CanMove()) ApplyMovement();
+        // Without input the player coasts and the drag slows them.
+        if (CanMove() && worldMoveVector3d.sqrMagnitude > 0f) ApplyMovement();
         var v = Velocity;
         float drag = Mathf.Clamp01(1f - horizontalDrag * dt * (worldMoveVector3d.sqrMagnitude > 0 ? 0f : 1f));
         v = new Vector3(v.x * drag, v.y + Physics.gravity.y * dt, v.z * drag);

@@ -92,15 +92,31 @@ public class Landmine : NetworkBehaviour
 
     void ServerCancelArming() => NetworkarmingState = LandmineArmState.Disarmed;
 
+    /// A tossed mine flies under gravity; it touches the first collider on its way and is planted where it comes to rest.
+    void Update()
+    {
+        var rb = GetComponent<Rigidbody>();
+        if (IsPlanted || rb == null || rb.isKinematic) return;
+        var v = rb.linearVelocity + Physics.gravity * Time.deltaTime;
+        var next = transform.position + v * Time.deltaTime;
+        if (Physics.Linecast(transform.position, next, out var hit))
+        {
+            transform.position = hit.point;
+            rb.linearVelocity = Vector3.zero;
+            OnCollisionEnter(new Collision { collider = hit.collider });
+            if (!IsPlanted) NetworkisPlanted = true;
+            return;
+        }
+        transform.position = next;
+        rb.linearVelocity = v;
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     void OnCollisionEnter(Collision collision)
     {
-        if (!IsPlanted && collision.collider != null && collision.collider.GetComponent<PlayerInfo>() == null) NetworkisPlanted = true;
-        else if (NetworkarmingState == LandmineArmState.Armed && collision.collider != null && collision.collider.GetComponent<PlayerInfo>() != null) ServerExplode();
+        // Explodes only on bodies with a rigidbody; the ground is none.
+        if (NetworkarmingState == LandmineArmState.Armed && collision.rigidbody != null) ServerExplode();
     }
-
-    /// Something touched the mine.
-    public void Touch(Collider c) => OnCollisionEnter(new Collision { collider = c });
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     void OnIsPlantedChanged(bool wasPlanted, bool isPlanted) { if (isPlanted && NetworkarmingState == LandmineArmState.Arming) NetworkarmingState = LandmineArmState.Armed; }

@@ -1,0 +1,124 @@
+using System.Linq;
+using SBGItems;
+using UnityEngine;
+using Xunit;
+
+/// Each item from the give to its end, through the plug-in's start and the game stand-in.
+public class ItemTests
+{
+    static bool Knocked(PlayerInfo p) => p.Movement.IsKnockedOutOrRecovering;
+    static void Use(PlayerInfo p) { p.Inventory.TryUseItem(false, true); World.Frames(1); }
+
+    [Fact]
+    public void CurryKnocksOutOthersNearTheEater()
+    {
+        World.Reset();
+        var guest = World.Guest;
+        World.GiveTo(guest, ModItem.Curry);
+        Use(guest);
+        World.Frames(20);
+        Assert.False(Knocked(World.Me));
+        World.Frames(40);
+        Assert.True(Knocked(World.Me));
+        Assert.False(Knocked(guest));
+    }
+
+    [Fact]
+    public void HeadsetBlocksTheFirstKnockoutThenBreaks()
+    {
+        World.Reset();
+        var guest = World.Guest;
+        World.Give(ModItem.Headphones);
+        Use(World.Me);
+        Assert.Contains(Effects.All, fx => fx.Item == ModItem.Headphones);
+        World.GiveTo(guest, ModItem.Curry);
+        Use(guest);
+        World.Frames(60);
+        Assert.False(Knocked(World.Me));
+        Assert.DoesNotContain(Effects.All, fx => fx.Item == ModItem.Headphones);
+        World.Frames(120);
+        Assert.True(Knocked(World.Me));
+    }
+
+    [Fact]
+    public void GumCatchesAndSlingsBack()
+    {
+        World.Reset();
+        World.Give(ModItem.Gum);
+        Use(World.Me);
+        World.Frames(120);
+        var splat = Object.FindObjectsByType<Landmine>(FindObjectsSortMode.None).Single().transform.position;
+        Assert.True(splat.z > 5f);
+        World.Me.transform.position = splat + Vector3.back * 1.5f;
+        World.Frames(420);
+        Assert.True(World.Me.transform.position.z < splat.z - 10f);
+    }
+
+    [Fact]
+    public void MiloJrShrinksForItsDuration()
+    {
+        World.Reset();
+        World.GiveTo(World.Me, ModItem.BrianJr);
+        Use(World.Me);
+        World.Frames(60);
+        Assert.Equal(Cfg.BrianJrScale.Value, World.Me.Movement.NetworkcharacterScale, 2);
+        World.Frames((int)(Cfg.BrianJrDuration.Value * 60f) + 60);
+        Assert.Equal(1f, World.Me.Movement.NetworkcharacterScale, 2);
+    }
+
+    [Fact]
+    public void TheWorldFreezesOthersAndHoldsBallsUntilItEnds()
+    {
+        World.Reset();
+        var guest = World.Guest;
+        World.GiveTo(World.Me, ModItem.TheWorld);
+        Use(World.Me);
+        World.Frames(5);
+        Assert.Equal(FrozenState.Frozen, guest.AsHittable.FrozenState);
+        Assert.True(guest.AsGolfer.OwnBall.AsEntity.Rigidbody.isKinematic);
+        World.Frames((int)(Cfg.WorldDuration.Value * 60f) + 30);
+        Assert.NotEqual(FrozenState.Frozen, guest.AsHittable.FrozenState);
+        Assert.False(guest.AsGolfer.OwnBall.AsEntity.Rigidbody.isKinematic);
+    }
+
+    [Fact]
+    public void InsightEndsOnTheNextSwing()
+    {
+        World.Reset();
+        World.GiveTo(World.Me, ModItem.Insight);
+        Use(World.Me);
+        Assert.Contains(Effects.All, fx => fx.Item == ModItem.Insight);
+        World.Me.AsGolfer.StartSwingCharge();
+        World.Frames(30);
+        World.Me.AsGolfer.ReleaseSwing();
+        World.Frames(2);
+        Assert.DoesNotContain(Effects.All, fx => fx.Item == ModItem.Insight);
+    }
+
+    [Fact]
+    public void SilencedPistolHitsThePlayerInFront()
+    {
+        World.Reset();
+        var guest = World.Guest;
+        guest.transform.position = new Vector3(0f, 0f, 6f);
+        World.GiveTo(World.Me, ModItem.SilencedPistol);
+        Hittable.Hits.Clear();
+        Use(World.Me);
+        World.Frames(2);
+        Assert.True(Knocked(guest));
+        Assert.Contains(Hittable.Hits, h => h.StartsWith(guest.name + " hit by DuelingPistol"));
+    }
+
+    [Fact]
+    public void SkateboardHopsOnAndOff()
+    {
+        World.Reset();
+        World.GiveTo(World.Me, ModItem.Skateboard);
+        Use(World.Me);
+        World.Frames(30);
+        Assert.Contains(Effects.All, fx => fx.Item == ModItem.Skateboard);
+        Use(World.Me);
+        World.Frames(5);
+        Assert.DoesNotContain(Effects.All, fx => fx.Item == ModItem.Skateboard);
+    }
+}
