@@ -121,4 +121,68 @@ public class ItemTests
         World.Frames(5);
         Assert.DoesNotContain(Effects.All, fx => fx.Item == ModItem.Skateboard);
     }
+
+    [Fact]
+    public void F7GivesTheNextItemsInTurnOnlyWithGiveKeys()
+    {
+        World.Reset();
+        for (int i = 0; i < 3; i++) { Engine.Press(KeyCode.F7); World.Frames(1); }
+        var got = World.Me.Inventory.slots.Select(s => (int)Marker.Decode(s.validationSeed)).ToArray();
+        Assert.DoesNotContain((int)ModItem.None, got);
+        Assert.Equal(got[0] % 8 + 1, got[1]);
+        Assert.Equal(got[1] % 8 + 1, got[2]);
+
+        World.Reset();
+        Cfg.GiveKeys.Value = false;
+        Engine.Press(KeyCode.F7);
+        World.Frames(1);
+        Assert.All(World.Me.Inventory.slots, s => Assert.Equal(ItemType.None, s.itemType));
+    }
+
+    [Fact]
+    public void ScreenEffectsFollowTheirSetting()
+    {
+        World.Start();
+        try
+        {
+            Cfg.Verbose.Value = true;
+            foreach (bool on in new[] { true, false })
+            {
+                World.Reset();
+                Cfg.ScreenEffects.Value = on;
+                int n = World.Log.ToString().Length;
+                World.GiveTo(World.Me, ModItem.TheWorld);
+                Use(World.Me);
+                World.Frames(5);
+                var log = World.Log.ToString().Substring(n);
+                Assert.Equal(on, log.Contains("juice: flash"));
+                Assert.DoesNotContain("failed", log);
+            }
+        }
+        finally { Cfg.ScreenEffects.Value = true; Cfg.Verbose.Value = false; }
+    }
+
+    [Fact]
+    public void GateGoesOffInAPublicLobbyOrWithAnotherVersion()
+    {
+        World.Reset();
+        var guest = World.Guest;
+        var user = BNetworkManager.singleton.PlayerIds[guest.connectionToClient.connectionId];
+        var attributes = BEosLobbyManager.CurrentLobby.Members[user].Attributes;
+        var tag = attributes["SBGITEMS"];
+        try
+        {
+            BNetworkManager.LobbyMode = LobbyMode.Public;
+            World.Frames(60);
+            Assert.Equal(GateReason.PublicLobby, Rt.Reason);
+            BNetworkManager.LobbyMode = LobbyMode.FriendsOnly;
+            attributes["SBGITEMS"] = new BEosAttribute("SBGITEMS", "0.0.1+other", Epic.OnlineServices.Lobby.LobbyAttributeVisibility.Public);
+            World.Frames(60);
+            Assert.Equal(GateReason.MemberVersion, Rt.Reason);
+            World.Frames(1);
+            Assert.Contains(GUI.Drawn, l => l.Contains("SBGItems off") && l.Contains("0.0.1+other"));
+        }
+        finally { BNetworkManager.LobbyMode = LobbyMode.FriendsOnly; attributes["SBGITEMS"] = tag; World.Frames(60); }
+        Assert.True(Rt.GateOn);
+    }
 }
