@@ -55,15 +55,23 @@ public class ItemTests
     }
 
     [Fact]
-    public void MiloJrShrinksForItsDuration()
+    public void MiloJrShrinksAndCannotBeLockedOnForItsDuration()
     {
         World.Reset();
+        var guest = World.Guest;
+        var target = guest.GetComponent<LockOnTarget>();
+        Assert.True(target.IsValidForLocalPlayer(false));
+        World.GiveTo(guest, ModItem.BrianJr);
+        Use(guest);
         World.GiveTo(World.Me, ModItem.BrianJr);
         Use(World.Me);
         World.Frames(60);
+        // Each player's own client scales its body.
         Assert.Equal(Cfg.BrianJrScale.Value, World.Me.Movement.NetworkcharacterScale, 2);
+        Assert.False(target.IsValidForLocalPlayer(false));
         World.Frames((int)(Cfg.BrianJrDuration.Value * 60f) + 60);
         Assert.Equal(1f, World.Me.Movement.NetworkcharacterScale, 2);
+        Assert.True(target.IsValidForLocalPlayer(false));
     }
 
     [Fact]
