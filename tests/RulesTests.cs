@@ -119,4 +119,17 @@ public class RulesTests
         f.Dt = 0;
         Assert.Equal(1, Flight.Simulate(in f, pts, null, out _));
     }
+
+    [Fact]
+    public void HookGuardNamesWhatDoesNotMatchTheGame()
+    {
+        string Resolve(HookEntry e) => (string)typeof(HookGuard).GetMethod("Resolve", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { e });
+        Assert.Equal("type missing", Resolve(new HookEntry("Assembly-CSharp", "NoSuchType", null, HookKind.Type, "")));
+        Assert.Equal("type is LandmineArmState, expected Int32", Resolve(new HookEntry("Assembly-CSharp", "Landmine", "NetworkarmingState", HookKind.Property, "", "Int32")));
+        Assert.StartsWith("method missing or parameter names differ", Resolve(new HookEntry("Assembly-CSharp", "Landmine", "ServerInitialize", HookKind.Method, "", "Void", new[] { "armType", "owner" })));
+        var patch = new HookEntry("Assembly-CSharp", "Landmine", "ServerInitialize", HookKind.Method, "", "Void", new[] { "armType", "owner", "itemUseId" }) { Postfix = "Gum.Post_ServerInitialize", PostfixParams = new[] { "__result" } };
+        Assert.Equal("patch Gum.Post_ServerInitialize parameter names differ from table", Resolve(patch));
+        patch.PostfixParams = new[] { "__instance" };
+        Assert.Null(Resolve(patch));
+    }
 }
