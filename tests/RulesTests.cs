@@ -132,4 +132,21 @@ public class RulesTests
         patch.PostfixParams = new[] { "__instance" };
         Assert.Null(Resolve(patch));
     }
+
+    [Fact]
+    public void SkateRollsPushesBailsAndBounces()
+    {
+        Assert.Equal(3f, SkateLogic.SlopeGain(1f, 3f, 0.5f));
+        Assert.Equal(0.5f, SkateLogic.SlopeGain(-1f, 3f, 0.5f));
+        Assert.Equal(8f, SkateLogic.AfterPush(5f, 4f, 8f));
+        Assert.Equal(9f, SkateLogic.AfterPush(9f, 4f, 8f));
+        Assert.False(SkateLogic.Bails(true, 1f, 1.2f));
+        Assert.True(SkateLogic.Bails(true, 1f, 1.4f));
+        SkateLogic.Launch(40f, 0f, 0f, 1f, out float x, out float y, out _);
+        Assert.Equal((SkateLogic.BoardMaxSpeed, SkateLogic.BoardUp), (x, y));
+        float vx = 4f, vy = 0f, vz = -10f;
+        SkateLogic.Bounce(ref vx, ref vy, ref vz, 0f, 0f, 1f);
+        Assert.Equal(2.8f, vx, 3);
+        Assert.Equal(3.5f, vz, 3);
+    }
 }
