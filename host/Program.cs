@@ -43,10 +43,11 @@ static class Program
                 case "join": var p = Match.Join(w.Length < 2 ? null : w[1] != "same" ? w[1] : BEosLobbyManager.CurrentLobby.Members[BEosLobbyManager.CurrentLobby.OwnerId].Attributes["SBGITEMS"].StringValue); players.Add(p); Console.WriteLine("host: " + p.PlayerId.PlayerNameNoRichText + " joined as player " + (players.Count - 1)); Frames(2); break;
                 case "as": who = players[int.Parse(w[1])]; Console.WriteLine("host: commands act as " + who.PlayerId.PlayerNameNoRichText); break;
                 case "move": who.transform.position = new Vector3(float.Parse(w[1]), 0f, float.Parse(w[2])); Frames(1); break;
+                case "walk": who.Movement.MoveInput = new Vector3(float.Parse(w[1]), 0f, float.Parse(w[2])); break;
                 case "slots": Slots(who); break;
                 case "state": foreach (var q in players) State(q); foreach (var it in UnityEngine.Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None)) Console.WriteLine("state: " + it.name + " at " + it.transform.position); break;
                 case "quit": return 0;
-                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, swing [frames], pause, join [tag|same], as N, move X Z, slots, state, quit"); break;
+                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, swing [frames], pause, join [tag|same], as N, move X Z, walk X Z, slots, state, quit"); break;
             }
         }
         return 0;

@@ -54,8 +54,10 @@ public class PlayerMovement : NetworkBehaviour
     void ApplyMovement()
     {
         float speed = GameManager.PlayerMovementSettings.DefaultMoveSpeed * (Time.time < boostUntil ? 1.5f : 1f);
+        // The player speeds up or slows down toward the steered speed, so pushes from elsewhere fade.
         var want = worldMoveVector3d * speed;
-        Velocity = new Vector3(want.x, Velocity.y, want.z);
+        var flat = Vector3.MoveTowards(new Vector3(Velocity.x, 0f, Velocity.z), want, (IsGrounded ? 20f : 2f) * Time.deltaTime);
+        Velocity = new Vector3(flat.x, Velocity.y, flat.z);
     }
 
     bool TryDiveInternal(DiveType type, Vector3 forcedVector)
@@ -79,8 +81,7 @@ public class PlayerMovement : NetworkBehaviour
         UpdatePhysicsParameters();
         UpdateTargetYaw();
         worldMoveVector3d = Vector3.ClampMagnitude(MoveInput, 1f);
-        // Without input the player coasts and the drag slows them.
-        if (CanMove() && worldMoveVector3d.sqrMagnitude > 0f) ApplyMovement();
+        if (CanMove()) ApplyMovement();
         var v = Velocity;
         float drag = Mathf.Clamp01(1f - horizontalDrag * dt * (worldMoveVector3d.sqrMagnitude > 0 ? 0f : 1f));
         v = new Vector3(v.x * drag, v.y + Physics.gravity.y * dt, v.z * drag);

@@ -50,7 +50,7 @@ public class ItemTests
         var splat = Object.FindObjectsByType<Landmine>(FindObjectsSortMode.None).Single().transform.position;
         Assert.True(splat.z > 5f);
         World.Me.transform.position = splat + Vector3.back * 1.5f;
-        World.Frames(420);
+        World.Frames(480);
         Assert.True(World.Me.transform.position.z < splat.z - 10f);
     }
 
@@ -118,13 +118,17 @@ public class ItemTests
     }
 
     [Fact]
-    public void SkateboardHopsOnAndOff()
+    public void SkateboardHopsOnRollsAndOff()
     {
         World.Reset();
         World.GiveTo(World.Me, ModItem.Skateboard);
         Use(World.Me);
         World.Frames(30);
         Assert.Contains(Effects.All, fx => fx.Item == ModItem.Skateboard);
+        // Two pushes roll the rider on well past where walking as long would stop.
+        for (int i = 0; i < 2; i++) { World.Me.Movement.MoveInput = Vector3.forward; World.Frames(10); World.Me.Movement.MoveInput = Vector3.zero; World.Frames(10); }
+        World.Frames(60);
+        Assert.True(World.Me.transform.position.z > 5f);
         Use(World.Me);
         World.Frames(5);
         Assert.DoesNotContain(Effects.All, fx => fx.Item == ModItem.Skateboard);
