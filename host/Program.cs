@@ -22,7 +22,6 @@ static class Program
         var me = Match.Host();
         Engine.Frame();
         Console.WriteLine("host: match started, local player " + me.netId + "; type help");
-        var players = new System.Collections.Generic.List<PlayerInfo> { me };
         var who = me;
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -40,12 +39,12 @@ static class Program
                 case "drop": who.Inventory.CmdDropItemAt(who.Inventory.EquippedItemIndex); Frames(1); Slots(who); break;
                 case "swing": who.AsGolfer.StartSwingCharge(); Frames(w.Length > 1 ? int.Parse(w[1]) : 45); who.AsGolfer.ReleaseSwing(); Frames(1); break;
                 case "pause": Match.OpenPause(); Frames(1); Odds(); break;
-                case "join": var p = Match.Join(w.Length < 2 ? null : w[1] != "same" ? w[1] : BEosLobbyManager.CurrentLobby.Members[BEosLobbyManager.CurrentLobby.OwnerId].Attributes["SBGITEMS"].StringValue); players.Add(p); Console.WriteLine("host: " + p.PlayerId.PlayerNameNoRichText + " joined as player " + (players.Count - 1)); Frames(2); break;
-                case "as": who = players[int.Parse(w[1])]; Console.WriteLine("host: commands act as " + who.PlayerId.PlayerNameNoRichText); break;
+                case "join": var p = Match.Join(w.Length < 2 ? null : w[1] != "same" ? w[1] : BEosLobbyManager.CurrentLobby.Members[BEosLobbyManager.CurrentLobby.OwnerId].Attributes["SBGITEMS"].StringValue); Console.WriteLine("host: " + p.PlayerId.PlayerNameNoRichText + " joined as player " + GameManager.RemotePlayers.Count); Frames(2); break;
+                case "as": who = GameManager.AllPlayers().ElementAt(int.Parse(w[1])); Console.WriteLine("host: commands act as " + who.PlayerId.PlayerNameNoRichText); break;
                 case "move": who.transform.position = new Vector3(float.Parse(w[1]), 0f, float.Parse(w[2])); Frames(1); break;
                 case "walk": who.Movement.MoveInput = new Vector3(float.Parse(w[1]), 0f, float.Parse(w[2])); break;
                 case "slots": Slots(who); break;
-                case "state": foreach (var q in players) State(q); foreach (var it in UnityEngine.Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None)) Console.WriteLine("state: " + it.name + " at " + it.transform.position); break;
+                case "state": foreach (var q in GameManager.AllPlayers()) State(q); foreach (var it in UnityEngine.Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None)) Console.WriteLine("state: " + it.name + " at " + it.transform.position); break;
                 case "quit": return 0;
                 default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, swing [frames], pause, join [tag|same], as N, move X Z, walk X Z, slots, state, quit"); break;
             }

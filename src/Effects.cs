@@ -202,6 +202,7 @@ internal static class Curry
   /// foreach throws.
   /// </summary>
   private static readonly List<Fx> ended = new();
+  private static readonly List<Fx> live = new();
 
   // Every client gets the cloud; only the local player is knocked down, on
   // his own client. Gone once the effect ends or the mod is off.
@@ -216,7 +217,8 @@ internal static class Curry
     double now = Mirror.NetworkTime.time;
     // Each curry effect inside its delay-and-duration window keeps its cloud and checks the local
     // player every frame. A copy, as a knock-down that breaks a headset ends that effect.
-    foreach (Fx f in Effects.All.ToArray())
+    live.Clear(); live.AddRange(Effects.All);
+    foreach (Fx f in live)
       if (f.Item == ModItem.Curry
           && AuraLogic.Active(f.T0, now, Rt.N(Num.CurryDelay), Rt.N(Num.CurryDuration)))
         Cloud(f);

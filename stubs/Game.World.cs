@@ -104,7 +104,7 @@ public class Landmine : NetworkBehaviour
             transform.position = hit.point;
             rb.linearVelocity = Vector3.zero;
             OnCollisionEnter(new Collision { collider = hit.collider });
-            if (!IsPlanted) NetworkisPlanted = true;
+            NetworkisPlanted = true;
             return;
         }
         transform.position = next;

@@ -28,7 +28,7 @@ public class ItemTests
     {
         World.Reset();
         var guest = World.Guest;
-        World.Give(ModItem.Headphones);
+        World.GiveTo(World.Me, ModItem.Headphones);
         Use(World.Me);
         Assert.Contains(Effects.All, fx => fx.Item == ModItem.Headphones);
         World.GiveTo(guest, ModItem.Curry);
@@ -44,7 +44,7 @@ public class ItemTests
     public void GumCatchesAndSlingsBack()
     {
         World.Reset();
-        World.Give(ModItem.Gum);
+        World.GiveTo(World.Me, ModItem.Gum);
         Use(World.Me);
         World.Frames(120);
         var splat = Object.FindObjectsByType<Landmine>(FindObjectsSortMode.None).Single().transform.position;

@@ -54,7 +54,8 @@ public class JobTests
             Assert.Equal(ItemDefs.Get(item).BaseType, (int)slot.itemType);
 
             // Dropped gum lands as a splat (Gum.HostDropped), so the pick-up path is taken with curry.
-            World.Give(item = ModItem.Curry);
+            World.Me.Inventory.slots[0] = default;
+            World.GiveTo(World.Me, item = ModItem.Curry);
             World.Me.Inventory.CmdDropItemAt(0);
             var dropped = Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None).Single();
             dropped.CmdGiveToPlayer(World.Me.Inventory);
@@ -77,7 +78,7 @@ public class JobTests
     public void HudToastsANewItemAndShowsItsEffect()
     {
         World.Reset();
-        World.Give(ModItem.Headphones);
+        World.GiveTo(World.Me, ModItem.Headphones);
         World.Frames(1);
         Assert.Contains(GUI.Drawn, l => l.Contains(ItemDefs.Get(ModItem.Headphones).Toast));
         World.Me.Inventory.TryUseItem(false, true);

@@ -58,21 +58,7 @@ static class World
     /// Puts a mod item into a player's inventory as the server's give does after a box roll.
     public static void GiveTo(PlayerInfo p, ModItem item)
     {
-        SBGItems.Give.Offer(item, p);
+        Give.Offer(item, p);
         p.Inventory.ServerTryAddItem((ItemType)ItemDefs.Get(item).BaseType, 1);
-    }
-
-    /// The next mod item the host's F7 gives, until it is the wanted one.
-    public static void Give(ModItem item)
-    {
-        for (int n = 0; n < 9; n++)
-        {
-            Engine.Press(KeyCode.F7);
-            Frames(1);
-            var s = Me.Inventory.slots[0];
-            if (Marker.Decode(s.validationSeed) == item) return;
-            Me.Inventory.slots[0] = default;
-        }
-        throw new InvalidOperationException("F7 never gave " + item);
     }
 }
