@@ -65,7 +65,12 @@ static class Program
         Hittable.Hits.Clear();
         foreach (var m in InfoFeed.Messages) Console.WriteLine("feed: " + m);
         InfoFeed.Messages.Clear();
+        foreach (var s in PlayerAudio.Played) Console.WriteLine("sound: game " + s);
+        PlayerAudio.Played.Clear();
+        for (; heard < FMOD.System.Played.Count; heard++) Console.WriteLine("sound: fmod sound " + FMOD.System.Played[heard].Sound + " at volume " + FMOD.System.Played[heard].Volume.ToString("0.000"));
     }
+
+    static int heard;
 
     static void Slots(PlayerInfo p)
         => Console.WriteLine("host: slots " + string.Join(", ", p.Inventory.slots.Select((s, i) => i + "=" + s.itemType + "x" + s.remainingUses)));

@@ -47,8 +47,8 @@ namespace SBGItems
             if (Rt.Dead) return true;
             try
             {
-                // Only the COFFEE use sound is replaced. Everything else plays as usual.
-                if (itemType != ItemType.COFFEE || !Rt.GateOn || ___playerInfo == null) return true;
+                // Only the jumbo burger's eat sound, the base type of every eaten mod item, is replaced. Everything else plays as usual.
+                if (itemType != (ItemType)ItemDefs.JumboBurger || !Rt.GateOn || ___playerInfo == null) return true;
                 ModItem m = Looks.Held(___playerInfo);
                 if (m == ModItem.None) return true;
                 Game.EatSound(m, ___playerInfo.transform.position);

@@ -15,12 +15,19 @@ public class ItemTests
         World.Reset();
         var guest = World.Guest;
         World.GiveTo(guest, ModItem.Curry);
+        PlayerAudio.Played.Clear();
         Use(guest);
+        // The mod's own eat clip (curry_eat, at its level) plays instead of the game's burger sound.
+        Assert.Empty(PlayerAudio.Played);
+        Assert.Equal(0.158f, FMOD.System.Played[^1].Volume, 3);
         World.Frames(20);
         Assert.False(Knocked(World.Me));
         World.Frames(40);
         Assert.True(Knocked(World.Me));
         Assert.False(Knocked(guest));
+        guest.Inventory.ServerTryAddItem(ItemType.JumboBurger, 1);
+        Use(guest);
+        Assert.Contains("use JumboBurger", PlayerAudio.Played);
     }
 
     [Fact]
