@@ -38,11 +38,14 @@ public class ItemTests
         World.GiveTo(World.Me, ModItem.Headphones);
         Use(World.Me);
         Assert.Contains(Effects.All, fx => fx.Item == ModItem.Headphones);
+        World.Frames(1);
+        Assert.True(GameObject.Find("SBGItemsHeadset").transform.IsChildOf(World.Me.HeadBone));
         World.GiveTo(guest, ModItem.Curry);
         Use(guest);
         World.Frames(60);
         Assert.False(Knocked(World.Me));
         Assert.DoesNotContain(Effects.All, fx => fx.Item == ModItem.Headphones);
+        Assert.Null(GameObject.Find("SBGItemsHeadset"));
         World.Frames(120);
         Assert.True(Knocked(World.Me));
     }
