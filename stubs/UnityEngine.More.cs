@@ -222,6 +222,7 @@ namespace UnityEngine
     {
         static readonly List<Camera> all = new();
         public static Camera main => all.FirstOrDefault(c => c && c.isActiveAndEnabled && c.CompareTag("MainCamera"));
+        public static Camera[] allCameras => all.Where(c => c && c.isActiveAndEnabled).ToArray();
         public Camera() { all.Add(this); }
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;

@@ -1,5 +1,5 @@
 // Stand-in for Unity's render pipeline API (Core, Universal, RenderGraph): passes and volumes hold
-// state, the pipeline calls the camera callbacks when the example host renders a camera, and nothing is drawn.
+// state, the pipeline calls the camera callbacks when the frame loop renders each enabled camera, and nothing is drawn.
 using System;
 using System.Collections.Generic;
 

@@ -395,6 +395,7 @@ namespace UnityEngine
             Run("Update");
             foreach (var b in behaviours.ToList()) if (b.isActiveAndEnabled) b.routines.RemoveAll(r => !MonoBehaviour.Step(r));
             Run("LateUpdate");
+            foreach (var c in Camera.allCameras) Rendering.RenderPipelineManager.RenderCamera(c);
             foreach (var k in Input.down) Gui(new Event { type = EventType.KeyDown, keyCode = k });
             Gui(new Event { type = EventType.Layout });
             Gui(new Event { type = EventType.Repaint });

@@ -1,6 +1,8 @@
 using System.Linq;
 using SBGItems;
 using UnityEngine;
+using UnityEngine.Rendering;
+using UnityEngine.Rendering.Universal;
 using Xunit;
 
 /// Each item from the give to its end, through the plug-in's start and the game stand-in.
@@ -171,13 +173,22 @@ public class ItemTests
             foreach (bool on in new[] { true, false })
             {
                 World.Reset();
+                World.Frames(20); // an earlier kick settles
                 Cfg.ScreenEffects.Value = on;
                 int n = World.Log.ToString().Length;
                 World.GiveTo(World.Me, ModItem.TheWorld);
                 Use(World.Me);
+                // Seen after the kick's own callback: the camera off its place while it renders.
+                bool kicked = false;
+                System.Action<ScriptableRenderContext, Camera> look = (c, cam) => kicked |= cam.transform.localPosition != new Vector3(0f, 2f, -4f);
+                RenderPipelineManager.beginCameraRendering += look;
                 World.Frames(5);
+                RenderPipelineManager.beginCameraRendering -= look;
                 var log = World.Log.ToString().Substring(n);
                 Assert.Equal(on, log.Contains("juice: flash"));
+                Assert.Equal(on, kicked);
+                // Only Ripple's camera callback asks the camera for its renderer.
+                Assert.NotNull(GameManager.Camera.GetComponent<UniversalAdditionalCameraData>());
                 Assert.DoesNotContain("failed", log);
             }
         }
