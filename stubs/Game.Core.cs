@@ -100,6 +100,20 @@ public class PlayerId
 public class EquipmentSwitcher : MonoBehaviour
 {
     public Equipment CurrentEquipment { get; set; }
+
+    /// The hand's equipment for an item type: a plain object with one renderer, none for None.
+    internal void Equip(ItemType type)
+    {
+        if (CurrentEquipment != null && CurrentEquipment.Type == type) return;
+        if (CurrentEquipment != null) Destroy(CurrentEquipment.gameObject);
+        CurrentEquipment = null;
+        if (type == ItemType.None) return;
+        var go = new GameObject(type.ToString());
+        go.transform.SetParent(transform, false);
+        go.AddComponent<MeshRenderer>();
+        CurrentEquipment = go.AddComponent<Equipment>();
+        CurrentEquipment.Type = type;
+    }
 }
 
 public class Equipment : MonoBehaviour

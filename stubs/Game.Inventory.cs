@@ -56,6 +56,14 @@ public class PlayerInventory : NetworkBehaviour
 
     void ServerAddValidItemUsesForSlot(InventorySlot slot) { for (int u = 1; u <= slot.remainingUses; u++) validUses.Add(slot.GetUsageValidationHash(u)); }
     void ServerRemoveValidItemUsesForSlot(InventorySlot slot) { for (int u = 1; u <= slot.remainingUses; u++) validUses.Remove(slot.GetUsageValidationHash(u)); }
+    /// The equipped slot's item goes into its hand, the dueling pistol the left and the rest the right.
+    void Update()
+    {
+        var type = GetEffectiveSlot(EquippedItemIndex).itemType;
+        PlayerInfo.LeftHandEquipmentSwitcher.Equip(type == ItemType.DuelingPistol ? type : ItemType.None);
+        PlayerInfo.RightHandEquipmentSwitcher.Equip(type == ItemType.DuelingPistol ? ItemType.None : type);
+    }
+
     InventorySlot GetEffectiveSlot(int index) => index >= 0 && index < slots.Count ? slots[index] : default;
 
     /// Mirror's command body: the equipped item drops in front of the player.

@@ -311,7 +311,17 @@ public class HotkeyUi : MonoBehaviour
 {
     Image icon;
     LocalizeStringEvent nameLocalizeStringEvent;
+    static readonly Dictionary<ItemType, Sprite> sprites = new();
     internal void Set(Image i, LocalizeStringEvent n) { icon = i; nameLocalizeStringEvent = n; }
+
+    /// The slot's own look: a plain sprite and the name of its item type, none for an empty slot.
+    /// A name element that is switched off keeps its text, as the localized string then does.
+    internal void Show(ItemType type)
+    {
+        if (type != ItemType.None && !sprites.ContainsKey(type)) sprites[type] = Sprite.Create(new Texture2D(2, 2) { name = type.ToString() }, new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f));
+        icon.sprite = type == ItemType.None ? null : sprites[type];
+        if (nameLocalizeStringEvent.enabled) nameLocalizeStringEvent.GetComponent<TMPro.TextMeshProUGUI>().text = type == ItemType.None ? "" : type.ToString();
+    }
 }
 
 public class Hotkeys : MonoBehaviour
@@ -322,7 +332,7 @@ public class Hotkeys : MonoBehaviour
     internal void Set(HotkeyUi[] uis) => hotkeyUis = uis;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void SetInventoryHotkeyData(HotkeyUi hotkey, PlayerInventory inventory, int inventorySlotIndex) { }
+    public void SetInventoryHotkeyData(HotkeyUi hotkey, PlayerInventory inventory, int inventorySlotIndex) => hotkey.Show(inventory.slots[inventorySlotIndex].itemType);
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     bool SelectInternal(int index, bool uiOnly, bool forced, bool animate)

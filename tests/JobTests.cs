@@ -79,10 +79,16 @@ public class JobTests
     {
         World.Reset();
         World.GiveTo(World.Me, ModItem.Headphones);
-        World.Frames(1);
+        World.Frames(2);
         Assert.Contains(GUI.Drawn, l => l.Contains(ItemDefs.Get(ModItem.Headphones).Toast));
+        // The held item's model stands in the hand, and its icon on the slot until it is used up.
+        Assert.NotNull(Looks.ModelOf(World.Me));
+        var icon = SBGItems.Game.HotkeyIcon(SBGItems.Game.HotkeyUis(Match.Bar)[1]);
+        Assert.Same(Looks.Icon(ModItem.Headphones), icon.sprite);
         World.Me.Inventory.TryUseItem(false, true);
         World.Frames(1);
         Assert.Contains(GUI.Drawn, l => l.Contains("shield up"));
+        Assert.Null(Looks.ModelOf(World.Me));
+        Assert.Null(icon.sprite);
     }
 }
