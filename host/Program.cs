@@ -39,14 +39,22 @@ static class Program
                 case "drop": who.Inventory.CmdDropItemAt(who.Inventory.EquippedItemIndex); Frames(1); Slots(who); break;
                 case "swing": who.AsGolfer.StartSwingCharge(); Frames(w.Length > 1 ? int.Parse(w[1]) : 45); who.AsGolfer.ReleaseSwing(); Frames(1); break;
                 case "pause": Match.OpenPause(); Frames(1); Odds(); break;
-                case "join": var p = Match.Join(w.Length < 2 ? null : w[1] != "same" ? w[1] : BEosLobbyManager.CurrentLobby.Members[BEosLobbyManager.CurrentLobby.OwnerId].Attributes["SBGITEMS"].StringValue); Console.WriteLine("host: " + p.PlayerId.PlayerNameNoRichText + " joined as player " + GameManager.RemotePlayers.Count); Frames(2); break;
+                case "pickup":
+                    var near = UnityEngine.Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None).OrderBy(it => (it.transform.position - who.transform.position).sqrMagnitude).FirstOrDefault();
+                    if (near == null) Console.WriteLine("host: nothing on the ground"); else near.CmdGiveToPlayer(who.Inventory);
+                    Frames(1); Slots(who); break;
+                case "join":
+                    string tag = w.Length < 2 ? null : w[1];
+                    if (tag == "same") tag = BEosLobbyManager.CurrentLobby.Members[BEosLobbyManager.CurrentLobby.OwnerId].Attributes.TryGetValue("SBGITEMS", out var own) ? own.StringValue : null;
+                    if (w.Length > 1 && tag == null) Console.WriteLine("host: the host has no SBGITEMS tag (the plug-in is idle), so the player joins with none");
+                    var p = Match.Join(tag); Console.WriteLine("host: " + p.PlayerId.PlayerNameNoRichText + " joined as player " + GameManager.RemotePlayers.Count); Frames(2); break;
                 case "as": who = GameManager.AllPlayers().ElementAt(int.Parse(w[1])); Console.WriteLine("host: commands act as " + who.PlayerId.PlayerNameNoRichText); break;
                 case "move": who.transform.position = new Vector3(float.Parse(w[1]), 0f, float.Parse(w[2])); Frames(1); break;
                 case "walk": who.Movement.MoveInput = new Vector3(float.Parse(w[1]), 0f, float.Parse(w[2])); break;
                 case "slots": Slots(who); break;
                 case "state": foreach (var q in GameManager.AllPlayers()) State(q); foreach (var it in UnityEngine.Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None)) Console.WriteLine("state: " + it.name + " at " + it.transform.position); break;
                 case "quit": return 0;
-                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, swing [frames], pause, join [tag|same], as N, move X Z, walk X Z, slots, state, quit"); break;
+                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, pickup, swing [frames], pause, join [tag|same], as N, move X Z, walk X Z, slots, state, quit"); break;
             }
         }
         return 0;
@@ -85,6 +93,6 @@ static class Program
 
     static void Odds()
     {
-        foreach (var kv in Match.Pause.itemProbabilityTooltip.Tips) Console.WriteLine("odds: " + kv.Key.gameObject.name + ": " + kv.Value.Replace("\n", " / "));
+        foreach (var kv in Match.Pause.itemProbabilityTooltip.Tips.Where(kv => kv.Key != null && kv.Key.gameObject.activeInHierarchy)) Console.WriteLine("odds: " + kv.Key.gameObject.name + ": " + kv.Value.Replace("\n", " / "));
     }
 }
