@@ -46,7 +46,7 @@ public class PlayerMovement : NetworkBehaviour
         return true;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)] bool CanMove() => !IsKnockedOutOrRecovering && !IsRespawning;
+    [MethodImpl(MethodImplOptions.NoInlining)] bool CanMove() => !IsKnockedOutOrRecovering && !IsRespawning && PlayerInfo.AsHittable.FrozenState != FrozenState.Frozen;
     [MethodImpl(MethodImplOptions.NoInlining)] void UpdatePhysicsParameters() => horizontalDrag = IsGrounded ? 4f : 0.5f;
     [MethodImpl(MethodImplOptions.NoInlining)] void UpdateTargetYaw() { if (MoveInput.sqrMagnitude > 1e-4f) targetYaw = Mathf.Atan2(MoveInput.x, MoveInput.z) * Mathf.Rad2Deg; }
 
@@ -81,9 +81,11 @@ public class PlayerMovement : NetworkBehaviour
         UpdatePhysicsParameters();
         UpdateTargetYaw();
         worldMoveVector3d = Vector3.ClampMagnitude(MoveInput, 1f);
-        if (CanMove()) ApplyMovement();
+        bool canMove = CanMove();
+        if (canMove) ApplyMovement();
         var v = Velocity;
-        float drag = Mathf.Clamp01(1f - horizontalDrag * dt * (worldMoveVector3d.sqrMagnitude > 0 ? 0f : 1f));
+        // Only a player who steers keeps the speed up; one who can't move slows down as one who lets go.
+        float drag = Mathf.Clamp01(1f - horizontalDrag * dt * (canMove && worldMoveVector3d.sqrMagnitude > 0 ? 0f : 1f));
         v = new Vector3(v.x * drag, v.y + Physics.gravity.y * dt, v.z * drag);
         var p = transform.position + v * dt;
         if (p.y <= 0f) { p.y = 0f; if (v.y < 0) v.y = 0; }
@@ -131,7 +133,7 @@ public class PlayerGolfer : NetworkBehaviour
     public bool IsSwinging => Time.time < swingEndsAt;
 
     /// Starts charging a swing at the ball.
-    public void StartSwingCharge() { IsAimingSwing = true; IsChargingSwing = true; swingPowerTimestamp = Time.timeAsDouble; }
+    public void StartSwingCharge() { if (Frozen) return; IsAimingSwing = true; IsChargingSwing = true; swingPowerTimestamp = Time.timeAsDouble; }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void UpdateSwingNormalizedPower(bool forSwingRelease, bool isForcedFumble)
@@ -157,6 +159,7 @@ public class PlayerGolfer : NetworkBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void ReleaseSwingChargeInternal(bool isForcedFumble)
     {
+        if (Frozen) return;
         UpdateSwingNormalizedPower(true, isForcedFumble);
         float power = CalculateSwingReleaseNormalizedPower(GetSwingType(), isForcedFumble);
         IsChargingSwing = false; IsAimingSwing = false; swingEndsAt = Time.time + 0.6f;
@@ -170,6 +173,10 @@ public class PlayerGolfer : NetworkBehaviour
 
     public void ReleaseSwing() => ReleaseSwingChargeInternal(false);
     public void ChargeTick() { if (IsChargingSwing) UpdateSwingNormalizedPower(false, false); }
+    /// The meter moves every frame while a swing charges.
+    void Update() => ChargeTick();
+    /// A player frozen in ice neither starts nor lets go of a swing.
+    bool Frozen => PlayerInfo.AsHittable.FrozenState == FrozenState.Frozen;
 
     internal SwingType GetSwingType() => PlayerInfo != null && PlayerInfo.IsInJumboBurgerGiantForm ? SwingType.JumboBurgerGiant : SwingType.Regular;
 }

@@ -303,6 +303,8 @@ namespace UnityEngine
         {
             var bx = bounds; Vector3 lo = bx.min, hi = bx.max, d = b - a;
             float t0 = 0, t1 = 1; normal = Vector3.up; t = 0;
+            // As in the engine, a cast that starts inside the box or on its face does not hit it.
+            if (bx.Contains(a)) return false;
             for (int i = 0; i < 3; i++)
             {
                 float s = a[i], dd = d[i];

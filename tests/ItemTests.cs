@@ -96,7 +96,12 @@ public class ItemTests
         World.Frames(5);
         Assert.Equal(FrozenState.Frozen, guest.AsHittable.FrozenState);
         Assert.True(guest.AsGolfer.OwnBall.AsEntity.Rigidbody.isKinematic);
-        World.Frames((int)(Cfg.WorldDuration.Value * 60f) + 30);
+        var at = guest.transform.position;
+        guest.Movement.MoveInput = Vector3.forward;
+        World.Frames(30);
+        guest.Movement.MoveInput = Vector3.zero;
+        Assert.Equal(at, guest.transform.position);
+        World.Frames((int)(Cfg.WorldDuration.Value * 60f));
         Assert.NotEqual(FrozenState.Frozen, guest.AsHittable.FrozenState);
         Assert.False(guest.AsGolfer.OwnBall.AsEntity.Rigidbody.isKinematic);
     }
@@ -110,6 +115,8 @@ public class ItemTests
         Assert.Contains(Effects.All, fx => fx.Item == ModItem.Insight);
         World.Me.AsGolfer.StartSwingCharge();
         World.Frames(30);
+        var landing = Draw.LandingAt(World.Me, World.Me.AsGolfer.SwingPitch, World.Me.AsGolfer.SwingNormalizedPower);
+        Assert.True(landing.Value.z > World.Me.AsGolfer.OwnBall.transform.position.z + 1f);
         World.Me.AsGolfer.ReleaseSwing();
         World.Frames(2);
         Assert.DoesNotContain(Effects.All, fx => fx.Item == ModItem.Insight);
