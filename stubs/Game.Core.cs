@@ -83,6 +83,15 @@ public class Hittable : NetworkBehaviour
         Hits.Add(name + " hit by " + itemType + " with knockback " + v.magnitude.ToString("0.0"));
     }
 
+    /// A swung object with a homing target turns its flight toward that target while it flies.
+    void Update()
+    {
+        var rb = GetComponent<Rigidbody>();
+        if (SwingProjectileState != SwingProjectileState.BeingHit || NetworkhomingTargetHittable == null || rb == null || rb.isKinematic) return;
+        var to = NetworkhomingTargetHittable.transform.position + Vector3.up - transform.position;
+        rb.linearVelocity = Vector3.RotateTowards(rb.linearVelocity, to, 6f * Time.deltaTime, 0f);
+    }
+
     internal void Push(Vector3 v)
     {
         var m = GetComponent<PlayerMovement>();

@@ -164,10 +164,13 @@ public class PlayerGolfer : NetworkBehaviour
         float power = CalculateSwingReleaseNormalizedPower(GetSwingType(), isForcedFumble);
         IsChargingSwing = false; IsAimingSwing = false; swingEndsAt = Time.time + 0.6f;
         swingPowerTimestamp = -1;
-        if (OwnBall != null)
+        var dir = Quaternion.Euler(-SwingPitch, transform.eulerAngles.y, 0f) * Vector3.forward;
+        if (OwnBall != null) OwnBall.GetComponent<Hittable>().HitWithGolfSwing(dir, power, this);
+        // The club also hits each item on the ground within its reach in front of the golfer.
+        foreach (var item in FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None))
         {
-            var dir = Quaternion.Euler(-SwingPitch, transform.eulerAngles.y, 0f) * Vector3.forward;
-            OwnBall.GetComponent<Hittable>().HitWithGolfSwing(dir, power, this);
+            var to = item.transform.position - transform.position;
+            if (to.magnitude <= 1.5f && Vector3.Dot(to, transform.forward) > 0f && item.TryGetComponent<Hittable>(out var h)) h.HitWithGolfSwing(dir, power, this);
         }
     }
 

@@ -80,10 +80,12 @@ public class Landmine : NetworkBehaviour
     public bool NetworkisPlanted { get => IsPlanted; set { bool was = IsPlanted; IsPlanted = value; if (was != value) OnIsPlantedChanged(was, value); } }
     public Entity AsEntity => GetComponent<Entity>();
     public static readonly List<string> Explosions = new();
+    bool initialized;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void ServerInitialize(LandmineArmType armType, PlayerInventory owner, ItemUseId itemUseId)
     {
+        initialized = true;
         Owner = owner;
         NetworkarmingState = LandmineArmState.Arming;
         if (armType == LandmineArmType.Planted) NetworkisPlanted = true;
@@ -93,10 +95,11 @@ public class Landmine : NetworkBehaviour
     void ServerCancelArming() => NetworkarmingState = LandmineArmState.Disarmed;
 
     /// A tossed mine flies under gravity; it touches the first collider on its way and is planted where it comes to rest.
+    /// A dropped one (never initialized) moves only while it has a velocity and lies unplanted where it stops.
     void Update()
     {
         var rb = GetComponent<Rigidbody>();
-        if (IsPlanted || rb == null || rb.isKinematic) return;
+        if (IsPlanted || rb == null || rb.isKinematic || (!initialized && rb.linearVelocity == Vector3.zero)) return;
         var v = rb.linearVelocity + Physics.gravity * Time.deltaTime;
         var next = transform.position + v * Time.deltaTime;
         if (Physics.Linecast(transform.position, next, out var hit))
@@ -104,7 +107,7 @@ public class Landmine : NetworkBehaviour
             transform.position = hit.point;
             rb.linearVelocity = Vector3.zero;
             OnCollisionEnter(new Collision { collider = hit.collider });
-            NetworkisPlanted = true;
+            if (initialized) NetworkisPlanted = true; else GetComponent<Hittable>().SwingProjectileState = SwingProjectileState.NotBeingHit;
             return;
         }
         transform.position = next;

@@ -64,6 +64,19 @@ public class ItemTests
         World.Me.transform.position = splat + Vector3.back * 1.5f;
         World.Frames(480);
         Assert.True(World.Me.transform.position.z < splat.z - 10f);
+
+        // A dropped gum lies where it fell until a swing sends it at the golfer ahead, who is caught.
+        World.Reset();
+        World.Guest.transform.position = new Vector3(2.5f, 0f, 6f);
+        World.GiveTo(World.Me, ModItem.Gum);
+        World.Me.Inventory.CmdDropItemAt(0);
+        World.Frames(120);
+        Assert.Equal(new Vector3(0f, 0f, 1f), Object.FindObjectsByType<Landmine>(FindObjectsSortMode.None).Single().transform.position);
+        World.Me.AsGolfer.StartSwingCharge();
+        World.Frames(45);
+        World.Me.AsGolfer.ReleaseSwing();
+        World.Frames(120);
+        Assert.Empty(Object.FindObjectsByType<Landmine>(FindObjectsSortMode.None));
     }
 
     [Fact]
