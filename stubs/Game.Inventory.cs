@@ -10,7 +10,7 @@ using UnityEngine;
 public class ItemSpawnerSettings : ScriptableObject
 {
     static readonly System.Random rng = new();
-    static readonly ItemType[] pool = { ItemType.COFFEE, ItemType.DuelingPistol, ItemType.GolfCart, ItemType.Landmine, ItemType.JumboBurger };
+    static readonly ItemType[] pool = { ItemType.COFFEE, ItemType.DuelingPistol, ItemType.GolfCart, ItemType.Landmine, ItemType.JumboBurger, ItemType.Airhorn };
     [MethodImpl(MethodImplOptions.NoInlining)]
     public ItemType GetRandomItemFor(PlayerInfo player) => pool[rng.Next(pool.Length)];
 }
@@ -24,7 +24,7 @@ public class ItemSpawner : MonoBehaviour
         if (!NetworkServer.active || player == null) return false;
         var item = settings.GetRandomItemFor(player);
         VfxManager.PlayPooledVfxLocalOnly(VfxType.ItemBoxAcquire, transform.position, Quaternion.identity, Vector3.one, 0, false, 0f, null);
-        return player.Inventory.ServerTryAddItem(item, item == ItemType.JumboBurger || item == ItemType.COFFEE || item == ItemType.GolfCart || item == ItemType.Landmine ? 1 : 2);
+        return player.Inventory.ServerTryAddItem(item, item == ItemType.JumboBurger || item == ItemType.COFFEE || item == ItemType.GolfCart || item == ItemType.Landmine || item == ItemType.Airhorn ? 1 : 2);
     }
 }
 
@@ -101,6 +101,15 @@ public class PlayerInventory : NetworkBehaviour
                 PlayerInfo.Movement.InformDrankCoffee();
                 DecrementUseFromSlotAt(EquippedItemIndex);
                 CmdValidateAndConsumeItemUse(hash);
+                RemoveIfOutOfUses(EquippedItemIndex, true);
+                return true;
+            case ItemType.Airhorn:
+                hash = GetEquippedItemUseHash();
+                GetComponent<PlayerAudio>()?.PlayItemUseLocalOnly(slot.itemType);
+                DecrementUseFromSlotAt(EquippedItemIndex);
+                CmdValidateAndConsumeItemUse(hash);
+                // The blast reaches every other player, each of whom decides whether it was near enough.
+                foreach (var p in GameManager.AllPlayers()) if (p != PlayerInfo) p.RpcInformOfBlownAirhorn(this);
                 RemoveIfOutOfUses(EquippedItemIndex, true);
                 return true;
             case ItemType.Landmine:

@@ -50,6 +50,20 @@ public class ItemTests
         Assert.Null(GameObject.Find("SBGItemsHeadset"));
         World.Frames(120);
         Assert.True(Knocked(World.Me));
+
+        // A guest's airhorn blast is ignored and uses the headset up; the next one knocks out.
+        World.Reset();
+        World.GiveTo(World.Me, ModItem.Headphones);
+        Use(World.Me);
+        guest.Inventory.EquippedItemIndex = 0;
+        guest.Inventory.ServerTryAddItem(ItemType.Airhorn, 1);
+        Use(guest);
+        Assert.False(Knocked(World.Me));
+        Assert.DoesNotContain(Effects.All, fx => fx.Item == ModItem.Headphones);
+        World.Frames(120);
+        guest.Inventory.ServerTryAddItem(ItemType.Airhorn, 1);
+        Use(guest);
+        Assert.True(Knocked(World.Me));
     }
 
     [Fact]
