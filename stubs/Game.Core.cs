@@ -53,8 +53,15 @@ public class Hittable : NetworkBehaviour
     {
         NetworkhomingTargetHittable = homingTargetHittable;
         float speed = GetSwingHitSpeed(isPutt, swingType, power);
-        Push(worldDirection.normalized * speed);
-        SwingProjectileState = SwingProjectileState.BeingHit;
+        // A player hit by a swing is knocked out along it; anything else flies as a swung projectile.
+        var m = GetComponent<PlayerMovement>();
+        if (m != null) m.TryKnockOut(hitter == null ? null : hitter.PlayerInfo, KnockoutType.Swing, false, localOrigin, 0f, ApplyDefaultKnockbackReduction(worldDirection.normalized * speed), ElectromagnetShieldHitBlockType.None, ItemUseId.Invalid, false, true, out _, out _);
+        else
+        {
+            Push(worldDirection.normalized * speed);
+            SwingProjectileState = SwingProjectileState.BeingHit;
+            swungBy = hitter; swungWith = swingType; struck = false;
+        }
         Hits.Add(name + " swung at power " + power.ToString("0.00") + (hitter == null ? "" : " by " + hitter.name));
     }
 
@@ -83,13 +90,28 @@ public class Hittable : NetworkBehaviour
         Hits.Add(name + " hit by " + itemType + " with knockback " + v.magnitude.ToString("0.0"));
     }
 
-    /// A swung object with a homing target turns its flight toward that target while it flies.
+    PlayerGolfer swungBy;
+    SwingType swungWith;
+    bool struck;
+
+    /// A swung object with a homing target turns its flight toward that target while it flies;
+    /// the first player other than its hitter whose body it passes through is struck, once.
     void Update()
     {
         var rb = GetComponent<Rigidbody>();
-        if (SwingProjectileState != SwingProjectileState.BeingHit || NetworkhomingTargetHittable == null || rb == null || rb.isKinematic) return;
-        var to = NetworkhomingTargetHittable.transform.position + Vector3.up - transform.position;
-        rb.linearVelocity = Vector3.RotateTowards(rb.linearVelocity, to, 6f * Time.deltaTime, 0f);
+        if (SwingProjectileState != SwingProjectileState.BeingHit || rb == null || rb.isKinematic) return;
+        if (NetworkhomingTargetHittable != null)
+            rb.linearVelocity = Vector3.RotateTowards(rb.linearVelocity, NetworkhomingTargetHittable.transform.position + Vector3.up - transform.position, 6f * Time.deltaTime, 0f);
+        if (struck) return;
+        var by = swungBy == null ? null : swungBy.PlayerInfo;
+        foreach (var p in GameManager.AllPlayers())
+        {
+            var d = transform.position - p.transform.position;
+            if (p == by || d.y < 0f || d.y > 2f || new Vector3(d.x, 0f, d.z).magnitude > 0.6f) continue;
+            struck = true;
+            p.AsHittable.HitWithSwingProjectile(d, rb.linearVelocity, rb.linearVelocity.magnitude / 40f, this, NetworkhomingTargetHittable != null, swungWith, by);
+            return;
+        }
     }
 
     internal void Push(Vector3 v)

@@ -166,13 +166,14 @@ public class PlayerGolfer : NetworkBehaviour
         swingPowerTimestamp = -1;
         var dir = Quaternion.Euler(-SwingPitch, transform.eulerAngles.y, 0f) * Vector3.forward;
         if (OwnBall != null) OwnBall.GetComponent<Hittable>().HitWithGolfSwing(dir, power, this);
-        // The club also hits each item on the ground within its reach in front of the golfer.
+        // The club also hits what lies within its reach in front of the golfer: items on the ground, and players it may lock on to.
         foreach (var item in FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None))
-        {
-            var to = item.transform.position - transform.position;
-            if (to.magnitude <= 1.5f && Vector3.Dot(to, transform.forward) > 0f && item.TryGetComponent<Hittable>(out var h)) h.HitWithGolfSwing(dir, power, this);
-        }
+            if (InReach(item.transform) && item.TryGetComponent<Hittable>(out var h)) h.HitWithGolfSwing(dir, power, this);
+        foreach (var p in GameManager.AllPlayers())
+            if (p != PlayerInfo && InReach(p.transform) && p.GetComponent<LockOnTarget>().IsValidForLocalPlayer(false)) p.AsHittable.HitWithGolfSwing(dir, power, this);
     }
+
+    bool InReach(Transform t) { var to = t.position - transform.position; return to.magnitude <= 1.5f && Vector3.Dot(to, transform.forward) > 0f; }
 
     public void ReleaseSwing() => ReleaseSwingChargeInternal(false);
     public void ChargeTick() { if (IsChargingSwing) UpdateSwingNormalizedPower(false, false); }

@@ -10,6 +10,7 @@ public class ItemTests
 {
     static bool Knocked(PlayerInfo p) => p.Movement.IsKnockedOutOrRecovering;
     static void Use(PlayerInfo p) { p.Inventory.TryUseItem(false, true); World.Frames(1); }
+    static void Swing(PlayerInfo p) { p.AsGolfer.StartSwingCharge(); World.Frames(45); p.AsGolfer.ReleaseSwing(); World.Frames(1); }
 
     [Fact]
     public void CurryKnocksOutOthersNearTheEater()
@@ -86,9 +87,19 @@ public class ItemTests
         World.Me.Inventory.CmdDropItemAt(0);
         World.Frames(120);
         Assert.Equal(new Vector3(0f, 0f, 1f), Object.FindObjectsByType<Landmine>(FindObjectsSortMode.None).Single().transform.position);
-        World.Me.AsGolfer.StartSwingCharge();
-        World.Frames(45);
-        World.Me.AsGolfer.ReleaseSwing();
+        Swing(World.Me);
+        World.Frames(120);
+        Assert.Empty(Object.FindObjectsByType<Landmine>(FindObjectsSortMode.None));
+
+        // With nobody ahead, the golfer the gumball strikes (the game's collision) is the one caught, and is not pushed.
+        World.Reset();
+        World.GiveTo(World.Me, ModItem.Gum);
+        World.Me.Inventory.CmdDropItemAt(0);
+        World.Frames(2);
+        Swing(World.Me);
+        var gum = Object.FindObjectsByType<Landmine>(FindObjectsSortMode.None).Single();
+        World.Guest.AsHittable.HitWithSwingProjectile(Vector3.zero, Vector3.forward, 1f, gum.AsEntity.AsHittable, false, SwingType.Regular, World.Me);
+        Assert.Equal(Vector3.zero, World.Guest.Movement.Velocity);
         World.Frames(120);
         Assert.Empty(Object.FindObjectsByType<Landmine>(FindObjectsSortMode.None));
     }
@@ -98,8 +109,6 @@ public class ItemTests
     {
         World.Reset();
         var guest = World.Guest;
-        var target = guest.GetComponent<LockOnTarget>();
-        Assert.True(target.IsValidForLocalPlayer(false));
         World.GiveTo(guest, ModItem.BrianJr);
         Use(guest);
         World.GiveTo(World.Me, ModItem.BrianJr);
@@ -107,10 +116,15 @@ public class ItemTests
         World.Frames(60);
         // Each player's own client scales its body.
         Assert.Equal(Cfg.BrianJrScale.Value, World.Me.Movement.NetworkcharacterScale, 2);
-        Assert.False(target.IsValidForLocalPlayer(false));
+        // A swing at the shrunken guest does not lock on to it, so it stays standing.
+        guest.transform.position = new Vector3(0f, 0f, 1.2f);
+        Swing(World.Me);
+        Assert.False(Knocked(guest));
         World.Frames((int)(Cfg.BrianJrDuration.Value * 60f) + 60);
         Assert.Equal(1f, World.Me.Movement.NetworkcharacterScale, 2);
-        Assert.True(target.IsValidForLocalPlayer(false));
+        guest.transform.position = new Vector3(0f, 0f, 1.2f);
+        Swing(World.Me);
+        Assert.True(Knocked(guest));
     }
 
     [Fact]
