@@ -52,7 +52,9 @@ static class Program
                 case "move": who.transform.position = new Vector3(float.Parse(w[1]), 0f, float.Parse(w[2])); Frames(1); break;
                 case "walk": who.Movement.MoveInput = new Vector3(float.Parse(w[1]), 0f, float.Parse(w[2])); break;
                 case "slots": Slots(who); break;
-                case "state": foreach (var q in GameManager.AllPlayers()) State(q); foreach (var it in UnityEngine.Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None)) Console.WriteLine("state: " + it.name + " at " + it.transform.position); break;
+                case "state": foreach (var q in GameManager.AllPlayers()) State(q); foreach (var it in UnityEngine.Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None)) Console.WriteLine("state: " + it.name + " at " + it.transform.position);
+                    foreach (var f in UnityEngine.Object.FindObjectsByType<Rocket>(FindObjectsSortMode.None).Cast<Component>().Concat(UnityEngine.Object.FindObjectsByType<FreezeBomb>(FindObjectsSortMode.None))) Console.WriteLine("state: " + f.name + " in flight at " + f.transform.position);
+                    break;
                 case "quit": return 0;
                 default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, pickup, swing [frames], pause, join [tag|same], as N, move X Z, walk X Z, slots, state, quit"); break;
             }
@@ -88,6 +90,7 @@ static class Program
         var ball = p.AsGolfer.OwnBall;
         Console.WriteLine("state: " + p.PlayerId.PlayerNameNoRichText + " at " + p.transform.position + " scale " + p.Movement.NetworkcharacterScale
             + (p.Movement.IsKnockedOutOrRecovering ? " knocked out" : "") + " " + p.AsHittable.FrozenState
+            + (p.AsHittable.IceBlock == null ? "" : p.AsHittable.IceBlock.GetComponent<Renderer>().enabled ? " (ice shown)" : " (ice hidden)")
             + "; ball at " + ball.transform.position + (ball.AsEntity.Rigidbody.isKinematic ? " held" : ""));
     }
 

@@ -31,8 +31,33 @@ public class Hittable : NetworkBehaviour
     public SwingProjectileState SwingProjectileState { get; set; }
     public Entity AsEntity => GetComponent<Entity>();
     public FrozenState FrozenState => NetworkfrozenState;
-    public FrozenState NetworkfrozenState { get; set; }
+    FrozenState frozenState;
+    public FrozenState NetworkfrozenState { get => frozenState; set { var was = frozenState; frozenState = value; if (was != value) OnFrozenStateChanged(was, value); } }
     public FreezeBombIceBlock IceBlock { get; set; }
+    /// When a freeze bomb's freeze thaws, -1 for none.
+    internal float thawAt = -1f;
+
+    /// The SyncVar's hook: a visible player who becomes Frozen gets an ice block; one who leaves it has the
+    /// block broken and returned to the pool. The local player's animator hears of the change.
+    void OnFrozenStateChanged(FrozenState previous, FrozenState current)
+    {
+        bool frozen = current == FrozenState.Frozen;
+        var m = GetComponent<PlayerMovement>();
+        if (frozen && IceBlock == null && m != null && m.IsVisible)
+        {
+            var go = new GameObject("IceBlock");
+            go.transform.SetParent(transform, false);
+            go.AddComponent<MeshRenderer>();
+            IceBlock = go.AddComponent<FreezeBombIceBlock>();
+        }
+        else if (!frozen && IceBlock != null)
+        {
+            IceBlock.PlayBreakVfxLocalOnly();
+            IceBlock.InformWillBeReturnedToPool();
+            IceBlock = null;
+        }
+        if (m != null && isLocalPlayer && frozen != (previous == FrozenState.Frozen)) GetComponent<PlayerAnimatorIo>()?.SetIsFrozen(frozen);
+    }
     public Hittable NetworkhomingTargetHittable { get; set; }
     /// Each hit that reaches a player or ball, for the example host to show.
     public static readonly List<string> Hits = new();
@@ -98,6 +123,7 @@ public class Hittable : NetworkBehaviour
     /// the first player other than its hitter whose body it passes through is struck, once.
     void Update()
     {
+        if (thawAt >= 0f && Time.time >= thawAt) { thawAt = -1f; if (FrozenState == FrozenState.Frozen) NetworkfrozenState = FrozenState.None; }
         var rb = GetComponent<Rigidbody>();
         if (SwingProjectileState != SwingProjectileState.BeingHit || rb == null || rb.isKinematic) return;
         if (NetworkhomingTargetHittable != null)

@@ -10,7 +10,7 @@ using UnityEngine;
 public class ItemSpawnerSettings : ScriptableObject
 {
     static readonly System.Random rng = new();
-    static readonly ItemType[] pool = { ItemType.COFFEE, ItemType.DuelingPistol, ItemType.GolfCart, ItemType.Landmine, ItemType.JumboBurger, ItemType.Airhorn };
+    static readonly ItemType[] pool = { ItemType.COFFEE, ItemType.DuelingPistol, ItemType.GolfCart, ItemType.Landmine, ItemType.JumboBurger, ItemType.Airhorn, ItemType.RocketLauncher, ItemType.FreezeBomb };
     [MethodImpl(MethodImplOptions.NoInlining)]
     public ItemType GetRandomItemFor(PlayerInfo player) => pool[rng.Next(pool.Length)];
 }
@@ -24,7 +24,7 @@ public class ItemSpawner : MonoBehaviour
         if (!NetworkServer.active || player == null) return false;
         var item = settings.GetRandomItemFor(player);
         VfxManager.PlayPooledVfxLocalOnly(VfxType.ItemBoxAcquire, transform.position, Quaternion.identity, Vector3.one, 0, false, 0f, null);
-        return player.Inventory.ServerTryAddItem(item, item == ItemType.JumboBurger || item == ItemType.COFFEE || item == ItemType.GolfCart || item == ItemType.Landmine || item == ItemType.Airhorn ? 1 : 2);
+        return player.Inventory.ServerTryAddItem(item, item == ItemType.DuelingPistol ? 2 : 1);
     }
 }
 
@@ -110,6 +110,21 @@ public class PlayerInventory : NetworkBehaviour
                 CmdValidateAndConsumeItemUse(hash);
                 // The blast reaches every other player, each of whom decides whether it was near enough.
                 foreach (var p in GameManager.AllPlayers()) if (p != PlayerInfo) p.RpcInformOfBlownAirhorn(this);
+                RemoveIfOutOfUses(EquippedItemIndex, true);
+                return true;
+            case ItemType.RocketLauncher:
+            case ItemType.FreezeBomb:
+                hash = GetEquippedItemUseHash();
+                GetComponent<PlayerAudio>()?.PlayItemUseLocalOnly(slot.itemType);
+                DecrementUseFromSlotAt(EquippedItemIndex);
+                CmdValidateAndConsumeItemUse(hash);
+                // A rocket flies along the facing; a freeze bomb is thrown forward and up.
+                bool rocket = slot.itemType == ItemType.RocketLauncher;
+                var go = new GameObject(rocket ? "Rocket" : "FreezeBomb");
+                go.transform.SetPositionAndRotation(transform.position + Vector3.up + transform.forward, transform.rotation);
+                go.AddComponent<Rigidbody>().linearVelocity = rocket ? transform.forward * 15f : transform.forward * 8f + Vector3.up * 5f;
+                if (rocket) go.AddComponent<Rocket>().owner = this; else go.AddComponent<FreezeBomb>();
+                NetworkServer.Spawn(go);
                 RemoveIfOutOfUses(EquippedItemIndex, true);
                 return true;
             case ItemType.Landmine:

@@ -179,19 +179,63 @@ public class GolfBall : NetworkBehaviour
 
 public class FreezeBombIceBlock : MonoBehaviour
 {
-    [MethodImpl(MethodImplOptions.NoInlining)] public void InformWillBeReturnedToPool() { PlayBreakVfxLocalOnly(); gameObject.SetActive(false); }
-    [MethodImpl(MethodImplOptions.NoInlining)] void PlayBreakVfxLocalOnly() => VfxManager.PlayPooledVfxLocalOnly(VfxType.IceFrozenEntityBreak, transform.position, Quaternion.identity, Vector3.one, 0, false, 0f, null);
+    [MethodImpl(MethodImplOptions.NoInlining)] public void InformWillBeReturnedToPool() => gameObject.SetActive(false);
+    [MethodImpl(MethodImplOptions.NoInlining)] internal void PlayBreakVfxLocalOnly() => VfxManager.PlayPooledVfxLocalOnly(VfxType.IceFrozenEntityBreak, transform.position, Quaternion.identity, Vector3.one, 0, false, 0f, null);
 }
 
+/// A thrown freeze bomb falls under gravity; where it lands, every player within its radius is frozen for a few seconds.
 public class FreezeBomb : NetworkBehaviour
 {
-    [MethodImpl(MethodImplOptions.NoInlining)] void OnFixedBUpdate() { var rb = GetComponent<Rigidbody>(); if (rb != null) transform.position += rb.linearVelocity * Time.fixedDeltaTime; }
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    void OnFixedBUpdate()
+    {
+        var rb = GetComponent<Rigidbody>();
+        if (rb == null) return;
+        rb.linearVelocity += Physics.gravity * Time.fixedDeltaTime;
+        transform.position += rb.linearVelocity * Time.fixedDeltaTime;
+        if (transform.position.y > 0f) return;
+        VfxManager.PlayPooledVfxLocalOnly(VfxType.FreezeBombImpact, transform.position, Quaternion.identity, Vector3.one, 0, false, 0f, null);
+        foreach (var p in GameManager.AllPlayers())
+        {
+            if ((p.transform.position - transform.position).magnitude > 4f) continue;
+            p.AsHittable.NetworkfrozenState = FrozenState.Frozen;
+            p.AsHittable.thawAt = Time.time + 6f;
+        }
+        NetworkServer.Destroy(gameObject);
+    }
     void Update() => OnFixedBUpdate();
 }
 
+/// A fired rocket flies straight on and explodes on the first player other than its shooter or the ground
+/// that it meets, or at the end of its range, knocking out the players near it.
 public class Rocket : NetworkBehaviour
 {
-    [MethodImpl(MethodImplOptions.NoInlining)] void OnFixedBUpdate() { var rb = GetComponent<Rigidbody>(); if (rb != null) transform.position += rb.linearVelocity * Time.fixedDeltaTime; }
+    internal PlayerInventory owner;
+    float travelled;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    void OnFixedBUpdate()
+    {
+        var rb = GetComponent<Rigidbody>();
+        if (rb == null) return;
+        var step = rb.linearVelocity * Time.fixedDeltaTime;
+        transform.position += step;
+        travelled += step.magnitude;
+        bool hit = transform.position.y <= 0f || travelled > 80f;
+        foreach (var p in GameManager.AllPlayers())
+        {
+            var d = transform.position - p.transform.position;
+            if (owner == null || p != owner.PlayerInfo) hit |= d.y >= 0f && d.y <= 2f && new Vector3(d.x, 0f, d.z).magnitude <= 0.6f;
+        }
+        if (!hit) return;
+        VfxManager.PlayPooledVfxLocalOnly(VfxType.GenericHit, transform.position, Quaternion.identity, Vector3.one, 0, false, 0f, null);
+        foreach (var p in GameManager.AllPlayers())
+        {
+            var d = p.transform.position - transform.position;
+            if (d.magnitude <= 3f) p.Movement.TryKnockOut(owner == null ? null : owner.PlayerInfo, KnockoutType.Item, false, Vector3.zero, d.magnitude, d.normalized * 8f + Vector3.up * 6f, ElectromagnetShieldHitBlockType.None, ItemUseId.Invalid, false, true, out _, out _);
+        }
+        NetworkServer.Destroy(gameObject);
+    }
     void Update() => OnFixedBUpdate();
 }
 

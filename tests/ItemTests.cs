@@ -131,11 +131,25 @@ public class ItemTests
     public void TheWorldFreezesOthersAndHoldsBallsUntilItEnds()
     {
         World.Reset();
+        VfxManager.Played.Clear();
         var guest = World.Guest;
+        // The guest fires a rocket at the host from 15 m; it is held where it is for the window.
+        guest.Movement.MoveInput = Vector3.back;
+        World.Frames(1);
+        guest.Movement.MoveInput = Vector3.zero;
+        guest.transform.position = new Vector3(0f, 0f, 15f);
+        guest.Inventory.EquippedItemIndex = 0;
+        guest.Inventory.ServerTryAddItem(ItemType.RocketLauncher, 1);
+        Use(guest);
         World.GiveTo(World.Me, ModItem.TheWorld);
         Use(World.Me);
+        var rocket = Object.FindObjectsByType<Rocket>(FindObjectsSortMode.None).Single().transform;
+        var heldAt = rocket.position;
         World.Frames(5);
+        Assert.Equal(heldAt, rocket.position);
         Assert.Equal(FrozenState.Frozen, guest.AsHittable.FrozenState);
+        var ice = guest.AsHittable.IceBlock;
+        Assert.False(ice.GetComponent<Renderer>().enabled);
         Assert.True(guest.AsGolfer.OwnBall.AsEntity.Rigidbody.isKinematic);
         var at = guest.transform.position;
         guest.Movement.MoveInput = Vector3.forward;
@@ -145,6 +159,13 @@ public class ItemTests
         World.Frames((int)(Cfg.WorldDuration.Value * 60f));
         Assert.NotEqual(FrozenState.Frozen, guest.AsHittable.FrozenState);
         Assert.False(guest.AsGolfer.OwnBall.AsEntity.Rigidbody.isKinematic);
+        // The ice is shown again as it goes back to the pool, with no break effect; the rocket flies on.
+        Assert.Null(guest.AsHittable.IceBlock);
+        Assert.True(ice.GetComponent<Renderer>().enabled);
+        Assert.DoesNotContain(VfxManager.Played, v => v.type == VfxType.IceFrozenEntityBreak);
+        Assert.True(rocket.position.z < heldAt.z);
+        World.Frames(60);
+        Assert.True(Knocked(World.Me));
     }
 
     [Fact]
