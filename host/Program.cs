@@ -48,6 +48,11 @@ static class Program
                     if (tag == "same") tag = BEosLobbyManager.CurrentLobby.Members[BEosLobbyManager.CurrentLobby.OwnerId].Attributes.TryGetValue("SBGITEMS", out var own) ? own.StringValue : null;
                     if (w.Length > 1 && tag == null) Console.WriteLine("host: the host has no SBGITEMS tag (the plug-in is idle), so the player joins with none");
                     var p = Match.Join(tag); Console.WriteLine("host: " + p.PlayerId.PlayerNameNoRichText + " joined as player " + GameManager.RemotePlayers.Count); Frames(2); break;
+                case "leave":
+                    var gone = GameManager.AllPlayers().ElementAt(int.Parse(w[1]));
+                    if (gone == me) { Console.WriteLine("host: the host does not leave; quit ends the match"); break; }
+                    Match.Leave(gone); if (who == gone) who = me;
+                    Console.WriteLine("host: " + gone.PlayerId.PlayerNameNoRichText + " left"); Frames(2); break;
                 case "as": who = GameManager.AllPlayers().ElementAt(int.Parse(w[1])); Console.WriteLine("host: commands act as " + who.PlayerId.PlayerNameNoRichText); break;
                 case "move": who.transform.position = new Vector3(float.Parse(w[1]), 0f, float.Parse(w[2])); Frames(1); break;
                 case "walk": who.Movement.MoveInput = new Vector3(float.Parse(w[1]), 0f, float.Parse(w[2])); break;
@@ -56,7 +61,7 @@ static class Program
                     foreach (var f in UnityEngine.Object.FindObjectsByType<Rocket>(FindObjectsSortMode.None).Cast<Component>().Concat(UnityEngine.Object.FindObjectsByType<FreezeBomb>(FindObjectsSortMode.None))) Console.WriteLine("state: " + f.name + " in flight at " + f.transform.position);
                     break;
                 case "quit": return 0;
-                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, pickup, swing [frames], pause, join [tag|same], as N, move X Z, walk X Z, slots, state, quit"); break;
+                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, pickup, swing [frames], pause, join [tag|same], leave N, as N, move X Z, walk X Z, slots, state, quit"); break;
             }
         }
         return 0;
@@ -89,7 +94,7 @@ static class Program
     {
         var ball = p.AsGolfer.OwnBall;
         Console.WriteLine("state: " + p.PlayerId.PlayerNameNoRichText + " at " + p.transform.position + " scale " + p.Movement.NetworkcharacterScale
-            + (p.Movement.IsKnockedOutOrRecovering ? " knocked out" : "") + " " + p.AsHittable.FrozenState
+            + (p.Movement.IsKnockedOutOrRecovering ? " knocked out" : "") + " " + p.AsHittable.FrozenState + " input " + p.AnimatorIo.NetworkrawMovementInputMagnitude.ToString("0.00")
             + (p.AsHittable.IceBlock == null ? "" : p.AsHittable.IceBlock.GetComponent<Renderer>().enabled ? " (ice shown)" : " (ice hidden)")
             + "; ball at " + ball.transform.position + (ball.AsEntity.Rigidbody.isKinematic ? " held" : ""));
     }

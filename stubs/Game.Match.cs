@@ -59,6 +59,16 @@ public static class Match
         return p;
     }
 
+    /// A joined player leaves as the game's disconnect does: its connection leaves the server, its user the
+    /// EOS lobby, and its player the game's player lists and the scene.
+    public static void Leave(PlayerInfo p)
+    {
+        var c = p.connectionToClient;
+        if (BNetworkManager.singleton.PlayerIds.Remove(c.connectionId, out var user)) BEosLobbyManager.CurrentLobby.Members.Remove(user);
+        GameManager.RemotePlayers.Remove(p);
+        c.Disconnect();
+    }
+
     static PlayerInfo Player(string name, NetworkConnectionToClient conn)
     {
         var go = new GameObject(name);

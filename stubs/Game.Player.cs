@@ -11,7 +11,7 @@ public class PlayerMovement : NetworkBehaviour
 {
     float horizontalDrag = 4f;
     float targetYaw;
-    Vector3 worldMoveVector3d;
+    Vector3 worldMoveVector3d, smoothedLocalInput;
     float knockedOutUntil = -1f, boostUntil = -1f;
     public Vector3 Velocity { get; private set; }
     public PlayerInfo PlayerInfo => GetComponent<PlayerInfo>();
@@ -92,6 +92,11 @@ public class PlayerMovement : NetworkBehaviour
         transform.position = p;
         Velocity = v;
         transform.rotation = Quaternion.Euler(0f, targetYaw, 0f);
+        // The local player's input, in its own space, reaches its animator every frame.
+        if (!isLocalPlayer) return;
+        var local = Quaternion.Inverse(transform.rotation) * worldMoveVector3d;
+        smoothedLocalInput = Vector3.MoveTowards(smoothedLocalInput, local, 8f * dt);
+        PlayerInfo.AnimatorIo.SetLocalPlayerMovementInput(worldMoveVector3d.magnitude, smoothedLocalInput, local);
     }
 }
 

@@ -210,9 +210,17 @@ public class ItemTests
         for (int i = 0; i < 2; i++) { World.Me.Movement.MoveInput = Vector3.forward; World.Frames(10); World.Me.Movement.MoveInput = Vector3.zero; World.Frames(10); }
         World.Frames(60);
         Assert.True(World.Me.transform.position.z > 5f);
+        // The legs show a kick as full forward input and no walking between kicks; walking shows again once off.
+        World.Me.Movement.MoveInput = Vector3.forward;
+        World.Frames(3);
+        Assert.Equal(1f, World.Me.AnimatorIo.NetworkrawMovementInputMagnitude);
+        World.Frames(35);
+        Assert.Equal(0f, World.Me.AnimatorIo.NetworkrawMovementInputMagnitude);
         Use(World.Me);
         World.Frames(5);
         Assert.DoesNotContain(Effects.All, fx => fx.Item == ModItem.Skateboard);
+        Assert.Equal(1f, World.Me.AnimatorIo.NetworkrawMovementInputMagnitude);
+        World.Me.Movement.MoveInput = Vector3.zero;
     }
 
     [Fact]
@@ -285,6 +293,13 @@ public class ItemTests
             Assert.Contains(GUI.Drawn, l => l.Contains("SBGItems off") && l.Contains("0.0.1+other"));
         }
         finally { BNetworkManager.LobbyMode = LobbyMode.FriendsOnly; attributes["SBGITEMS"] = tag; World.Frames(60); }
+        Assert.True(Rt.GateOn);
+        // A player without SBGItems turns the gate off until it leaves.
+        var plain = Match.Join();
+        World.Frames(60);
+        Assert.Equal(GateReason.MemberMissing, Rt.Reason);
+        Match.Leave(plain);
+        World.Frames(60);
         Assert.True(Rt.GateOn);
     }
 }
