@@ -132,10 +132,9 @@ public class Hittable : NetworkBehaviour
         var by = swungBy == null ? null : swungBy.PlayerInfo;
         foreach (var p in GameManager.AllPlayers())
         {
-            var d = transform.position - p.transform.position;
-            if (p == by || d.y < 0f || d.y > 2f || new Vector3(d.x, 0f, d.z).magnitude > 0.6f) continue;
+            if (p == by || !p.BodyHolds(transform.position)) continue;
             struck = true;
-            p.AsHittable.HitWithSwingProjectile(d, rb.linearVelocity, rb.linearVelocity.magnitude / 40f, this, NetworkhomingTargetHittable != null, swungWith, by);
+            p.AsHittable.HitWithSwingProjectile(transform.position - p.transform.position, rb.linearVelocity, rb.linearVelocity.magnitude / 40f, this, NetworkhomingTargetHittable != null, swungWith, by);
             return;
         }
     }
@@ -225,6 +224,9 @@ public class PlayerInfo : NetworkBehaviour
 
     /// The game's Rpc, as a client receives it.
     public void RpcInformOfBlownAirhorn(PlayerInventory airhornBlower) => UserCode_RpcInformOfBlownAirhorn__PlayerInventory(airhornBlower);
+
+    /// Whether a point lies in the player's body: 2 m tall, 0.6 m about its feet.
+    internal bool BodyHolds(Vector3 point) { var d = point - transform.position; return d.y >= 0f && d.y <= 2f && new Vector3(d.x, 0f, d.z).magnitude <= 0.6f; }
 
     public void PlayElectromagnetShieldHitForAllClients(Vector3 worldDirection, bool isExplosion) => VfxManager.PlayPooledVfxLocalOnly(VfxType.ElectromagnetShieldBreak, transform.position, Quaternion.identity, Vector3.one, netId, false, 0f, null);
 }

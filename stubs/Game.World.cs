@@ -222,11 +222,7 @@ public class Rocket : NetworkBehaviour
         transform.position += step;
         travelled += step.magnitude;
         bool hit = transform.position.y <= 0f || travelled > 80f;
-        foreach (var p in GameManager.AllPlayers())
-        {
-            var d = transform.position - p.transform.position;
-            if (owner == null || p != owner.PlayerInfo) hit |= d.y >= 0f && d.y <= 2f && new Vector3(d.x, 0f, d.z).magnitude <= 0.6f;
-        }
+        foreach (var p in GameManager.AllPlayers()) hit |= (owner == null || p != owner.PlayerInfo) && p.BodyHolds(transform.position);
         if (!hit) return;
         VfxManager.PlayPooledVfxLocalOnly(VfxType.GenericHit, transform.position, Quaternion.identity, Vector3.one, 0, false, 0f, null);
         foreach (var p in GameManager.AllPlayers())
