@@ -119,8 +119,8 @@ public class Hittable : NetworkBehaviour
     SwingType swungWith;
     bool struck;
 
-    /// A swung object with a homing target turns its flight toward that target while it flies;
-    /// the first player other than its hitter whose body it passes through is struck, once.
+    /// A freeze bomb's freeze thaws when its time is up. A swung object with a homing target turns its flight
+    /// toward that target while it flies; the first player other than its hitter whose body it passes through is struck, once.
     void Update()
     {
         if (thawAt >= 0f && Time.time >= thawAt) { thawAt = -1f; if (FrozenState == FrozenState.Frozen) NetworkfrozenState = FrozenState.None; }

@@ -88,43 +88,15 @@ public class PlayerInventory : NetworkBehaviour
         switch (slot.itemType)
         {
             case ItemType.JumboBurger:
-                var hash = GetEquippedItemUseHash();
-                GetComponent<PlayerAudio>()?.PlayItemUseLocalOnly(slot.itemType);
-                PlayerInfo.LocalPlayerActivateJumboBurgerGiantForm(ItemUseId.Invalid);
-                DecrementUseFromSlotAt(EquippedItemIndex);
-                CmdValidateAndConsumeItemUse(hash);
-                RemoveIfOutOfUses(EquippedItemIndex, true);
-                return true;
             case ItemType.COFFEE:
-                hash = GetEquippedItemUseHash();
-                GetComponent<PlayerAudio>()?.PlayItemUseLocalOnly(slot.itemType);
-                PlayerInfo.Movement.InformDrankCoffee();
-                DecrementUseFromSlotAt(EquippedItemIndex);
-                CmdValidateAndConsumeItemUse(hash);
-                RemoveIfOutOfUses(EquippedItemIndex, true);
-                return true;
             case ItemType.Airhorn:
-                hash = GetEquippedItemUseHash();
-                GetComponent<PlayerAudio>()?.PlayItemUseLocalOnly(slot.itemType);
-                DecrementUseFromSlotAt(EquippedItemIndex);
-                CmdValidateAndConsumeItemUse(hash);
-                // The blast reaches every other player, each of whom decides whether it was near enough.
-                foreach (var p in GameManager.AllPlayers()) if (p != PlayerInfo) p.RpcInformOfBlownAirhorn(this);
-                RemoveIfOutOfUses(EquippedItemIndex, true);
-                return true;
             case ItemType.RocketLauncher:
             case ItemType.FreezeBomb:
-                hash = GetEquippedItemUseHash();
+                var hash = GetEquippedItemUseHash();
                 GetComponent<PlayerAudio>()?.PlayItemUseLocalOnly(slot.itemType);
+                UseAtOnce(slot.itemType);
                 DecrementUseFromSlotAt(EquippedItemIndex);
                 CmdValidateAndConsumeItemUse(hash);
-                // A rocket flies along the facing; a freeze bomb is thrown forward and up.
-                bool rocket = slot.itemType == ItemType.RocketLauncher;
-                var go = new GameObject(rocket ? "Rocket" : "FreezeBomb");
-                go.transform.SetPositionAndRotation(transform.position + Vector3.up + transform.forward, transform.rotation);
-                go.AddComponent<Rigidbody>().linearVelocity = rocket ? transform.forward * 15f : transform.forward * 8f + Vector3.up * 5f;
-                if (rocket) go.AddComponent<Rocket>().owner = this; else go.AddComponent<FreezeBomb>();
-                NetworkServer.Spawn(go);
                 RemoveIfOutOfUses(EquippedItemIndex, true);
                 return true;
             case ItemType.Landmine:
@@ -139,6 +111,27 @@ public class PlayerInventory : NetworkBehaviour
             default:
                 return false;
         }
+    }
+
+    /// What an item that is used at once does, before its use is consumed.
+    void UseAtOnce(ItemType type)
+    {
+        switch (type)
+        {
+            case ItemType.JumboBurger: PlayerInfo.LocalPlayerActivateJumboBurgerGiantForm(ItemUseId.Invalid); return;
+            case ItemType.COFFEE: PlayerInfo.Movement.InformDrankCoffee(); return;
+            case ItemType.Airhorn:
+                // The blast reaches every other player, each of whom decides whether it was near enough.
+                foreach (var p in GameManager.AllPlayers()) if (p != PlayerInfo) p.RpcInformOfBlownAirhorn(this);
+                return;
+        }
+        // A rocket flies along the facing; a freeze bomb is thrown forward and up.
+        bool rocket = type == ItemType.RocketLauncher;
+        var go = new GameObject(rocket ? "Rocket" : "FreezeBomb");
+        go.transform.SetPositionAndRotation(transform.position + Vector3.up + transform.forward, transform.rotation);
+        go.AddComponent<Rigidbody>().linearVelocity = rocket ? transform.forward * 15f : transform.forward * 8f + Vector3.up * 5f;
+        if (rocket) go.AddComponent<Rocket>().owner = this; else go.AddComponent<FreezeBomb>();
+        NetworkServer.Spawn(go);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
