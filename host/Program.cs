@@ -78,6 +78,8 @@ static class Program
         }
         foreach (var h in Hittable.Hits) Console.WriteLine("game: " + h);
         Hittable.Hits.Clear();
+        foreach (var x in Landmine.Explosions) Console.WriteLine("game: " + x);
+        Landmine.Explosions.Clear();
         foreach (var m in InfoFeed.Messages) Console.WriteLine("feed: " + m);
         InfoFeed.Messages.Clear();
         foreach (var s in PlayerAudio.Played) Console.WriteLine("sound: game " + s);

@@ -96,8 +96,11 @@ public class Landmine : NetworkBehaviour
 
     /// A tossed mine flies under gravity; it touches the first collider on its way and is planted where it comes to rest.
     /// A dropped one (never initialized) moves only while it has a velocity and lies unplanted where it stops.
+    /// A planted, armed mine explodes once a player other than its owner is within its detection range.
     void Update()
     {
+        if (IsPlanted && NetworkarmingState == LandmineArmState.Armed
+            && GameManager.AllPlayers().Any(p => p.Inventory != Owner && (p.transform.position - transform.position).magnitude <= GameManager.ItemSettings.LandmineDetectionRange)) { ServerExplode(); return; }
         var rb = GetComponent<Rigidbody>();
         if (IsPlanted || rb == null || rb.isKinematic || (!initialized && rb.linearVelocity == Vector3.zero)) return;
         var v = rb.linearVelocity + Physics.gravity * Time.deltaTime;

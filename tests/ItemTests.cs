@@ -76,6 +76,11 @@ public class ItemTests
         World.Frames(120);
         var splat = Object.FindObjectsByType<Landmine>(FindObjectsSortMode.None).Single().transform.position;
         Assert.True(splat.z > 5f);
+        // A player who comes near sets off the armed gum, which catches it and never explodes.
+        Landmine.Explosions.Clear();
+        World.Guest.transform.position = splat;
+        World.Frames(60);
+        Assert.Empty(Landmine.Explosions);
         World.Me.transform.position = splat + Vector3.back * 1.5f;
         World.Frames(480);
         Assert.True(World.Me.transform.position.z < splat.z - 10f);
