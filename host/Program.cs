@@ -18,7 +18,7 @@ static class Program
             if (args[i] == "--game-version") GameVersionLabel.Version = args[i + 1];
         }
         BaseUnityPlugin.Load(dir, typeof(SBGItems.Plugin).Assembly.Location);
-        new GameObject("BepInEx_Manager").AddComponent<SBGItems.Plugin>();
+        var plugin = new GameObject("BepInEx_Manager").AddComponent<SBGItems.Plugin>();
         var me = Match.Host();
         Engine.Frame();
         Console.WriteLine("host: match started, local player " + me.netId + "; type help");
@@ -60,8 +60,13 @@ static class Program
                 case "state": foreach (var q in GameManager.AllPlayers()) State(q); foreach (var it in UnityEngine.Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None)) Console.WriteLine("state: " + it.name + " at " + it.transform.position);
                     foreach (var f in UnityEngine.Object.FindObjectsByType<Rocket>(FindObjectsSortMode.None).Cast<Component>().Concat(UnityEngine.Object.FindObjectsByType<FreezeBomb>(FindObjectsSortMode.None))) Console.WriteLine("state: " + f.name + " in flight at " + f.transform.position);
                     break;
+                case "set":
+                    var entry = plugin.Config.Values.FirstOrDefault(e => e.Key == w[1]);
+                    if (entry == null) { Console.WriteLine("host: no setting " + w[1]); break; }
+                    try { entry.SetSerializedValue(w[2]); } catch (FormatException) { Console.WriteLine("host: " + w[2] + " is no " + entry.BoxedValue.GetType().Name); }
+                    Console.WriteLine("host: " + entry.Section + "." + entry.Key + " = " + entry.BoxedValue); break;
                 case "quit": return 0;
-                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, pickup, swing [frames], pause, join [tag|same], leave N, as N, move X Z, walk X Z, slots, state, quit"); break;
+                default: Console.WriteLine("commands: frames N, key F7, box, slot N, use, aim, drop, pickup, swing [frames], pause, join [tag|same], leave N, as N, set KEY VALUE, move X Z, walk X Z, slots, state, quit"); break;
             }
         }
         return 0;

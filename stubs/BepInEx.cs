@@ -53,6 +53,8 @@ namespace BepInEx.Configuration
         public object DefaultValue { get; internal set; }
         public abstract object BoxedValue { get; set; }
         internal ConfigFile File;
+        /// Sets the value from its text in the file's form; the entry's type and acceptable range apply.
+        public void SetSerializedValue(string value) => BoxedValue = ConfigFile.Parse(value, BoxedValue.GetType());
     }
 
     public sealed class ConfigEntry<T> : ConfigEntryBase
@@ -89,6 +91,7 @@ namespace BepInEx.Configuration
         public string ConfigFilePath { get; }
         public bool SaveOnConfigSet { get; set; } = true;
         public event EventHandler<SettingChangedEventArgs> SettingChanged;
+        public ICollection<ConfigEntryBase> Values => entries;
 
         public ConfigFile(string configPath, bool saveOnInit)
         {
@@ -160,7 +163,7 @@ namespace BepInEx.Configuration
             _ => v?.ToString() ?? ""
         };
 
-        static object Parse(string text, Type t)
+        internal static object Parse(string text, Type t)
         {
             if (t == typeof(bool)) return bool.Parse(text);
             if (t == typeof(string)) return text;

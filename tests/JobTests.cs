@@ -22,8 +22,16 @@ public class JobTests
             var text = File.ReadAllText(path);
             Assert.Contains("ModItemChance = 1", text);
             Assert.Contains("# Default value: 0.25", text);
+            // A value changed while running reaches the box odds once the debounce has passed.
+            World.Frames(40);
+            float share = ItemDefs.Percent(1f, Cfg.WeightArr, (int)ModItem.Gum);
+            Cfg.GumWeight.Value = 0f;
+            World.Frames(1);
+            Assert.Equal(share, ItemDefs.Percent(1f, Cfg.WeightArr, (int)ModItem.Gum));
+            World.Frames(40);
+            Assert.Equal(0f, ItemDefs.Percent(1f, Cfg.WeightArr, (int)ModItem.Gum));
         }
-        finally { (Cfg.ModItemChance, Cfg.Enabled) = was; }
+        finally { (Cfg.ModItemChance, Cfg.Enabled) = was; Cfg.GumWeight.Value = 1f; World.Frames(40); }
     }
 
     [Fact]
