@@ -57,7 +57,7 @@ static class Program
                 case "move": who.transform.position = new Vector3(float.Parse(w[1]), 0f, float.Parse(w[2])); Frames(1); break;
                 case "walk": who.Movement.MoveInput = new Vector3(float.Parse(w[1]), 0f, float.Parse(w[2])); break;
                 case "slots": Slots(who); break;
-                case "state": foreach (var q in GameManager.AllPlayers()) State(q); foreach (var it in UnityEngine.Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None)) Console.WriteLine("state: " + it.name + " at " + it.transform.position);
+                case "state": foreach (var q in GameManager.AllPlayers()) State(q); foreach (var it in UnityEngine.Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None)) Console.WriteLine("state: " + it.name + " at " + it.transform.position + (it.AsEntity.Rigidbody.isKinematic ? " held" : ""));
                     foreach (var f in UnityEngine.Object.FindObjectsByType<Rocket>(FindObjectsSortMode.None).Cast<Component>().Concat(UnityEngine.Object.FindObjectsByType<FreezeBomb>(FindObjectsSortMode.None))) Console.WriteLine("state: " + f.name + " in flight at " + f.transform.position);
                     break;
                 case "set":

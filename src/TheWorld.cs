@@ -26,6 +26,7 @@ namespace SBGItems {
         private static readonly WorldBook<GolfBall, BallVel, SwingHit> book = new WorldBook<GolfBall, BallVel, SwingHit>();
         private static readonly List<PlayerInfo> frozen = new List<PlayerInfo>();
         private static readonly Dictionary<Rigidbody, BallVel> items = new Dictionary<Rigidbody, BallVel>();
+        private static readonly HashSet<Rigidbody> struck = new HashSet<Rigidbody>();
         private static readonly List<Held> held = new List<Held>();
         private static readonly HashSet<uint> preFrozen = new HashSet<uint>();
 
@@ -283,7 +284,7 @@ namespace SBGItems {
         }
 
         private static void Hold(Rigidbody rb) {
-            if (rb == null || rb.isKinematic || items.ContainsKey(rb)) return;
+            if (rb == null || rb.isKinematic || items.ContainsKey(rb) || struck.Contains(rb)) return;
             items[rb] = new BallVel(rb.linearVelocity, rb.angularVelocity);
             rb.isKinematic = true;
         }
@@ -303,6 +304,7 @@ namespace SBGItems {
             List<KeyValuePair<Rigidbody, BallVel>> all =
                 new List<KeyValuePair<Rigidbody, BallVel>>(items);
             items.Clear();
+            struck.Clear();
             WorldLogic.RunAll(all, kv => { if (kv.Key != null) FreeItem(kv.Key, kv.Value); },
                 (kv, e) => Safe.Fail("TheWorld.ReleaseItem", e));
         }
@@ -349,6 +351,7 @@ namespace SBGItems {
             BallVel v;
             if (trb != null && items.TryGetValue(trb, out v)) {
                 items.Remove(trb);
+                struck.Add(trb);
                 FreeItem(trb, v);
                 return false;
             }

@@ -146,6 +146,9 @@ public class ItemTests
         guest.Inventory.EquippedItemIndex = 0;
         guest.Inventory.ServerTryAddItem(ItemType.RocketLauncher, 1);
         Use(guest);
+        World.GiveTo(World.Me, ModItem.Curry);
+        World.Me.Inventory.CmdDropItemAt(0);
+        var item = Object.FindObjectsByType<PhysicalItem>(FindObjectsSortMode.None).Single().AsEntity.Rigidbody;
         World.GiveTo(World.Me, ModItem.TheWorld);
         Use(World.Me);
         var rocket = Object.FindObjectsByType<Rocket>(FindObjectsSortMode.None).Single().transform;
@@ -161,6 +164,11 @@ public class ItemTests
         World.Frames(30);
         guest.Movement.MoveInput = Vector3.zero;
         Assert.Equal(at, guest.transform.position);
+        // A held item the user strikes is let go, and stays free for the rest of the window.
+        Assert.True(item.isKinematic);
+        Swing(World.Me);
+        World.Frames(30);
+        Assert.False(item.isKinematic);
         World.Frames((int)(Cfg.WorldDuration.Value * 60f));
         Assert.NotEqual(FrozenState.Frozen, guest.AsHittable.FrozenState);
         Assert.False(guest.AsGolfer.OwnBall.AsEntity.Rigidbody.isKinematic);
