@@ -10,7 +10,7 @@ namespace SBGItems;
 public struct ShieldLogic
 {
     public bool Up;       // raised and not yet broken
-    double brokeAt;       // host-time clock, for the grace below
+    double? brokeAt;      // host-time clock, for the grace below; none before the first break
 
     /// <summary>This Item raised, or raised again to the same effect.</summary>
     public void Raise()

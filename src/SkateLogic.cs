@@ -17,7 +17,7 @@ public static class SkateLogic
     public const float BoardReach = 0.9f;
 
     /// <summary>Pressing is a fresh press rather than holding one in, and a fresh press means a fresh shot.</summary>
-    public static bool FreshPress(float before, float now) => before < BailHold && now > 0.5f;
+    public static bool FreshPress(float before, float now) => before <= 0.5f && now > 0.5f;
 
     /// <summary>The gain for going downhill (alongRoll not negative), else the gain for going uphill.</summary>
     public static float SlopeGain(float alongRoll, float down, float up) => alongRoll >= 0f ? down : up;
