@@ -13,16 +13,16 @@ internal static class Cfg
     /// Section names as they are written to the config file. BepInEx keys each value by section and
     /// key, so renaming a section or key string drops users' saved values back to the defaults.
     /// </summary>
-    private const string G = "General";
-    private const string I = "Items";
-    private const string H = "Headphones";
-    private const string C = "Curry";
-    private const string S = "Gum";
-    private const string B = "BrianJr";
-    private const string W = "World";
-    private const string N = "Insight";
-    private const string P = "SilencedPistol";
-    private const string D = "Debug";
+    private const string GeneralSection = "General";
+    private const string ItemsSection = "Items";
+    private const string HeadphonesSection = "Headphones";
+    private const string CurrySection = "Curry";
+    private const string GumSection = "Gum";
+    private const string BrianJrSection = "BrianJr";
+    private const string WorldSection = "World";
+    private const string InsightSection = "Insight";
+    private const string PistolSection = "SilencedPistol";
+    private const string DebugSection = "Debug";
 
     public static ConfigEntry<bool> Enabled;
     public static ConfigEntry<bool> HeadphonesEnabled;
@@ -61,79 +61,79 @@ internal static class Cfg
     /// </summary>
     public static void Bind(ConfigFile f)
     {
-        Enabled = f.Bind(G, "Enabled", true,
+        Enabled = f.Bind(GeneralSection, "Enabled", true,
             "Master switch. Off: the mod does nothing and everyone plays vanilla.");
-        ScreenEffects = f.Bind(G, "ScreenEffects", true,
+        ScreenEffects = f.Bind(GeneralSection, "ScreenEffects", true,
             "Small screen effects for you only: a flash when The World starts, a camera nudge on a " +
             "skateboard landing, a silenced shot or The World. Off for comfort or accessibility " +
             "(nothing else changes).");
 
         // 0 means a box never gives a mod item, and 1 means every box does.
-        ModItemChance = f.Bind(G, "ModItemChance", 0.25f,
+        ModItemChance = f.Bind(GeneralSection, "ModItemChance", 0.25f,
             new ConfigDescription("Chance that an item box gives a mod item instead of a vanilla item " +
                 "(host's value counts).", new AcceptableValueRange<float>(0f, 1f)));
 
-        HeadphonesEnabled = f.Bind(I, "HeadphonesEnabled", true, "Alfie's Headset can come out of item boxes.");
-        HeadphonesWeight  = f.Bind(I, "HeadphonesWeight", 1f,
+        HeadphonesEnabled = f.Bind(ItemsSection, "HeadphonesEnabled", true, "Alfie's Headset can come out of item boxes.");
+        HeadphonesWeight  = f.Bind(ItemsSection, "HeadphonesWeight", 1f,
             new ConfigDescription("Relative chance among the mod items.", new AcceptableValueRange<float>(0f, 100f)));
 
-        CurryEnabled = f.Bind(I, "CurryEnabled", true, "Sekander's Fish Egg Curry can come out of item boxes.");
-        CurryWeight  = f.Bind(I, "CurryWeight", 1f,
+        CurryEnabled = f.Bind(ItemsSection, "CurryEnabled", true, "Sekander's Fish Egg Curry can come out of item boxes.");
+        CurryWeight  = f.Bind(ItemsSection, "CurryWeight", 1f,
             new ConfigDescription("Relative chance among the mod items.", new AcceptableValueRange<float>(0f, 100f)));
 
-        GumEnabled = f.Bind(I, "GumEnabled", true, "Sol's Chewing Gum can come out of item boxes.");
-        GumWeight  = f.Bind(I, "GumWeight", 1f,
+        GumEnabled = f.Bind(ItemsSection, "GumEnabled", true, "Sol's Chewing Gum can come out of item boxes.");
+        GumWeight  = f.Bind(ItemsSection, "GumWeight", 1f,
             new ConfigDescription("Relative chance among the mod items.", new AcceptableValueRange<float>(0f, 100f)));
 
-        BrianJrEnabled = f.Bind(I, "BrianJrEnabled", true, "Brian Jr. can come out of item boxes.");
-        BrianJrWeight  = f.Bind(I, "BrianJrWeight", 1f,
+        BrianJrEnabled = f.Bind(ItemsSection, "BrianJrEnabled", true, "Brian Jr. can come out of item boxes.");
+        BrianJrWeight  = f.Bind(ItemsSection, "BrianJrWeight", 1f,
             new ConfigDescription("Relative chance among the mod items.", new AcceptableValueRange<float>(0f, 100f)));
 
-        HeadphonesGraceSeconds = f.Bind(H, "HeadphonesGraceSeconds", 1f,
+        HeadphonesGraceSeconds = f.Bind(HeadphonesSection, "HeadphonesGraceSeconds", 1f,
             new ConfigDescription("After the shield breaks, further knockouts for this long are blocked too " +
                 "(same event).", new AcceptableValueRange<float>(0f, 5f)));
-        HeadphonesAirhornConsumes = f.Bind(H, "HeadphonesAirhornConsumes", true,
+        HeadphonesAirhornConsumes = f.Bind(HeadphonesSection, "HeadphonesAirhornConsumes", true,
             "An airhorn blast is ignored, and also uses the shield up.");
 
-        CurryDelay    = f.Bind(C, "CurryDelay", 0.5f, new ConfigDescription("Seconds between eating and the cloud.", new AcceptableValueRange<float>(0f, 5f)));
-        CurryDuration = f.Bind(C, "CurryDuration", 5f, new ConfigDescription("Seconds the aura lasts.", new AcceptableValueRange<float>(1f, 15f)));
-        CurryRadius   = f.Bind(C, "CurryRadius", 4f, new ConfigDescription("Aura radius in metres.", new AcceptableValueRange<float>(1f, 12f)));
+        CurryDelay    = f.Bind(CurrySection, "CurryDelay", 0.5f, new ConfigDescription("Seconds between eating and the cloud.", new AcceptableValueRange<float>(0f, 5f)));
+        CurryDuration = f.Bind(CurrySection, "CurryDuration", 5f, new ConfigDescription("Seconds the aura lasts.", new AcceptableValueRange<float>(1f, 15f)));
+        CurryRadius   = f.Bind(CurrySection, "CurryRadius", 4f, new ConfigDescription("Aura radius in metres.", new AcceptableValueRange<float>(1f, 12f)));
 
-        GumRadius     = f.Bind(S, "GumRadius", 2.5f, new ConfigDescription("Players this close to a triggered gum are slung, in metres.", new AcceptableValueRange<float>(0.5f, 8f)));
-        GumStretch    = f.Bind(S, "GumStretch", 4.5f, new ConfigDescription("Metres past the edge of the gum splat a caught player gets (stretching it, slowing down) before it snaps them back; balls snap at 60% of it.", new AcceptableValueRange<float>(1f, 15f)));
-        GumSlingSpeed = f.Bind(S, "GumSlingSpeed", 32f, new ConfigDescription("Backwards speed of the throw in metres per second.", new AcceptableValueRange<float>(1f, 40f)));
-        GumSlingUp    = f.Bind(S, "GumSlingUp", 12f, new ConfigDescription("Upwards speed of the throw in metres per second.", new AcceptableValueRange<float>(0f, 20f)));
+        GumRadius     = f.Bind(GumSection, "GumRadius", 2.5f, new ConfigDescription("Players this close to a triggered gum are slung, in metres.", new AcceptableValueRange<float>(0.5f, 8f)));
+        GumStretch    = f.Bind(GumSection, "GumStretch", 4.5f, new ConfigDescription("Metres past the edge of the gum splat a caught player gets (stretching it, slowing down) before it snaps them back; balls snap at 60% of it.", new AcceptableValueRange<float>(1f, 15f)));
+        GumSlingSpeed = f.Bind(GumSection, "GumSlingSpeed", 32f, new ConfigDescription("Backwards speed of the throw in metres per second.", new AcceptableValueRange<float>(1f, 40f)));
+        GumSlingUp    = f.Bind(GumSection, "GumSlingUp", 12f, new ConfigDescription("Upwards speed of the throw in metres per second.", new AcceptableValueRange<float>(0f, 20f)));
 
-        BrianJrDuration   = f.Bind(B, "BrianJrDuration", 8f, new ConfigDescription("Seconds brian jr lasts.", new AcceptableValueRange<float>(1f, 60f)));
-        BrianJrScale      = f.Bind(B, "BrianJrScale", 0.5f, new ConfigDescription("Body scale while small.", new AcceptableValueRange<float>(0.2f, 1f)));
-        BrianJrPower      = f.Bind(B, "BrianJrPower", 0.6f, new ConfigDescription("Swing power factor while small.", new AcceptableValueRange<float>(0.1f, 1f)));
-        BrianJrKnockback  = f.Bind(B, "BrianJrKnockback", 1.5f, new ConfigDescription("Knockback taken factor while small (the game has no mass change, so this is the inverse of the giant's reduction).", new AcceptableValueRange<float>(1f, 5f)));
+        BrianJrDuration   = f.Bind(BrianJrSection, "BrianJrDuration", 8f, new ConfigDescription("Seconds brian jr lasts.", new AcceptableValueRange<float>(1f, 60f)));
+        BrianJrScale      = f.Bind(BrianJrSection, "BrianJrScale", 0.5f, new ConfigDescription("Body scale while small.", new AcceptableValueRange<float>(0.2f, 1f)));
+        BrianJrPower      = f.Bind(BrianJrSection, "BrianJrPower", 0.6f, new ConfigDescription("Swing power factor while small.", new AcceptableValueRange<float>(0.1f, 1f)));
+        BrianJrKnockback  = f.Bind(BrianJrSection, "BrianJrKnockback", 1.5f, new ConfigDescription("Knockback taken factor while small (the game has no mass change, so this is the inverse of the giant's reduction).", new AcceptableValueRange<float>(1f, 5f)));
 
-        TheWorldEnabled = f.Bind(I, "TheWorldEnabled", true, "The World can come out of item boxes.");
-        TheWorldWeight  = f.Bind(I, "TheWorldWeight", 0.5f, new ConfigDescription("Relative chance among the mod items.", new AcceptableValueRange<float>(0f, 100f)));
+        TheWorldEnabled = f.Bind(ItemsSection, "TheWorldEnabled", true, "The World can come out of item boxes.");
+        TheWorldWeight  = f.Bind(ItemsSection, "TheWorldWeight", 0.5f, new ConfigDescription("Relative chance among the mod items.", new AcceptableValueRange<float>(0f, 100f)));
         // The range holds this between 3 and 5 seconds, and HostNums passes it through
         // WorldLogic.Clamp again before it is sent.
-        WorldDuration   = f.Bind(W, "WorldDuration", 4f, new ConfigDescription("Seconds the world lasts (3 to 5).", new AcceptableValueRange<float>(3f, 5f)));
-        WorldFreezeBalls = f.Bind(W, "WorldFreezeBalls", true,
+        WorldDuration   = f.Bind(WorldSection, "WorldDuration", 4f, new ConfigDescription("Seconds the world lasts (3 to 5).", new AcceptableValueRange<float>(3f, 5f)));
+        WorldFreezeBalls = f.Bind(WorldSection, "WorldFreezeBalls", true,
             "Balls stop too, and swings during the freeze are carried out at the end. Off: only the other " +
             "players freeze (use this if the ball part misbehaves).");
 
-        InsightEnabled = f.Bind(I, "InsightEnabled", true, "Insight can come out of item boxes.");
-        InsightWeight  = f.Bind(I, "InsightWeight", 1f, new ConfigDescription("Relative chance among the mod items.", new AcceptableValueRange<float>(0f, 100f)));
-        InsightSeconds = f.Bind(N, "InsightSeconds", 20f, new ConfigDescription("Longest time insight lasts; it also ends with your next swing.", new AcceptableValueRange<float>(5f, 120f)));
+        InsightEnabled = f.Bind(ItemsSection, "InsightEnabled", true, "Insight can come out of item boxes.");
+        InsightWeight  = f.Bind(ItemsSection, "InsightWeight", 1f, new ConfigDescription("Relative chance among the mod items.", new AcceptableValueRange<float>(0f, 100f)));
+        InsightSeconds = f.Bind(InsightSection, "InsightSeconds", 20f, new ConfigDescription("Longest time insight lasts; it also ends with your next swing.", new AcceptableValueRange<float>(5f, 120f)));
 
         // The stored keys say SilencedPistol and Skateboard while the fields say Pistol and Skate.
         // The key strings are what the file holds.
-        PistolEnabled   = f.Bind(I, "SilencedPistolEnabled", true, "The Silenced Pistol can come out of item boxes.");
-        PistolWeight    = f.Bind(I, "SilencedPistolWeight", 1f, new ConfigDescription("Relative chance among the mod items.", new AcceptableValueRange<float>(0f, 100f)));
+        PistolEnabled   = f.Bind(ItemsSection, "SilencedPistolEnabled", true, "The Silenced Pistol can come out of item boxes.");
+        PistolWeight    = f.Bind(ItemsSection, "SilencedPistolWeight", 1f, new ConfigDescription("Relative chance among the mod items.", new AcceptableValueRange<float>(0f, 100f)));
 
-        SkateEnabled = f.Bind(I, "SkateboardEnabled", true, "The Skateboard can come out of item boxes.");
-        SkateWeight  = f.Bind(I, "SkateboardWeight", 1f, new ConfigDescription("Relative chance among the mod items.", new AcceptableValueRange<float>(0f, 100f)));
+        SkateEnabled = f.Bind(ItemsSection, "SkateboardEnabled", true, "The Skateboard can come out of item boxes.");
+        SkateWeight  = f.Bind(ItemsSection, "SkateboardWeight", 1f, new ConfigDescription("Relative chance among the mod items.", new AcceptableValueRange<float>(0f, 100f)));
 
-        PistolKnockback = f.Bind(P, "Knockback", 0.3f, new ConfigDescription("Silenced Pistol knockback as a share of the dueling pistol's (host value).", new AcceptableValueRange<float>(0f, 1f)));
+        PistolKnockback = f.Bind(PistolSection, "Knockback", 0.3f, new ConfigDescription("Silenced Pistol knockback as a share of the dueling pistol's (host value).", new AcceptableValueRange<float>(0f, 1f)));
 
-        GiveKeys = f.Bind(D, "GiveKeys", false, "Host only: F7 gives you the next mod item. For testing.");
-        Verbose  = f.Bind(D, "Verbose", false, "Log handshake and gate details.");
+        GiveKeys = f.Bind(DebugSection, "GiveKeys", false, "Host only: F7 gives you the next mod item. For testing.");
+        Verbose  = f.Bind(DebugSection, "Verbose", false, "Log handshake and gate details.");
 
         Refresh();
         // The handler only raises the flag. EnabledArr and WeightArr keep their old values until

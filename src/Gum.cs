@@ -72,10 +72,10 @@ namespace SBGItems
         private sealed class Loose { public uint Hitter; public uint Catch; public float HitAt = -1f; }
         private static readonly Dictionary<Landmine, Loose> loose = new Dictionary<Landmine, Loose>();
         private static readonly List<Landmine> looseScan = new List<Landmine>();
-        private static readonly List<float> hx = new List<float>();
-        private static readonly List<float> hz = new List<float>();
-        private static readonly List<bool> hex = new List<bool>();
-        private static readonly List<PlayerInfo> hp = new List<PlayerInfo>();
+        private static readonly List<float> homingX = new List<float>();
+        private static readonly List<float> homingZ = new List<float>();
+        private static readonly List<bool> homingExcluded = new List<bool>();
+        private static readonly List<PlayerInfo> homingPlayers = new List<PlayerInfo>();
         private static readonly List<(uint netId, float deadline)> pending = new List<(uint netId, float deadline)>();
         private static readonly HashSet<uint> tinted = new HashSet<uint>();
         private static readonly HashSet<uint> balled = new HashSet<uint>();
@@ -413,7 +413,7 @@ namespace SBGItems
 
             if (homing != null) return;
 
-            hx.Clear(); hz.Clear(); hex.Clear(); hp.Clear();
+            homingX.Clear(); homingZ.Clear(); homingExcluded.Clear(); homingPlayers.Clear();
             Vector3 b = target.transform.position;
 
             foreach (NetworkConnectionToClient c in Net.Matched)
@@ -422,17 +422,17 @@ namespace SBGItems
                 if (info == null) continue;
 
                 Vector3 d = info.transform.position - b;
-                hp.Add(info); hx.Add(d.x); hz.Add(d.z);
+                homingPlayers.Add(info); homingX.Add(d.x); homingZ.Add(d.z);
                 // The hitter and golfers with no movement or knocked out are offered but excluded
-                // from homing, keeping indices in line with hp.
-                hex.Add(info.netId == l.Hitter || info.Movement == null || info.Movement.IsKnockedOutOrRecovering);
+                // from homing, keeping indices in line with homingPlayers.
+                homingExcluded.Add(info.netId == l.Hitter || info.Movement == null || info.Movement.IsKnockedOutOrRecovering);
             }
 
             // -1 when no golfer qualifies.
-            int i = GumLogic.HomingTarget(dir.x, dir.z, hx, hz, hex);
-            if (i >= 0) homing = hp[i].AsHittable;
+            int i = GumLogic.HomingTarget(dir.x, dir.z, homingX, homingZ, homingExcluded);
+            if (i >= 0) homing = homingPlayers[i].AsHittable;
 
-            Safe.Verbose("gumball hit, homing " + (i >= 0 ? hp[i].netId.ToString() : "none"));
+            Safe.Verbose("gumball hit, homing " + (i >= 0 ? homingPlayers[i].netId.ToString() : "none"));
         }
 
         private static bool Pre_HitWithSwingProjectile(Hittable __instance, Hittable hitter)

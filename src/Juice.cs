@@ -132,15 +132,15 @@ namespace SBGItems
         }
 
         // ---- Player bone squash (LateUpdate; a new Squash replaces the player's previous one) ----
-        private struct Squ { public uint Id; public float T0, Dur, Wide, Tall; }
-        private static readonly List<Squ> squashes = new List<Squ>();
+        private struct SquashEntry { public uint Id; public float T0, Dur, Wide, Tall; }
+        private static readonly List<SquashEntry> squashes = new List<SquashEntry>();
 
         // delay postpones the start of the squash.
         public static void Squash(uint player, float wide, float tall, float dur, float delay = 0f)
         {
             if (Rt.Dead || Safe.Off("Juice.Late")) return;
             for (int i = squashes.Count - 1; i >= 0; i--) if (squashes[i].Id == player) squashes.RemoveAt(i);
-            squashes.Add(new Squ { Id = player, T0 = Time.unscaledTime + delay, Dur = dur, Wide = wide, Tall = tall });
+            squashes.Add(new SquashEntry { Id = player, T0 = Time.unscaledTime + delay, Dur = dur, Wide = wide, Tall = tall });
         }
 
         // Current squash factors for a player, for callers that apply the scale themselves.
@@ -162,25 +162,25 @@ namespace SBGItems
         }
 
         // ---- Scale pop (LateUpdate, restores the original localScale when done) ----------
-        private struct Pp { public Transform T; public Vector3 Base; public float T0, Dur, From; }
-        private static readonly List<Pp> pops = new List<Pp>();
+        private struct PopEntry { public Transform T; public Vector3 Base; public float T0, Dur, From; }
+        private static readonly List<PopEntry> pops = new List<PopEntry>();
         public static void PopScale(Transform t, float from, float dur)
         {
             if (Rt.Dead || t == null || Safe.Off("Juice.Late")) return;
-            pops.Add(new Pp { T = t, Base = t.localScale, T0 = Time.unscaledTime, Dur = dur, From = from });
+            pops.Add(new PopEntry { T = t, Base = t.localScale, T0 = Time.unscaledTime, Dur = dur, From = from });
         }
 
         // ---- Tilt ------------------------------------------------
         // Snap-and-settle rotation about a local axis, then back to the pre-tilt rotation.
         // Only the most recent tilt per transform tracks.
-        private struct Tlt { public Transform T; public Quaternion Base; public Vector3 Axis; public float T0, Deg, Snap, Settle; }
-        private static readonly List<Tlt> tilts = new List<Tlt>();
+        private struct TiltEntry { public Transform T; public Quaternion Base; public Vector3 Axis; public float T0, Deg, Snap, Settle; }
+        private static readonly List<TiltEntry> tilts = new List<TiltEntry>();
         public static void Tilt(Transform t, Vector3 localAxis, float deg, float snap, float settle)
         {
             if (Rt.Dead || t == null || Safe.Off("Juice.Late")) return;
             for (int i = tilts.Count - 1; i >= 0; i--)
                 if (tilts[i].T == t) { t.localRotation = tilts[i].Base; tilts.RemoveAt(i); }
-            tilts.Add(new Tlt { T = t, Base = t.localRotation, Axis = localAxis, T0 = Time.unscaledTime, Deg = deg, Snap = snap, Settle = settle });
+            tilts.Add(new TiltEntry { T = t, Base = t.localRotation, Axis = localAxis, T0 = Time.unscaledTime, Deg = deg, Snap = snap, Settle = settle });
         }
 
         // ---- Frame pass for the deferred bits (one hook, LateUpdate) --------------------
