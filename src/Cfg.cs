@@ -195,7 +195,7 @@ internal static class Cfg
         v[18] = ModItemChance.Value;
         // Weights for every mod item, zero where it is off or not implemented.
         for (var i = 1; i < ItemDefs.All.Length; i++)
-            v[19 + i - 1] = ItemDefs.All[i].Implemented && EnabledArr[i] ? Math.Max(0f, WeightArr[i]) : 0f;
+            v[(int)Num.ItemWeightA + i - 1] = ItemDefs.All[i].Implemented && EnabledArr[i] ? Math.Max(0f, WeightArr[i]) : 0f;
         return v;
     }
 }

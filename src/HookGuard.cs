@@ -115,7 +115,7 @@ internal static class HookGuard
         return asm.GetType(tn)?.GetMethod(spec.Substring(i + 1), BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
     }
 
-    private static HarmonyLib.HarmonyMethod HM(string spec) => spec == null ? null : new(FindPatch(spec));
+    private static HarmonyLib.HarmonyMethod HarmonyMethodFor(string spec) => spec == null ? null : new(FindPatch(spec));
 
     /// <summary>
     /// Relies on Verify having filled targets. An entry it lacks throws here and is reported like a
@@ -127,7 +127,7 @@ internal static class HookGuard
         foreach (var e in HookTable.Entries)
         {
             if (!e.IsPatch) continue;
-            try { harmony.Patch(targets[e], prefix: HM(e.Prefix), postfix: HM(e.Postfix), finalizer: HM(e.Finalizer)); applied++; }
+            try { harmony.Patch(targets[e], prefix: HarmonyMethodFor(e.Prefix), postfix: HarmonyMethodFor(e.Postfix), finalizer: HarmonyMethodFor(e.Finalizer)); applied++; }
             catch (Exception x)
             {
                 // Stops at the first failure. Patches already applied stay in place.

@@ -29,7 +29,7 @@ public static class Marker
     public static int Unmark(int seed)
     {
         // Past int.MaxValue the increment wraps to a negative seed, which never decodes.
-        do seed++; while ((byte)Decode(seed) != 0);
+        do seed++; while (Decode(seed) != ModItem.None);
         return seed;
     }
 }

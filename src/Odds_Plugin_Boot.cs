@@ -75,7 +75,7 @@ internal static class Odds
             // Keeps the mod tiles after the vanilla ones.
             tile.transform.SetAsLastSibling();
             // Child 1 is taken as the icon, and the mod's sprite replaces it. Child 2 is hidden.
-            if (tile.transform.childCount > 1 && tile.transform.GetChild(1).TryGetComponent<Image>(out var icon)) icon.sprite = Looks.Icon((ModItem)(byte)i);
+            if (tile.transform.childCount > 1 && tile.transform.GetChild(1).TryGetComponent<Image>(out var icon)) icon.sprite = Looks.Icon((ModItem)i);
             if (tile.transform.childCount > 2) tile.transform.GetChild(2).gameObject.SetActive(false);
             // Navigation.Mode.None takes the cloned buttons out of UI navigation.
             if (tile.TryGetComponent<Button>(out var button)) button.navigation = new Navigation { mode = Navigation.Mode.None };
@@ -89,7 +89,7 @@ internal static class Odds
 
 // ---- entry point ----
 
-[BepInPlugin("galverel.sbgitems", "SBGItems", "0.14.2")]
+[BepInPlugin(Rt.Guid, Rt.Name, Rt.Version)]
 public class Plugin : BaseUnityPlugin
 {
     /// <summary>
@@ -97,8 +97,8 @@ public class Plugin : BaseUnityPlugin
     /// </summary>
     private static string Fingerprint(string path)
     {
-        try { using var sha = SHA256.Create(); using var stream = System.IO.File.OpenRead(path); return GateLogic.MakeTag("0.14.2", sha.ComputeHash(stream)); }
-        catch (Exception) { return GateLogic.MakeTag("0.14.2", null); }
+        try { using var sha = SHA256.Create(); using var stream = System.IO.File.OpenRead(path); return GateLogic.MakeTag(Rt.Version, sha.ComputeHash(stream)); }
+        catch (Exception) { return GateLogic.MakeTag(Rt.Version, null); }
     }
 
     private void Awake()
@@ -110,7 +110,7 @@ public class Plugin : BaseUnityPlugin
             Rt.Tag = Fingerprint(Info.Location);
             // If this check fails, nothing is patched and no Runner is created.
             if (!HookGuard.Verify()) return;
-            Boot.Start(new Harmony("galverel.sbgitems"));
+            Boot.Start(new Harmony(Rt.Guid));
         }
         catch (Exception e) { Rt.Dead = true; Logger.LogError("SBGItems startup failed, mod idle: " + e.GetType().Name + ": " + e.Message); }
     }
@@ -128,7 +128,7 @@ internal static class Boot
         string version = GameVersionLabel.GetVersion(false);
         Rt.Log.LogInfo("SBGItems " + Rt.Tag + ": game version '" + version + "', Application.version '" + Application.version + "'");
         // Exact string match: any other game build kills the mod before a single hook is applied.
-        if (version != "Super Battle Golf 1.4.1-823") { Rt.Kill("game version is '" + version + "', this build is pinned to 'Super Battle Golf 1.4.1-823'"); return; }
+        if (version != Rt.GameVersion) { Rt.Kill("game version is '" + version + "', this build is pinned to '" + Rt.GameVersion + "'"); return; }
         Gate.SetGameVersionOk(true);
         Game.Init();
         Net.Init();
