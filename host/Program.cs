@@ -2,7 +2,6 @@
 // and location) and the game's part (a private EOS lobby match with the local player as host), then
 // runs frames from commands typed on standard input.
 using System;
-using System.IO;
 using System.Linq;
 using BepInEx;
 using UnityEngine;

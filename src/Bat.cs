@@ -1,6 +1,4 @@
 using System;
-using HarmonyLib;
-using Mirror;
 using UnityEngine;
 
 namespace SBGItems {

@@ -10,7 +10,6 @@ namespace SBGItems;
 
 using System;
 using System.Collections.Generic;
-using HarmonyLib;
 using Mirror;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using HarmonyLib;
 using Mirror;
-using UnityEngine;
 using static SBGItems.Ids;
 using static SBGItems.Game;
 

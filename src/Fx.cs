@@ -1,5 +1,3 @@
-using Mirror;
-using UnityEngine;
 
 namespace SBGItems;
 

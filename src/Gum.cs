@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using HarmonyLib;
 using Mirror;
 using UnityEngine;
-using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace SBGItems

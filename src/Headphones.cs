@@ -1,6 +1,5 @@
 using System;
 using HarmonyLib;
-using Mirror;
 using UnityEngine;
 
 namespace SBGItems

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
-using BepInEx;
 using GameplayEntities;
 using JumboBurger;
 using Mirror;
 using SharedAssembly;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace SBGItems;
 

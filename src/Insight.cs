@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using HarmonyLib;
-using Mirror;
 using UnityEngine;
 
 namespace SBGItems

@@ -4,10 +4,8 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using BepInEx;
 using HarmonyLib;
-using Mirror;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 
 namespace SBGItems;
 

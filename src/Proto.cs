@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using Mirror;
-using UnityEngine;
 
 namespace SBGItems;
 

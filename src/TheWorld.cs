@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FMODUnity;
-using HarmonyLib;
 using Mirror;
 using UnityEngine;
 using UnityEngine.Rendering;

@@ -2,9 +2,7 @@
 // hits and knockouts, with the member names, parameter names and value types its hook table pins.
 // The bodies do the plain game work the plug-in's patches sit on; there is no physics engine.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using Mirror;
 using UnityEngine;
 

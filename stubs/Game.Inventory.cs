@@ -1,6 +1,5 @@
 // Stand-in for the golf game build 1.4.1-823: the inventory, the item box roll and the item use
 // paths (jumbo burger, coffee, landmine, dueling pistol, golf cart), with the hook table's names.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

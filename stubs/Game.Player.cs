@@ -1,7 +1,5 @@
 // Stand-in for the golf game build 1.4.1-823: a player's movement, inventory, golfer and animator,
 // with the hook table's member names; plain work, no physics engine.
-using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Mirror;

@@ -1,6 +1,5 @@
 // Stand-in for the golf game build 1.4.1-823 that SBGItems patches: its enums, settings and small
 // value types, with the names the plug-in's hook table gives. Plain C#, no engine behind it.
-using System;
 using System.Collections.Generic;
 using FMODUnity;
 using UnityEngine;

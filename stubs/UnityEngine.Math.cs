@@ -275,7 +275,7 @@ namespace UnityEngine
         {
             get
             {
-                var a = (float[])M.Clone(); var r = (float[])identity.m;
+                var a = (float[])M.Clone(); var r = identity.m;
                 for (int c = 0; c < 4; c++)
                 {
                     int p = c; for (int i = c + 1; i < 4; i++) if (MathF.Abs(a[i * 4 + c]) > MathF.Abs(a[p * 4 + c])) p = i;
