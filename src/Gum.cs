@@ -637,7 +637,7 @@ namespace SBGItems
         private static readonly List<Strand> strands = new List<Strand>();
         private static readonly Color Pink = new Color(1f, 0.5f, 0.78f);
         private static readonly Vector3[] arcPts = new Vector3[200];
-        private static readonly Vector3[] ringPts = new Vector3[48];
+        private static readonly Vector3[] ringPts = new Vector3[RingPoints];
         private static Vector3 ringAt = new Vector3(float.NaN, 0f, 0f);
         private static Vector3 ringUp;
         private static LineRenderer arc;

@@ -75,7 +75,7 @@ namespace SBGItems
                 if (!Rt.GateOn || info == null) return;
                 float since;
                 slow = Effects.IsActive(info.netId, ModItem.Insight) ||
-                       (endedAt.TryGetValue(info.netId, out since) && Time.unscaledTime - since < 2f);
+                       (endedAt.TryGetValue(info.netId, out since) && Time.unscaledTime - since < AfterEnd);
             }
             catch (Exception e)
             {

@@ -107,8 +107,8 @@ namespace SBGItems
             // the one we have still holds, which is the common case and must cost nothing
             if (w != null && w.Eq == Hand(p, w.Left) && w.Index == idx && w.Model != null) return;
             ModItem item = HeldModItem(p, idx);
-            // An item whose base type is 2 is shown in the left hand, every other in the right.
-            bool left = item != ModItem.None && ItemDefs.Get(item).BaseType == 2;
+            // An item based on the dueling pistol is shown in the left hand, every other in the right.
+            bool left = item != ModItem.None && ItemDefs.Get(item).BaseType == ItemDefs.DuelingPistol;
             Equipment eq = Hand(p, left);
             // No equipment in that hand means nothing to show, but an old swap is still undone
             // below.
@@ -124,8 +124,8 @@ namespace SBGItems
             // Stored before Build, so if Build throws, the renderers it already hid are restored
             // by a later Undo of this swap.
             swaps[id] = sw;
-            // An item of base type 1 also hides whatever the left hand holds.
-            Equipment plate = (ItemDefs.Get(item).BaseType == 1 && p.LeftHandEquipmentSwitcher != null)
+            // An item based on coffee also hides whatever the left hand holds.
+            Equipment plate = (ItemDefs.Get(item).BaseType == ItemDefs.Coffee && p.LeftHandEquipmentSwitcher != null)
                               ? p.LeftHandEquipmentSwitcher.CurrentEquipment : null;
             Build(sw, plate);
             PlayerCosmeticsSwitcher sc = p.Cosmetics == null ? null : p.Cosmetics.Switcher;

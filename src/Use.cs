@@ -29,8 +29,8 @@ namespace SBGItems
         /// <summary>
         /// Returning false skips the game's own effect. On a failure the game's effect runs.
         /// </summary>
-        static bool Pre_InformDrankCoffee() { if (Rt.Dead) return true; try { return !Swap(1); } catch (Exception e) { Safe.Fail("Use.Pre_InformDrankCoffee", e); return true; } }
-        static bool Pre_ActivateJumboBurger() { if (Rt.Dead) return true; try { return !Swap(17); } catch (Exception e) { Safe.Fail("Use.Pre_ActivateJumboBurger", e); return true; } }
+        static bool Pre_InformDrankCoffee() { if (Rt.Dead) return true; try { return !Swap(ItemDefs.Coffee); } catch (Exception e) { Safe.Fail("Use.Pre_InformDrankCoffee", e); return true; } }
+        static bool Pre_ActivateJumboBurger() { if (Rt.Dead) return true; try { return !Swap(ItemDefs.JumboBurger); } catch (Exception e) { Safe.Fail("Use.Pre_ActivateJumboBurger", e); return true; } }
 
         // Puts the default animator back when the equipped item changes from the one type to the other.
         static void Post_EquippedItemChanged(PlayerAnimatorIo __instance, ItemType previousEquippedItem, ItemType currentEquippedItem)
