@@ -51,30 +51,30 @@ namespace SBGItems
         /// </summary>
         public static void Init()
         {
-            tryDive = D<Func<PlayerMovement, DiveType, Vector3, bool>>(typeof(PlayerMovement), "TryDiveInternal");
-            setItemUse = D<Action<PlayerInventory, ItemUseType>>(typeof(PlayerInventory), "SetCurrentItemUse");
-            useHash = D<Func<PlayerInventory, ulong>>(typeof(PlayerInventory), "GetEquippedItemUseHash");
-            decrementUse = D<Action<PlayerInventory, int>>(typeof(PlayerInventory), "DecrementUseFromSlotAt");
-            consumeUse = D<Action<PlayerInventory, ulong>>(typeof(PlayerInventory), "CmdValidateAndConsumeItemUse");
-            removeIfOut = D<Action<PlayerInventory, int, bool>>(typeof(PlayerInventory), "RemoveIfOutOfUses");
+            tryDive = Bind<Func<PlayerMovement, DiveType, Vector3, bool>>(typeof(PlayerMovement), "TryDiveInternal");
+            setItemUse = Bind<Action<PlayerInventory, ItemUseType>>(typeof(PlayerInventory), "SetCurrentItemUse");
+            useHash = Bind<Func<PlayerInventory, ulong>>(typeof(PlayerInventory), "GetEquippedItemUseHash");
+            decrementUse = Bind<Action<PlayerInventory, int>>(typeof(PlayerInventory), "DecrementUseFromSlotAt");
+            consumeUse = Bind<Action<PlayerInventory, ulong>>(typeof(PlayerInventory), "CmdValidateAndConsumeItemUse");
+            removeIfOut = Bind<Action<PlayerInventory, int, bool>>(typeof(PlayerInventory), "RemoveIfOutOfUses");
 
-            addUses = D<Action<PlayerInventory, InventorySlot>>(typeof(PlayerInventory), "ServerAddValidItemUsesForSlot");
-            removeUses = D<Action<PlayerInventory, InventorySlot>>(typeof(PlayerInventory), "ServerRemoveValidItemUsesForSlot");
-            effectiveSlot = D<Func<PlayerInventory, int, InventorySlot>>(typeof(PlayerInventory), "GetEffectiveSlot");
-            blockedFx = D<Action<PlayerMovement, KnockOutVfxColor>>(typeof(PlayerMovement), "PlayKnockoutBlockedEffectForAllClients");
-            addSpeedBoost = D<Action<PlayerMovement, float>>(typeof(PlayerMovement), "AddSpeedBoost");
-            clearHoming = D<Action<Hittable, bool>>(typeof(Hittable), "ServerClearHomingTarget");
+            addUses = Bind<Action<PlayerInventory, InventorySlot>>(typeof(PlayerInventory), "ServerAddValidItemUsesForSlot");
+            removeUses = Bind<Action<PlayerInventory, InventorySlot>>(typeof(PlayerInventory), "ServerRemoveValidItemUsesForSlot");
+            effectiveSlot = Bind<Func<PlayerInventory, int, InventorySlot>>(typeof(PlayerInventory), "GetEffectiveSlot");
+            blockedFx = Bind<Action<PlayerMovement, KnockOutVfxColor>>(typeof(PlayerMovement), "PlayKnockoutBlockedEffectForAllClients");
+            addSpeedBoost = Bind<Action<PlayerMovement, float>>(typeof(PlayerMovement), "AddSpeedBoost");
+            clearHoming = Bind<Action<Hittable, bool>>(typeof(Hittable), "ServerClearHomingTarget");
             // Velocity is bound through its property setter, because no plain method exists to
             // look up by name.
             setVelocity = (Action<PlayerMovement, Vector3>)Delegate.CreateDelegate(typeof(Action<PlayerMovement, Vector3>),
                 AccessTools.PropertySetter(typeof(PlayerMovement), "Velocity"));
-            canMove = D<Func<PlayerMovement, bool>>(typeof(PlayerMovement), "CanMove");
-            defaultAnimator = D<Action<PlayerAnimatorIo>>(typeof(PlayerAnimatorIo), "UpdateDefaultAnimatorController");
+            canMove = Bind<Func<PlayerMovement, bool>>(typeof(PlayerMovement), "CanMove");
+            defaultAnimator = Bind<Action<PlayerAnimatorIo>>(typeof(PlayerAnimatorIo), "UpdateDefaultAnimatorController");
 
-            updateBallPhysics = D<Action<GolfBall>>(typeof(GolfBall), "UpdatePhysics");
+            updateBallPhysics = Bind<Action<GolfBall>>(typeof(GolfBall), "UpdatePhysics");
 
-            hitInternal = D<HitInternal>(typeof(Hittable), "HitWithGolfSwingInternal");
-            rpcHit = D<RpcHit>(typeof(Hittable), "RpcHitWithGolfSwing");
+            hitInternal = Bind<HitInternal>(typeof(Hittable), "HitWithGolfSwingInternal");
+            rpcHit = Bind<RpcHit>(typeof(Hittable), "RpcHitWithGolfSwing");
 
             // These are read by reflection on each call, unlike the FieldRef accessors below.
             hotkeyIcon = AccessTools.Field(typeof(HotkeyUi), "icon");
@@ -83,18 +83,18 @@ namespace SBGItems
             hotkeySelected = AccessTools.Field(typeof(Hotkeys), "selectedIndex");
             hotkeyMode = AccessTools.Field(typeof(Hotkeys), "currentMode");
 
-            swingSpeed = D<Func<Hittable, bool, SwingType, float, float>>(typeof(Hittable), "GetSwingHitSpeed");
-            swingTypeOf = D<Func<PlayerGolfer, SwingType>>(typeof(PlayerGolfer), "GetSwingType");
-            normalizedPower = D<Func<SwingType, float, float>>(typeof(PlayerGolfer), "CalculateSwingNormalizedPower");
+            swingSpeed = Bind<Func<Hittable, bool, SwingType, float, float>>(typeof(Hittable), "GetSwingHitSpeed");
+            swingTypeOf = Bind<Func<PlayerGolfer, SwingType>>(typeof(PlayerGolfer), "GetSwingType");
+            normalizedPower = Bind<Func<SwingType, float, float>>(typeof(PlayerGolfer), "CalculateSwingNormalizedPower");
             hittableSettings = AccessTools.FieldRefAccess<Hittable, HittableSettings>("settings");
             animatorOf = AccessTools.FieldRefAccess<PlayerAnimatorIo, Animator>("animator");
-            specialStatePhysics = D<Action<PlayerMovement>>(typeof(PlayerMovement), "UpdateSpecialStatePhysics");
+            specialStatePhysics = Bind<Action<PlayerMovement>>(typeof(PlayerMovement), "UpdateSpecialStatePhysics");
         }
 
         /// <summary>
         /// Open-instance delegate: the first type argument receives the object the method runs on.
         /// </summary>
-        private static T D<T>(Type t, string name) where T : Delegate
+        private static T Bind<T>(Type t, string name) where T : Delegate
             => (T)Delegate.CreateDelegate(typeof(T), AccessTools.Method(t, name));
 
         public static void AddUses(PlayerInventory inv, InventorySlot s) => addUses(inv, s);
