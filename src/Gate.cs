@@ -245,7 +245,7 @@ internal static class Gate
             Rt.Reason = reason;
             Rt.Log.LogInfo("SBGItems gate: " + GateLogic.Text(reason) + (why.Length > 0 ? " (" + why + ")" : ""));
         }
-        if (reason == GateReason.None) Open(local);
+        if (reason == GateReason.On) Open(local);
         else Close();
     }
 

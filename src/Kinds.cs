@@ -4,16 +4,16 @@ namespace SBGItems;
 public enum ModItem : byte { None = 0, Headphones, Curry, Gum, BrianJr, TheWorld, Insight, SilencedPistol, Skateboard }
 
 /// <summary>Why the gate is as it is, in the order GateLogic.Decide tests it.</summary>
-public enum GateReason { On, None = On, Dead, GameVersion, Disabled, NotEos, PublicLobby, MemberMissing, MemberVersion, HostMissing, HostVersion, HostSaysOff }
+public enum GateReason { On, Dead, GameVersion, Disabled, NotEos, PublicLobby, MemberMissing, MemberVersion, HostMissing, HostVersion, HostSaysOff }
 
 /// <summary>What kind of game member a HookEntry names.</summary>
 public enum HookKind { Type, Field, Property, Method }
 
-/// <summary>Why a world item's run ended; None (Continue) while it goes on.</summary>
-public enum WorldEnd { None, Continue = None, Expired, Ended, UserGone, UserKnockedOut, HoleEnded, GateOff, Dead, Disconnected, Failed }
+/// <summary>Why a world item's run ended; None while it goes on.</summary>
+public enum WorldEnd { None, Expired, Ended, UserGone, UserKnockedOut, HoleEnded, GateOff, Dead, Disconnected, Failed }
 
 /// <summary>What becomes of a frozen ball when the world item ends.</summary>
-public enum BallAction { Restore, Replay, Replayed = Replay }
+public enum BallAction { Restore, Replay }
 
 /// <summary>What one Sling.Step did.</summary>
 public enum SlingStep { Idle, Carry, Fire, Abort }

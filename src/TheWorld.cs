@@ -261,7 +261,7 @@ namespace SBGItems {
             WorldEnd why = WorldLogic.EndReason(NetworkTime.time, r.EndAt, p != null,
                 r.Host && m != null && (m.IsKnockedOutOrRecovering || m.IsRespawning),
                 CourseManager.CurrentHoleGlobalIndex == r.Hole, Live(), Rt.GateOn, Rt.Dead);
-            if (why != WorldEnd.Continue) { Stop(why); return; }
+            if (why != WorldEnd.None) { Stop(why); return; }
             if (r.Host) ThawRespawned();
             if (Time.unscaledTime >= scanAt) HoldItems();
             KeepItems();
@@ -444,7 +444,7 @@ namespace SBGItems {
             Game.UpdateBallPhysics(ball);
             Rigidbody rb = ball.AsEntity.Rigidbody;
             if (rb == null || rb.isKinematic) return;
-            if (a == BallAction.Replayed) { rb.linearVelocity = b.State.Linear; rb.angularVelocity = b.State.Angular; }
+            if (a == BallAction.Replay) { rb.linearVelocity = b.State.Linear; rb.angularVelocity = b.State.Angular; }
         }
 
         private static void ForceFree(GolfBall ball) {
